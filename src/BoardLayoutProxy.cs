@@ -2,24 +2,16 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
-using System.Windows.Controls;
-using System.Windows.Documents;
-using System.Windows.Ink;
-using System.Windows.Shapes;
 using System.Windows.Threading;
 
 namespace BoardServerInterface
 {
     using BoardBaseClasses;
     using BoardCommunicationLayer;
-    using BoardControls.Tuners;
-    using BoardDebugUtilities;
     using BoardSharedStructures;
-    using BoardSilverlightSharedStructures;
     using BoardUtilities;
     using BoardUtilities.Exceptions;
     using BoardUtilities.Globalization;
-    using DataMaintMaps;
     using PageDesigner;
     using ServerActions;
 

@@ -11,25 +11,18 @@ using BEng.WCF_ServiceObjectTypes;
 using BoardBaseClasses;
 using BoardCapsuleManager;
 using BoardCommunicationLayer;
-using BoardControllers.Network;
-using BoardControllers.ServerManagement.DBManagerSubActions;
 using BoardSharedStructures;
 using BoardSharedStructures.DBManagement;
 using BoardSharedStructures.FastTrack;
 using BoardSharedStructures.Security;
 using BoardSharedStructures.Security.FolderEnum;
-using BoardSharedStructures.Security.PropertyEnum;
 using BoardSAMLUtils;
 using BoardServiceContract;
 using BoardServerInterface.ServerActions;
 using BoardUtilities;
 using BoardUtilities.Globalization;
 using ValetSharedStructures.TYPES_VLT;
-using BoardUtilities.Network.Tcp;
-using BoardServiceContract.AsyncCallbacks;
 using BoardServerInterface.ServerActions.Workspace;
-using BoardSAMLUtils.Responses;
-using BoardSAMLUtils.Interfaces;
 using ViewModelUtils;
 using GalaSoft.MvvmLight.Messaging;
 
@@ -387,11 +380,11 @@ namespace BoardServerInterface
             // Unlike ExecuteLayoutToSpread, this sends no ControlID and does not measure timing.
             ExecuteLayoutActionPivotTable action = new ExecuteLayoutActionPivotTable();
             action.Source = source;
-            action.InputParams.ScreenName = screenName;
-            action.InputParams.CapsulePath = capsulePath;
-            action.InputParams.CoreLayout = coreLayout;
-            action.InputParams.Filters = filters;
-            action.InputParams.ScreenID = ScreenID;
+            ((ExecuteLayoutParams)action.InputParams).ScreenName = screenName;
+            ((ExecuteLayoutParams)action.InputParams).CapsulePath = capsulePath;
+            ((ExecuteLayoutParams)action.InputParams).CoreLayout = coreLayout;
+            ((ExecuteLayoutParams)action.InputParams).Filters = filters;
+            ((ExecuteLayoutParams)action.InputParams).ScreenID = ScreenID;
 
             LayoutResponse response = (LayoutResponse)ServerActionEngine.Execute(action, dbName);
 
@@ -406,10 +399,10 @@ namespace BoardServerInterface
         {
             Flow_ExecuteLayoutAction action = new Flow_ExecuteLayoutAction();
             action.Source = source;
-            action.InputParams.ProcedureName = ProcedureName;
-            action.InputParams.ServerSideProcedureUserName = ServerSideProcedureUserName;
-            action.InputParams.CoreLayout = coreLayout;
-            action.InputParams.Filters = filters;
+            ((ExecuteFlowLayoutParams)action.InputParams).ProcedureName = ProcedureName;
+            ((ExecuteFlowLayoutParams)action.InputParams).ServerSideProcedureUserName = ServerSideProcedureUserName;
+            ((ExecuteFlowLayoutParams)action.InputParams).CoreLayout = coreLayout;
+            ((ExecuteFlowLayoutParams)action.InputParams).Filters = filters;
 
             LayoutResponse response = (LayoutResponse)ServerActionEngine.Execute(action, dbName);
 
@@ -428,12 +421,12 @@ namespace BoardServerInterface
             {
                 Source = source,
             };
-            action.InputParams.CoreLayout = coreLayout;
-            action.InputParams.Filters = filters;
-            action.InputParams.ScreenName = screenName;
-            action.InputParams.CapsulePath = capsulePath;
-            action.InputParams.ControlID = controlID;
-            action.InputParams.ScreenID = ScreenID;
+            ((ExecuteLayoutParams)action.InputParams).CoreLayout = coreLayout;
+            ((ExecuteLayoutParams)action.InputParams).Filters = filters;
+            ((ExecuteLayoutParams)action.InputParams).ScreenName = screenName;
+            ((ExecuteLayoutParams)action.InputParams).CapsulePath = capsulePath;
+            ((ExecuteLayoutParams)action.InputParams).ControlID = controlID;
+            ((ExecuteLayoutParams)action.InputParams).ScreenID = ScreenID;
 
             // ServerExecutionTime is measured on the client, so it includes network transfer and
             // serialization, not only server work.
@@ -453,12 +446,12 @@ namespace BoardServerInterface
             string capsulePath, Guid masterId, Guid ScreenID)
         {
             ExecuteMultipleLayoutsAction action = new ExecuteMultipleLayoutsAction();
-            action.InputParams.Layouts = layouts;
-            action.InputParams.Filters = filters;
-            action.InputParams.ScreenName = screenName;
-            action.InputParams.CapsulePath = capsulePath;
-            action.InputParams.CliLayMasterGuid = masterId;
-            action.InputParams.ScreenID = ScreenID;
+            ((ExecuteMultipleLayoutParams)action.InputParams).Layouts = layouts;
+            ((ExecuteMultipleLayoutParams)action.InputParams).Filters = filters;
+            ((ExecuteMultipleLayoutParams)action.InputParams).ScreenName = screenName;
+            ((ExecuteMultipleLayoutParams)action.InputParams).CapsulePath = capsulePath;
+            ((ExecuteMultipleLayoutParams)action.InputParams).CliLayMasterGuid = masterId;
+            ((ExecuteMultipleLayoutParams)action.InputParams).ScreenID = ScreenID;
 
             GenericSerializableHashtable<Guid, LayoutResponse> response = (GenericSerializableHashtable<Guid, LayoutResponse>)ServerActionEngine.Execute(action, dbName);
             return response;
@@ -470,12 +463,12 @@ namespace BoardServerInterface
             string capsulePath, Guid masterId, Guid ScreenID)
         {
             ExecuteMultipleSyncLayoutsAction action = new ExecuteMultipleSyncLayoutsAction();
-            action.InputParams.Layouts = layouts;
-            action.InputParams.Filters = filters;
-            action.InputParams.ScreenName = screenName;
-            action.InputParams.CapsulePath = capsulePath;
-            action.InputParams.CliLayMasterGuid = masterId;
-            action.InputParams.ScreenID = ScreenID;
+            ((ExecuteMultipleSyncLayoutParams)action.InputParams).Layouts = layouts;
+            ((ExecuteMultipleSyncLayoutParams)action.InputParams).Filters = filters;
+            ((ExecuteMultipleSyncLayoutParams)action.InputParams).ScreenName = screenName;
+            ((ExecuteMultipleSyncLayoutParams)action.InputParams).CapsulePath = capsulePath;
+            ((ExecuteMultipleSyncLayoutParams)action.InputParams).CliLayMasterGuid = masterId;
+            ((ExecuteMultipleSyncLayoutParams)action.InputParams).ScreenID = ScreenID;
 
             // One round trip serves all layouts, so each response is stamped with the elapsed time
             // read as it is reached in the loop. The stamps are nearly equal and each one covers
@@ -858,8 +851,8 @@ namespace BoardServerInterface
             LoadDatabaseProcedureAction action = new LoadDatabaseProcedureAction { };
             // The database name goes into Path. ProcedurePath selects the procedure inside that
             // database.
-            action.InputParams.Path = dbname;
-            action.InputParams.ProcedurePath = procedurePath;
+            ((ProcedureParams)action.InputParams).Path = dbname;
+            ((ProcedureParams)action.InputParams).ProcedurePath = procedurePath;
             StringWrapper res = (StringWrapper)ServerActionEngine.Execute(action, dbname);
             return res.String;
         }
@@ -967,7 +960,7 @@ namespace BoardServerInterface
             try
             {
                 InsertNewElementAction action = new InsertNewElementAction { };
-                action.InputParams.Elements = newElement;
+                ((InsertNewElementActionParams)action.InputParams).Elements = newElement;
                 // Returns the index the server assigned to the new element.
                 NewElementIdxServerResponse response = (NewElementIdxServerResponse)ServerActionEngine.Execute(action, dbName);
                 return response.NewElementIdx;
@@ -983,9 +976,9 @@ namespace BoardServerInterface
             try
             {
                 EditElementDescriptionAction action = new EditElementDescriptionAction { };
-                action.InputParams.EntityIdx = entityIdx;
-                action.InputParams.ElementIdx = elementIdx;
-                action.InputParams.Description = description;
+                ((EditElementDescriptionActionParams)action.InputParams).EntityIdx = entityIdx;
+                ((EditElementDescriptionActionParams)action.InputParams).ElementIdx = elementIdx;
+                ((EditElementDescriptionActionParams)action.InputParams).Description = description;
                 ServerActionEngine.Execute(action, dbName);
             }
             catch (Exception ex)
@@ -1127,8 +1120,8 @@ namespace BoardServerInterface
             {
                 Source = source,
             };
-            action.InputParams.Filters = filters;
-            action.InputParams.CrossSparsityEntityIdx = crossSparsityEntityIdx;
+            ((ExecuteSelectionParams)action.InputParams).Filters = filters;
+            ((ExecuteSelectionParams)action.InputParams).CrossSparsityEntityIdx = crossSparsityEntityIdx;
             SelectResponse response = (SelectResponse)ServerActionEngine.Execute(action, dbName);
             return response;
         }
@@ -1140,12 +1133,12 @@ namespace BoardServerInterface
                 Source = source,
             };
 
-            action.InputParams.CubeName = CubeName;
-            action.InputParams.Distance = Distance;
-            action.InputParams.EntityIdx = EntityIdx;
-            action.InputParams.Filters = filters;
-            action.InputParams.KeepMode = KeepMode;
-            action.InputParams.Word = Word;
+            ((ExecuteCutIronSelectionParams)action.InputParams).CubeName = CubeName;
+            ((ExecuteCutIronSelectionParams)action.InputParams).Distance = Distance;
+            ((ExecuteCutIronSelectionParams)action.InputParams).EntityIdx = EntityIdx;
+            ((ExecuteCutIronSelectionParams)action.InputParams).Filters = filters;
+            ((ExecuteCutIronSelectionParams)action.InputParams).KeepMode = KeepMode;
+            ((ExecuteCutIronSelectionParams)action.InputParams).Word = Word;
 
             UserSelectionList response = (UserSelectionList)ServerActionEngine.Execute(action, dbName);
             return response;
@@ -1170,9 +1163,9 @@ namespace BoardServerInterface
             {
                 Source = source,
             };
-            action.InputParams.Filters = filters;
-            action.InputParams.EntityIdx = entityIdx;
-            action.InputParams.CrossSparsitySelect = crossSparsitySelect;
+            ((ExecuteSelectionToParams)action.InputParams).Filters = filters;
+            ((ExecuteSelectionToParams)action.InputParams).EntityIdx = entityIdx;
+            ((ExecuteSelectionToParams)action.InputParams).CrossSparsitySelect = crossSparsitySelect;
             SelectResponse response = (SelectResponse)ServerActionEngine.Execute(action, dbName);
             return response;
         }
@@ -1185,8 +1178,8 @@ namespace BoardServerInterface
             RetrieveElementsAction action = new RetrieveElementsAction
             {
             };
-            action.InputParams.Filters = filters;
-            action.InputParams.EntityIdx = entityIdx;
+            ((RetrieveElementsParams)action.InputParams).Filters = filters;
+            ((RetrieveElementsParams)action.InputParams).EntityIdx = entityIdx;
             ElementsResponse response = (ElementsResponse)ServerActionEngine.Execute(action, dbName);
             return response;
         }
@@ -1285,15 +1278,15 @@ namespace BoardServerInterface
             {
                 Source = source,
             };
-            action.InputParams.ScreenName = screenName;
-            action.InputParams.CapsulePath = capsulePath;
-            action.InputParams.CoreLayout = coreLayout;
-            action.InputParams.Cells = cells;
-            action.InputParams.Filters = filters;
-            action.InputParams.ControlID = controlID;
-            action.InputParams.AutoAlignCubeVersions = autoAlignCubeVersions;
-            action.InputParams.AvoidSaving = avoidSaving;
-            action.InputParams.ScreenID = screenID;
+            ((UpdateCellsParams)action.InputParams).ScreenName = screenName;
+            ((UpdateCellsParams)action.InputParams).CapsulePath = capsulePath;
+            ((UpdateCellsParams)action.InputParams).CoreLayout = coreLayout;
+            ((UpdateCellsParams)action.InputParams).Cells = cells;
+            ((UpdateCellsParams)action.InputParams).Filters = filters;
+            ((UpdateCellsParams)action.InputParams).ControlID = controlID;
+            ((UpdateCellsParams)action.InputParams).AutoAlignCubeVersions = autoAlignCubeVersions;
+            ((UpdateCellsParams)action.InputParams).AvoidSaving = avoidSaving;
+            ((UpdateCellsParams)action.InputParams).ScreenID = screenID;
             // The target database comes from the layout, not from a separate argument.
             LayoutResponse response = (LayoutResponse)ServerActionEngine.Execute(action, coreLayout.DatabaseName);
             return response;
@@ -1307,13 +1300,13 @@ namespace BoardServerInterface
             ExecuteCellAction action = new ExecuteCellAction
             {
             };
-            action.InputParams.ScreenName = screenName;
-            action.InputParams.CapsulePath = capsulePath;
-            action.InputParams.CubeName = cubeName;
-            action.InputParams.Filters = filters;
-            action.InputParams.Coordinates = coordinates;
-            action.InputParams.Functions = functions;
-            action.InputParams.NewValue = newValue;
+            ((ExecuteCellActionParams)action.InputParams).ScreenName = screenName;
+            ((ExecuteCellActionParams)action.InputParams).CapsulePath = capsulePath;
+            ((ExecuteCellActionParams)action.InputParams).CubeName = cubeName;
+            ((ExecuteCellActionParams)action.InputParams).Filters = filters;
+            ((ExecuteCellActionParams)action.InputParams).Coordinates = coordinates;
+            ((ExecuteCellActionParams)action.InputParams).Functions = functions;
+            ((ExecuteCellActionParams)action.InputParams).NewValue = newValue;
             CellResponse response = (CellResponse)ServerActionEngine.Execute(action, dbName);
             return response;
         }
@@ -1330,7 +1323,7 @@ namespace BoardServerInterface
             SetNewTimeRangeAction action = new SetNewTimeRangeAction
             {
             };
-            action.InputParams.TimeRange = properties;
+            ((TimePropertiesParams)action.InputParams).TimeRange = properties;
             ServerActionEngine.Execute(action, dbName);
         }
 
@@ -1345,7 +1338,7 @@ namespace BoardServerInterface
             MergeTimeRangeAction action = new MergeTimeRangeAction
             {
             };
-            action.InputParams.TimeRange = properties;
+            ((TimePropertiesParams)action.InputParams).TimeRange = properties;
             ServerActionEngine.Execute(action, dbName);
         }
 
@@ -1372,7 +1365,7 @@ namespace BoardServerInterface
             SetRulesAction action = new SetRulesAction
             {
             };
-            action.InputParams.RulesList = rules;
+            ((RulesParams)action.InputParams).RulesList = rules;
             ServerActionEngine.Execute(action, dbName);
         }
 
@@ -1381,9 +1374,9 @@ namespace BoardServerInterface
             BoardConnectorExecuteQueryAction action = new BoardConnectorExecuteQueryAction
             {
             };
-            action.InputParams.Adapter = adapter;
-            action.InputParams.Query = query;
-            action.InputParams.Connection = connection;
+            ((AdapterQueryParams)action.InputParams).Adapter = adapter;
+            ((AdapterQueryParams)action.InputParams).Query = query;
+            ((AdapterQueryParams)action.InputParams).Connection = connection;
 
 
             // The connector actions from here on return the server result unwrapped and unpacked.
@@ -1394,9 +1387,9 @@ namespace BoardServerInterface
         public static List<BoardConnectorField> QueryFields(string dbName, BoardConnectorAdapter adapter, BoardConnectorQuery query, BoardConnectorConnection connection)
         {
             BoardConnectorQueryFieldsAction action = new BoardConnectorQueryFieldsAction { };
-            action.InputParams.Adapter = adapter;
-            action.InputParams.Query = query;
-            action.InputParams.Connection = connection;
+            ((AdapterQueryParams)action.InputParams).Adapter = adapter;
+            ((AdapterQueryParams)action.InputParams).Query = query;
+            ((AdapterQueryParams)action.InputParams).Connection = connection;
             return ((GenerciListWrapper<BoardConnectorField>)ServerActionEngine.Execute(action, dbName)).List;
 
         }
@@ -1404,8 +1397,8 @@ namespace BoardServerInterface
         public static bool Login(string dbName, BoardConnectorAdapter adapter, BoardConnectorConnection connection)
         {
             BoardConnectorLoginAction action = new BoardConnectorLoginAction { };
-            action.InputParams.Connection = connection;
-            action.InputParams.Adapter = adapter;
+            ((AdapterConnectionParams)action.InputParams).Connection = connection;
+            ((AdapterConnectionParams)action.InputParams).Adapter = adapter;
             BoolWrapper wrapper = (BoolWrapper)ServerActionEngine.Execute(action, dbName);
             return wrapper.Value;
         }
@@ -1413,8 +1406,8 @@ namespace BoardServerInterface
         public static bool Logout(string dbName, BoardConnectorAdapter adapter, BoardConnectorConnection connection)
         {
             BoardConnectorLogoutAction action = new BoardConnectorLogoutAction { };
-            action.InputParams.Adapter = adapter;
-            action.InputParams.Connection = connection;
+            ((AdapterParams)action.InputParams).Adapter = adapter;
+            ((AdapterParams)action.InputParams).Connection = connection;
             BoolWrapper wrapper = (BoolWrapper)ServerActionEngine.Execute(action, dbName);
             return wrapper.Value;
         }
@@ -1422,8 +1415,8 @@ namespace BoardServerInterface
         public static ObservableCollection<BoardConnectorTable> GetAllTables(string dbName, BoardConnectorAdapter adapter, BoardConnectorConnection connection)
         {
             BoardConnectorGetAllTablesAction action = new BoardConnectorGetAllTablesAction { };
-            action.InputParams.Adapter = adapter;
-            action.InputParams.Connection = connection;
+            ((AdapterParams)action.InputParams).Adapter = adapter;
+            ((AdapterParams)action.InputParams).Connection = connection;
             // Lists are copied into new ObservableCollections so the result can be bound to the UI
             // directly.
             return new ObservableCollection<BoardConnectorTable>(((GenerciListWrapper<BoardConnectorTable>)ServerActionEngine.Execute(action, dbName)).List);
@@ -1432,9 +1425,9 @@ namespace BoardServerInterface
         public static ObservableCollection<BoardConnectorField> GetAllFields(string dbName, BoardConnectorAdapter adapter, BoardConnectorTable table, BoardConnectorConnection connection)
         {
             BoardConnectorGetAllFieldsAction action = new BoardConnectorGetAllFieldsAction { };
-            action.InputParams.Adapter = adapter;
-            action.InputParams.Table = table;
-            action.InputParams.Connection = connection;
+            ((AdapterTableParams)action.InputParams).Adapter = adapter;
+            ((AdapterTableParams)action.InputParams).Table = table;
+            ((AdapterTableParams)action.InputParams).Connection = connection;
             return new ObservableCollection<BoardConnectorField>(((GenerciListWrapper<BoardConnectorField>)ServerActionEngine.Execute(action, dbName)).List);
         }
 
@@ -1443,9 +1436,9 @@ namespace BoardServerInterface
             BoardConnectorExecuteCountAction action = new BoardConnectorExecuteCountAction
             {
             };
-            action.InputParams.Adapter = adapter;
-            action.InputParams.Query = query;
-            action.InputParams.Connection = connection;
+            ((AdapterQueryParams)action.InputParams).Adapter = adapter;
+            ((AdapterQueryParams)action.InputParams).Query = query;
+            ((AdapterQueryParams)action.InputParams).Connection = connection;
             StringWrapper res = (StringWrapper)ServerActionEngine.Execute(action, dbName);
             return res.String;
         }
@@ -1461,7 +1454,7 @@ namespace BoardServerInterface
             BoardConnectorSetQueriesAction action = new BoardConnectorSetQueriesAction
             {
             };
-            action.InputParams.Queries = queries;
+            ((SetQueriesParams)action.InputParams).Queries = queries;
             ServerActionEngine.Execute(action, dbName);
         }
 
@@ -1477,7 +1470,7 @@ namespace BoardServerInterface
             BoardConnectorSetConnectionsAction action = new BoardConnectorSetConnectionsAction
             {
             };
-            action.InputParams.Connections = connections;
+            ((SetConnectionsParams)action.InputParams).Connections = connections;
             ServerActionEngine.Execute(action, dbName);
         }
 
@@ -1486,7 +1479,7 @@ namespace BoardServerInterface
             GetDataReadersAction action = new GetDataReadersAction
             {
             };
-            action.InputParams.DrillThroughOnly = drillThroughOnly;
+            ((GetProtocolsInputParameters)action.InputParams).DrillThroughOnly = drillThroughOnly;
             return (DataReadProtocols)ServerActionEngine.Execute(action, dbName);
         }
 
@@ -1495,7 +1488,7 @@ namespace BoardServerInterface
             GetSAPProtocolAction action = new GetSAPProtocolAction
             {
             };
-            action.InputParams.Idx = Idx;
+            ((IdxDataReaderParams)action.InputParams).Idx = Idx;
             return (AsciiDataReadProtocol)ServerActionEngine.Execute(action, dbName);
         }
 
@@ -1504,7 +1497,7 @@ namespace BoardServerInterface
             GetAsciiProtocolAction action = new GetAsciiProtocolAction
             {
             };
-            action.InputParams.Idx = Idx;
+            ((IdxDataReaderParams)action.InputParams).Idx = Idx;
             return (AsciiDataReadProtocol)ServerActionEngine.Execute(action, dbName);
         }
 
@@ -1513,7 +1506,7 @@ namespace BoardServerInterface
             GetBoardConnectorProtocolAction action = new GetBoardConnectorProtocolAction
             {
             };
-            action.InputParams.Idx = Idx;
+            ((IdxDataReaderParams)action.InputParams).Idx = Idx;
             return (AsciiDataReadProtocol)ServerActionEngine.Execute(action, dbName);
         }
 
@@ -1533,8 +1526,8 @@ namespace BoardServerInterface
                 SetSAPProtocolAction action = new SetSAPProtocolAction
                 {
                 };
-                action.InputParams.Protocol = p;
-                action.InputParams.AsciiGroups = group;
+                ((AsciiDataReaderParams)action.InputParams).Protocol = p;
+                ((AsciiDataReaderParams)action.InputParams).AsciiGroups = group;
                 IntWrapper re = (IntWrapper)ServerActionEngine.Execute(action, dbName);
                 return re.Value;
             }
@@ -1543,8 +1536,8 @@ namespace BoardServerInterface
                 SetAsciiProtocolAction action = new SetAsciiProtocolAction
                 {
                 };
-                action.InputParams.Protocol = p;
-                action.InputParams.AsciiGroups = group;
+                ((AsciiDataReaderParams)action.InputParams).Protocol = p;
+                ((AsciiDataReaderParams)action.InputParams).AsciiGroups = group;
                 IntWrapper re = (IntWrapper)ServerActionEngine.Execute(action, dbName);
                 return re.Value;
             }
@@ -1562,8 +1555,8 @@ namespace BoardServerInterface
             SetBoardConnectorProtocolAction action = new SetBoardConnectorProtocolAction
             {
             };
-            action.InputParams.Protocol = p;
-            action.InputParams.AsciiGroups = group;
+            ((BoardConnectorDataReaderParams)action.InputParams).Protocol = p;
+            ((BoardConnectorDataReaderParams)action.InputParams).AsciiGroups = group;
             IntWrapper re = (IntWrapper)ServerActionEngine.Execute(action, dbName);
             return re.Value;
         }
@@ -1573,7 +1566,7 @@ namespace BoardServerInterface
             GetODBCProtocolAction action = new GetODBCProtocolAction
             {
             };
-            action.InputParams.Idx = Idx;
+            ((IdxDataReaderParams)action.InputParams).Idx = Idx;
             return (ODBCDataReadProtocol)ServerActionEngine.Execute(action, dbName);
 
         }
@@ -1583,7 +1576,7 @@ namespace BoardServerInterface
             GetDTProtocolAction action = new GetDTProtocolAction
             {
             };
-            action.InputParams.Idx = Idx;
+            ((IdxDataReaderParams)action.InputParams).Idx = Idx;
             return (DrillThroughDataReadProtocol)ServerActionEngine.Execute(action, dbName);
 
         }
@@ -1593,7 +1586,7 @@ namespace BoardServerInterface
             GetROLAPProtocolAction action = new GetROLAPProtocolAction
             {
             };
-            action.InputParams.Idx = Idx;
+            ((IdxDataReaderParams)action.InputParams).Idx = Idx;
             return (ROLAPDataReadProtocol)ServerActionEngine.Execute(action, dbName);
 
         }
@@ -1610,8 +1603,8 @@ namespace BoardServerInterface
             SetODBCProtocolAction action = new SetODBCProtocolAction
             {
             };
-            action.InputParams.Protocol = p;
-            action.InputParams.ODBCGroups = group;
+            ((ODBCDataReaderParams)action.InputParams).Protocol = p;
+            ((ODBCDataReaderParams)action.InputParams).ODBCGroups = group;
             IntWrapper re = (IntWrapper)ServerActionEngine.Execute(action, dbName);
             return re.Value;
         }
@@ -1628,8 +1621,8 @@ namespace BoardServerInterface
             SetDTProtocolAction action = new SetDTProtocolAction
             {
             };
-            action.InputParams.Protocol = p;
-            action.InputParams.Groups = group;
+            ((DTDataReaderParams)action.InputParams).Protocol = p;
+            ((DTDataReaderParams)action.InputParams).Groups = group;
             IntWrapper re = (IntWrapper)ServerActionEngine.Execute(action, dbName);
             return re.Value;
         }
@@ -1645,7 +1638,7 @@ namespace BoardServerInterface
             SetROLAPProtocolAction action = new SetROLAPProtocolAction
             {
             };
-            action.InputParams.Protocol = p;
+            ((ROLAPDataReaderParams)action.InputParams).Protocol = p;
             IntWrapper re = (IntWrapper)ServerActionEngine.Execute(action, dbName);
             return re.Value;
         }
@@ -1653,7 +1646,7 @@ namespace BoardServerInterface
         public static bool DataReader_RemoveProtocol(string dbName, DataReadProtocol p)
         {
             RemoveDataReadProtocolAction action = new RemoveDataReadProtocolAction { };
-            action.InputParams.Protocol = p;
+            ((AbstractDataReaderParams)action.InputParams).Protocol = p;
             return ((BoolWrapper)ServerActionEngine.Execute(action, dbName)).Value;
 
         }
@@ -1671,9 +1664,9 @@ namespace BoardServerInterface
             ParseFileAction action = new ParseFileAction
             {
             };
-            action.InputParams.Path = path;
-            action.InputParams.File = file;
-            action.InputParams.Row = row;
+            ((ParseFileDataReaderParams)action.InputParams).Path = path;
+            ((ParseFileDataReaderParams)action.InputParams).File = file;
+            ((ParseFileDataReaderParams)action.InputParams).Row = row;
             return (ParseFileResponse)ServerActionEngine.Execute(action, dbName);
         }
         /// <summary>
@@ -1781,8 +1774,8 @@ namespace BoardServerInterface
             GetAsciiFileListAction action = new GetAsciiFileListAction
             {
             };
-            action.InputParams.Path = path;
-            action.InputParams.Pattern = pattern;
+            ((GetFileDataReaderParams)action.InputParams).Path = path;
+            ((GetFileDataReaderParams)action.InputParams).Pattern = pattern;
             GenerciListWrapper<DataReaderFile> wrapper = (GenerciListWrapper<DataReaderFile>)ServerActionEngine.Execute(action, dbName);
             return wrapper.List;
         }
@@ -1799,8 +1792,8 @@ namespace BoardServerInterface
             GetDataReadSqlTablesListAction action = new GetDataReadSqlTablesListAction
             {
             };
-            action.InputParams.Connection = conName;
-            action.InputParams.Filter = filter;
+            ((SqlConnectionWithFilterParams)action.InputParams).Connection = conName;
+            ((SqlConnectionWithFilterParams)action.InputParams).Filter = filter;
             return (DataReadSqlTablesResponse)ServerActionEngine.Execute(action, dbName);
         }
 
@@ -1821,8 +1814,8 @@ namespace BoardServerInterface
             GetDataReadSqlTablesFieldsAction action = new GetDataReadSqlTablesFieldsAction
             {
             };
-            action.InputParams.Connection = conName;
-            action.InputParams.Tables = tables;
+            ((SqlTablesFieldsParams)action.InputParams).Connection = conName;
+            ((SqlTablesFieldsParams)action.InputParams).Tables = tables;
             GenericArrayWrapper<string> res = (GenericArrayWrapper<string>)ServerActionEngine.Execute(action, dbName);
             return res.Array;
         }
@@ -1832,7 +1825,7 @@ namespace BoardServerInterface
             GetDataReadSqlDataTableAction action = new GetDataReadSqlDataTableAction
             {
             };
-            action.InputParams.Protocol = p;
+            ((ODBCDataReaderParams)action.InputParams).Protocol = p;
             DataTableWrapper wrapper =  (DataTableWrapper)ServerActionEngine.Execute(action, dbName);
             return wrapper.DataTable;
         }
@@ -1841,8 +1834,8 @@ namespace BoardServerInterface
         {
 
             DrillThroughAction action = new DrillThroughAction { };
-            action.InputParams.Filters = filters;
-            action.InputParams.ProtocolIdx = idx;
+            ((DrillThroughParams)action.InputParams).Filters = filters;
+            ((DrillThroughParams)action.InputParams).ProtocolIdx = idx;
             DataTableWrapper wrapper = (DataTableWrapper)ServerActionEngine.Execute(action, dbName);
             return wrapper.DataTable;
 
@@ -1853,7 +1846,7 @@ namespace BoardServerInterface
             DeleteDataReadConnectionAction action = new DeleteDataReadConnectionAction
             {
             };
-            action.InputParams.Connection = connectionName;
+            ((SqlConnectionParams)action.InputParams).Connection = connectionName;
             GenericArrayWrapper<string> res = (GenericArrayWrapper<string>)ServerActionEngine.Execute(action, dbName);
             return res.Array;
         }
@@ -1863,7 +1856,7 @@ namespace BoardServerInterface
             GetDataReadConnectionAction action = new GetDataReadConnectionAction
             {
             };
-            action.InputParams.Connection = connectionName;
+            ((SqlConnectionParams)action.InputParams).Connection = connectionName;
             return (ProtocolConnection)ServerActionEngine.Execute(action, dbName);
         }
 
@@ -1876,7 +1869,7 @@ namespace BoardServerInterface
             }
 
             SaveDataReadConnectionAction action = new SaveDataReadConnectionAction { };
-            action.InputParams.Connection = connection;
+            ((SqlProtocolConnectionParams)action.InputParams).Connection = connection;
             return ((BoolWrapper)ServerActionEngine.Execute(action, dbName)).Value;
         }
 
@@ -1885,8 +1878,8 @@ namespace BoardServerInterface
             SqlRemoveTableAction action = new SqlRemoveTableAction
             {
             };
-            action.InputParams.Connection = conName;
-            action.InputParams.Table = table;
+            ((SqlRemoveTableParams)action.InputParams).Connection = conName;
+            ((SqlRemoveTableParams)action.InputParams).Table = table;
             return ((BoolWrapper)ServerActionEngine.Execute(action, dbName)).Value;
             
         }
@@ -1905,14 +1898,14 @@ namespace BoardServerInterface
             SqlCreateTableAction action = new SqlCreateTableAction
             {
             };
-            action.InputParams.Connection = conName;
-            action.InputParams.Cube = cube;
-            action.InputParams.CubeVersion = cubeVersion;
-            action.InputParams.User_id = userid;
-            action.InputParams.Date_Created = datecreated;
-            action.InputParams.Date_Modified = datemodified;
-            action.InputParams.Date_Custom = datecustom;
-            action.InputParams.DateFormat = dateformat;
+            ((SqlCreateTableParams)action.InputParams).Connection = conName;
+            ((SqlCreateTableParams)action.InputParams).Cube = cube;
+            ((SqlCreateTableParams)action.InputParams).CubeVersion = cubeVersion;
+            ((SqlCreateTableParams)action.InputParams).User_id = userid;
+            ((SqlCreateTableParams)action.InputParams).Date_Created = datecreated;
+            ((SqlCreateTableParams)action.InputParams).Date_Modified = datemodified;
+            ((SqlCreateTableParams)action.InputParams).Date_Custom = datecustom;
+            ((SqlCreateTableParams)action.InputParams).DateFormat = dateformat;
             GenericArrayWrapper<string> res = (GenericArrayWrapper<string>)ServerActionEngine.Execute(action, dbName);
             return res.Array;
         }
@@ -1928,7 +1921,7 @@ namespace BoardServerInterface
             SetODBCGroupsAction action = new SetODBCGroupsAction
             {
             };
-            action.InputParams.Groups = group;
+            ((GroupsParams)action.InputParams).Groups = group;
             BoolWrapper re = (BoolWrapper)ServerActionEngine.Execute(action, dbName);
             return re.Value;
         }
@@ -1944,7 +1937,7 @@ namespace BoardServerInterface
             SetASCIIGroupsAction action = new SetASCIIGroupsAction
             {
             };
-            action.InputParams.Groups = group;
+            ((GroupsParams)action.InputParams).Groups = group;
             BoolWrapper re = (BoolWrapper)ServerActionEngine.Execute(action, dbName);
             return re.Value;
         }
@@ -1960,7 +1953,7 @@ namespace BoardServerInterface
             SetDTGroupsAction action = new SetDTGroupsAction
             {
             };
-            action.InputParams.Groups = group;
+            ((GroupsParams)action.InputParams).Groups = group;
             BoolWrapper re = (BoolWrapper)ServerActionEngine.Execute(action, dbName);
             return re.Value;
         }
@@ -1974,7 +1967,7 @@ namespace BoardServerInterface
             }
 
             SetSAPGroupsAction action = new SetSAPGroupsAction { };
-            action.InputParams.Groups = group;
+            ((GroupsParams)action.InputParams).Groups = group;
             BoolWrapper re = (BoolWrapper)ServerActionEngine.Execute(action, dbName);
             return re.Value;
         }
@@ -1988,7 +1981,7 @@ namespace BoardServerInterface
             }
 
             SetBoardConnectorGroupsAction action = new SetBoardConnectorGroupsAction { };
-            action.InputParams.Groups = group;
+            ((GroupsParams)action.InputParams).Groups = group;
             BoolWrapper re = (BoolWrapper)ServerActionEngine.Execute(action, dbName);
             return re.Value;
         }
@@ -2033,7 +2026,7 @@ namespace BoardServerInterface
             EntitiesClearAllAction action = new EntitiesClearAllAction
             {
             };
-            action.InputParams.PageSize = pageSize;
+            ((CubesClearAllParams)action.InputParams).PageSize = pageSize;
             return (ServerResponse)ServerActionEngine.Execute(action, dbName);
         }
 
@@ -2119,7 +2112,7 @@ namespace BoardServerInterface
             MaximizeItemNrAction action = new MaximizeItemNrAction
             {
             };
-            action.InputParams.Multiplier = multiplier;
+            ((MaximizeItemNrParams)action.InputParams).Multiplier = multiplier;
             return (ServerResponse)ServerActionEngine.Execute(action, dbName);
         }
 
@@ -2189,8 +2182,8 @@ namespace BoardServerInterface
             }
 
             CubeDeleteAction action = new CubeDeleteAction();
-            action.InputParams.CubeName = cubeName;
-            action.InputParams.GroupList = groupList;
+            ((CubeDeleteParams)action.InputParams).CubeName = cubeName;
+            ((CubeDeleteParams)action.InputParams).GroupList = groupList;
             return (ServerResponse)ServerActionEngine.Execute(action, dbName);
         }
 
@@ -2208,9 +2201,9 @@ namespace BoardServerInterface
             }
 
             CubeCopyAction action = new CubeCopyAction();
-            action.InputParams.CubeFrom = cubeFrom;
-            action.InputParams.CubeTo = cubeTo;
-            action.InputParams.GroupList = groupList;
+            ((CubeCopyParams)action.InputParams).CubeFrom = cubeFrom;
+            ((CubeCopyParams)action.InputParams).CubeTo = cubeTo;
+            ((CubeCopyParams)action.InputParams).GroupList = groupList;
             return (ServerResponse)ServerActionEngine.Execute(action, dbName);
         }
 
@@ -2228,7 +2221,7 @@ namespace BoardServerInterface
             }
 
             CubeGroupsDefineAction action = new CubeGroupsDefineAction();
-            action.InputParams.GroupList = groupList;
+            ((CubeGroupsDefineParams)action.InputParams).GroupList = groupList;
             return (ServerResponse)ServerActionEngine.Execute(action, dbName);
         }
 
@@ -2246,7 +2239,7 @@ namespace BoardServerInterface
             }
 
             CubesClearAllAction action = new CubesClearAllAction();
-            action.InputParams.PageSize = pageSize;
+            ((CubesClearAllParams)action.InputParams).PageSize = pageSize;
             return (ServerResponse)ServerActionEngine.Execute(action, dbName);
         }
 
@@ -2331,8 +2324,8 @@ namespace BoardServerInterface
             {
                 action.InputParams = new RelationDefineParams();
             }
-            action.InputParams.LessEntityIdx = lessEntityIdx;
-            action.InputParams.MoreEntitiesIdx = moreEntitiesIdx;
+            ((RelationDefineParams)action.InputParams).LessEntityIdx = lessEntityIdx;
+            ((RelationDefineParams)action.InputParams).MoreEntitiesIdx = moreEntitiesIdx;
             return (ServerResponse)ServerActionEngine.Execute(action, dbName);
         }
 
@@ -2400,7 +2393,7 @@ namespace BoardServerInterface
             }
 
             ReplicateEntityAction action = new ReplicateEntityAction();
-            action.InputParams.EntityIdx = eIdx;
+            ((ReplicateEntityParams)action.InputParams).EntityIdx = eIdx;
             return (ServerResponse)ServerActionEngine.Execute(action, dbName);
         }
 
@@ -3474,8 +3467,8 @@ namespace BoardServerInterface
         public static ServerResponse SaveExpression(CoreLayout coreLayout, Guid blockID)
         {
             SaveExpressionAction action = new SaveExpressionAction { };
-            action.InputParams.CoreLayout = coreLayout;
-            action.InputParams.BlockID = blockID;
+            ((SaveExpressionParams)action.InputParams).CoreLayout = coreLayout;
+            ((SaveExpressionParams)action.InputParams).BlockID = blockID;
             return (ServerResponse)ServerActionEngine.Execute(action, coreLayout.DatabaseName);
             
         }

@@ -55,13 +55,13 @@ namespace BoardServerInterface
         public static DbVerifyActionResponse  DBVerify(Procedures.ProcedureContext context, string dbName, string procedureName, string userName, bool optimize)
         {
             ServerActions.ProcedureDBVerifyAction dbVerifyAction = new ServerActions.ProcedureDBVerifyAction();
-            dbVerifyAction.InputParams.ClientRequest = GenerateClientRequest(context, dbName);
+            ((ServerActions.ProcedureDBVerifyParams)dbVerifyAction.InputParams).ClientRequest = GenerateClientRequest(context, dbName);
             // The task description reflects the optimize flag, so it reads "DB Verify and
             // optimize" or just "DB Verify". Optimize is also sent as a separate parameter.
-            dbVerifyAction.InputParams.ClientRequest.TaskDescription = (optimize) ? "DB Verify and optimize" : "DB Verify";
-            dbVerifyAction.InputParams.ProcedureDescription = procedureName;
-            dbVerifyAction.InputParams.UserName = userName;
-            dbVerifyAction.InputParams.Optimize = optimize;
+            ((ServerActions.ProcedureDBVerifyParams)dbVerifyAction.InputParams).ClientRequest.TaskDescription = (optimize) ? "DB Verify and optimize" : "DB Verify";
+            ((ServerActions.ProcedureDBVerifyParams)dbVerifyAction.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.ProcedureDBVerifyParams)dbVerifyAction.InputParams).UserName = userName;
+            ((ServerActions.ProcedureDBVerifyParams)dbVerifyAction.InputParams).Optimize = optimize;
 
             // The `as` cast yields null rather than throwing when the engine returns a response of
             // a different type, so callers must check for null.
@@ -74,83 +74,83 @@ namespace BoardServerInterface
             ServerActions.AlignCubeAction alignCubeAction = new ServerActions.AlignCubeAction();
             // The filters are attached to the request whether or not useFilters is set. The flag
             // travels separately so the action can ignore them.
-            alignCubeAction.InputParams.ClientRequestWithFilters = GenerateClientRequestWithFilters(context, dbName, filters);
-            alignCubeAction.InputParams.ClientRequestWithFilters.TaskDescription = "Aligning Cube";
-            alignCubeAction.InputParams.ProcedureDescription = procedureName;
-            alignCubeAction.InputParams.UserName = userName;
-            alignCubeAction.InputParams.CubeName = cubeName;
+            ((ServerActions.AlignCubeParams)alignCubeAction.InputParams).ClientRequestWithFilters = GenerateClientRequestWithFilters(context, dbName, filters);
+            ((ServerActions.AlignCubeParams)alignCubeAction.InputParams).ClientRequestWithFilters.TaskDescription = "Aligning Cube";
+            ((ServerActions.AlignCubeParams)alignCubeAction.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.AlignCubeParams)alignCubeAction.InputParams).UserName = userName;
+            ((ServerActions.AlignCubeParams)alignCubeAction.InputParams).CubeName = cubeName;
             // The version is a short here, while ExtractCube takes an int cube version.
-            alignCubeAction.InputParams.Version = version;
-            alignCubeAction.InputParams.RamBoosterLevel = ramBoosterLevel;
-            alignCubeAction.InputParams.UseFilters = useFilters;
-            return ServerActionEngine.Execute(alignCubeAction,dbName);
+            ((ServerActions.AlignCubeParams)alignCubeAction.InputParams).Version = version;
+            ((ServerActions.AlignCubeParams)alignCubeAction.InputParams).RamBoosterLevel = ramBoosterLevel;
+            ((ServerActions.AlignCubeParams)alignCubeAction.InputParams).UseFilters = useFilters;
+            return (ActionResponse)ServerActionEngine.Execute(alignCubeAction,dbName);
         }
         public static ActionResponse Mdx(Procedures.ProcedureContext context,  string dbName, string procedureName, string userName, string cubeName, string connection, bool entitiesDefsMerge, bool entitiesMembersMerge,
             bool cubesDefsMerge, List<string> forcedBaseEntities, int membersCutoff, Dictionary<string, List<string>> includedEntities, List<string> forcedMeasures,
             bool isBW, bool useMembersCount, bool joinHierarchies, short codeDescWidth, bool rollUpHierarchies, short codeDescIncrement, bool checkHierarchiesConsistency, short membersToSample)
         {
             ServerActions.MdxAction mdxAction = new ServerActions.MdxAction();
-            mdxAction.InputParams.ClientRequest = GenerateClientRequest(context, dbName);
-            mdxAction.InputParams.ClientRequest.TaskDescription = "MDX";
-            mdxAction.InputParams.UserName = userName;
-            mdxAction.InputParams.ProcedureDescription = procedureName;
-            mdxAction.InputParams.CubeName = cubeName;
-            mdxAction.InputParams.Connection = connection;
-            mdxAction.InputParams.EntitiesDefsMerge = entitiesDefsMerge;
-            mdxAction.InputParams.EntitiesMembersMerge = entitiesMembersMerge;
-            mdxAction.InputParams.CubesDefsMerge = cubesDefsMerge;
-            mdxAction.InputParams.ForcedBaseEntities = forcedBaseEntities;
-            mdxAction.InputParams.ForcedMeasures = forcedMeasures;
-            mdxAction.InputParams.MembersCutoff = membersCutoff;
-            mdxAction.InputParams.IncludedEntities = includedEntities;
-            mdxAction.InputParams.JoinHierarchies = joinHierarchies;
-            mdxAction.InputParams.UseMembersCount = useMembersCount;
-            mdxAction.InputParams.IsBW = isBW;
-            mdxAction.InputParams.CodeDescWidth = codeDescWidth;
-            mdxAction.InputParams.RollUpHierarchies = rollUpHierarchies;
-            mdxAction.InputParams.CodeDescIncrement = codeDescIncrement;
-            mdxAction.InputParams.CheckHierarchiesConsistency = checkHierarchiesConsistency;
-            mdxAction.InputParams.MembersToSample = membersToSample;
+            ((ServerActions.MdxParams)mdxAction.InputParams).ClientRequest = GenerateClientRequest(context, dbName);
+            ((ServerActions.MdxParams)mdxAction.InputParams).ClientRequest.TaskDescription = "MDX";
+            ((ServerActions.MdxParams)mdxAction.InputParams).UserName = userName;
+            ((ServerActions.MdxParams)mdxAction.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.MdxParams)mdxAction.InputParams).CubeName = cubeName;
+            ((ServerActions.MdxParams)mdxAction.InputParams).Connection = connection;
+            ((ServerActions.MdxParams)mdxAction.InputParams).EntitiesDefsMerge = entitiesDefsMerge;
+            ((ServerActions.MdxParams)mdxAction.InputParams).EntitiesMembersMerge = entitiesMembersMerge;
+            ((ServerActions.MdxParams)mdxAction.InputParams).CubesDefsMerge = cubesDefsMerge;
+            ((ServerActions.MdxParams)mdxAction.InputParams).ForcedBaseEntities = forcedBaseEntities;
+            ((ServerActions.MdxParams)mdxAction.InputParams).ForcedMeasures = forcedMeasures;
+            ((ServerActions.MdxParams)mdxAction.InputParams).MembersCutoff = membersCutoff;
+            ((ServerActions.MdxParams)mdxAction.InputParams).IncludedEntities = includedEntities;
+            ((ServerActions.MdxParams)mdxAction.InputParams).JoinHierarchies = joinHierarchies;
+            ((ServerActions.MdxParams)mdxAction.InputParams).UseMembersCount = useMembersCount;
+            ((ServerActions.MdxParams)mdxAction.InputParams).IsBW = isBW;
+            ((ServerActions.MdxParams)mdxAction.InputParams).CodeDescWidth = codeDescWidth;
+            ((ServerActions.MdxParams)mdxAction.InputParams).RollUpHierarchies = rollUpHierarchies;
+            ((ServerActions.MdxParams)mdxAction.InputParams).CodeDescIncrement = codeDescIncrement;
+            ((ServerActions.MdxParams)mdxAction.InputParams).CheckHierarchiesConsistency = checkHierarchiesConsistency;
+            ((ServerActions.MdxParams)mdxAction.InputParams).MembersToSample = membersToSample;
 
-            return ServerActionEngine.Execute(mdxAction, dbName);
+            return (ActionResponse)ServerActionEngine.Execute(mdxAction, dbName);
         }
         public static ActionResponse ClearCube(Procedures.ProcedureContext context, ClientFilters filters, string dbName, string procedureName, string userName, string cubeName, bool useFilters)
         {
             ServerActions.ClearCubeAction clearCubeAction = new ServerActions.ClearCubeAction();
             // As with AlignCube, the filters always ride on the request and useFilters decides
             // whether they apply.
-            clearCubeAction.InputParams.ClientRequestWithFilters = GenerateClientRequestWithFilters(context,dbName,filters);
-            clearCubeAction.InputParams.ClientRequestWithFilters.TaskDescription = "Clear cube";
-            clearCubeAction.InputParams.ProcedureDescription = procedureName;
-            clearCubeAction.InputParams.CubeName = cubeName;
-            clearCubeAction.InputParams.UserName = userName;
-            clearCubeAction.InputParams.UseFilters = useFilters;
-            return ServerActionEngine.Execute(clearCubeAction, dbName);
+            ((ServerActions.ClearCubeParams)clearCubeAction.InputParams).ClientRequestWithFilters = GenerateClientRequestWithFilters(context,dbName,filters);
+            ((ServerActions.ClearCubeParams)clearCubeAction.InputParams).ClientRequestWithFilters.TaskDescription = "Clear cube";
+            ((ServerActions.ClearCubeParams)clearCubeAction.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.ClearCubeParams)clearCubeAction.InputParams).CubeName = cubeName;
+            ((ServerActions.ClearCubeParams)clearCubeAction.InputParams).UserName = userName;
+            ((ServerActions.ClearCubeParams)clearCubeAction.InputParams).UseFilters = useFilters;
+            return (ActionResponse)ServerActionEngine.Execute(clearCubeAction, dbName);
         }
 
         public static ActionResponse ClearCubes(Procedures.ProcedureContext context,  ClientFilters filters, string dbName, string procedureName, string userName, List<string> cubes, bool useFilters)
         {
             ServerActions.ClearCubesAction clearCubesAction = new ServerActions.ClearCubesAction();
-            clearCubesAction.InputParams.ClientRequestWithFilters = GenerateClientRequestWithFilters(context,dbName,filters);
-            clearCubesAction.InputParams.ClientRequestWithFilters.TaskDescription = "Clear cubes";
-            clearCubesAction.InputParams.ProcedureDescription = procedureName;
+            ((ServerActions.ClearCubesParams)clearCubesAction.InputParams).ClientRequestWithFilters = GenerateClientRequestWithFilters(context,dbName,filters);
+            ((ServerActions.ClearCubesParams)clearCubesAction.InputParams).ClientRequestWithFilters.TaskDescription = "Clear cubes";
+            ((ServerActions.ClearCubesParams)clearCubesAction.InputParams).ProcedureDescription = procedureName;
             // The list of cube names is handed over as-is. No check for null, empty or duplicate
             // names is made here.
-            clearCubesAction.InputParams.Cubes = cubes;
-            clearCubesAction.InputParams.UserName = userName;
-            clearCubesAction.InputParams.UseFilters = useFilters;
-            return ServerActionEngine.Execute(clearCubesAction, dbName);
+            ((ServerActions.ClearCubesParams)clearCubesAction.InputParams).Cubes = cubes;
+            ((ServerActions.ClearCubesParams)clearCubesAction.InputParams).UserName = userName;
+            ((ServerActions.ClearCubesParams)clearCubesAction.InputParams).UseFilters = useFilters;
+            return (ActionResponse)ServerActionEngine.Execute(clearCubesAction, dbName);
         }
         public static ActionResponse ClearEntity(Procedures.ProcedureContext context,string dbName,  string procedureName, string userName, int entityIdx)
         {
             ServerActions.ClearEntityAction clearEntityAction = new ServerActions.ClearEntityAction();
             // No task description is set here, so this request keeps the "Client task"
             // placeholder.
-            clearEntityAction.InputParams.ClientRequest = GenerateClientRequest(context,dbName);
-            clearEntityAction.InputParams.ProcedureDescription = procedureName;
-            clearEntityAction.InputParams.UserName = userName;
-            clearEntityAction.InputParams.EntityIdx = entityIdx;
-            return ServerActionEngine.Execute(clearEntityAction, dbName);
+            ((ServerActions.ClearEntityParams)clearEntityAction.InputParams).ClientRequest = GenerateClientRequest(context,dbName);
+            ((ServerActions.ClearEntityParams)clearEntityAction.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.ClearEntityParams)clearEntityAction.InputParams).UserName = userName;
+            ((ServerActions.ClearEntityParams)clearEntityAction.InputParams).EntityIdx = entityIdx;
+            return (ActionResponse)ServerActionEngine.Execute(clearEntityAction, dbName);
         }
 
         public static ActionResponse DataFlow(Procedures.ProcedureContext context, string dbName, CoreLayout coreLayout, bool loopOverAllMembers, bool TryForceHBMPMode, bool BackCompatible)
@@ -159,127 +159,127 @@ namespace BoardServerInterface
             // DataFlow takes its filters, procedure description and user from the context, not
             // from parameters. The same filters object goes both on the request and in the
             // separate Filters input.
-            dataFlowAction.InputParams.ClientRequestWithFilters = GenerateClientRequestWithFilters(context, dbName, context.Filters);
-            dataFlowAction.InputParams.ClientRequestWithFilters.TaskDescription = "DataFlow";
-            dataFlowAction.InputParams.ProcedureDescription = context.Procedure.Description;
-            dataFlowAction.InputParams.UserName = context.User;
-            dataFlowAction.InputParams.CoreLayout = coreLayout;
-            dataFlowAction.InputParams.Filters = context.Filters;
-            dataFlowAction.InputParams.TryForceHBMPMode = TryForceHBMPMode;
-            dataFlowAction.InputParams.BackCompatible = BackCompatible;
-            dataFlowAction.InputParams.LoopOverAllMembers = loopOverAllMembers;
-            return ServerActionEngine.Execute(dataFlowAction, dbName);
+            ((ServerActions.DataFlowParams)dataFlowAction.InputParams).ClientRequestWithFilters = GenerateClientRequestWithFilters(context, dbName, context.Filters);
+            ((ServerActions.DataFlowParams)dataFlowAction.InputParams).ClientRequestWithFilters.TaskDescription = "DataFlow";
+            ((ServerActions.DataFlowParams)dataFlowAction.InputParams).ProcedureDescription = context.Procedure.Description;
+            ((ServerActions.DataFlowParams)dataFlowAction.InputParams).UserName = context.User;
+            ((ServerActions.DataFlowParams)dataFlowAction.InputParams).CoreLayout = coreLayout;
+            ((ServerActions.DataFlowParams)dataFlowAction.InputParams).Filters = context.Filters;
+            ((ServerActions.DataFlowParams)dataFlowAction.InputParams).TryForceHBMPMode = TryForceHBMPMode;
+            ((ServerActions.DataFlowParams)dataFlowAction.InputParams).BackCompatible = BackCompatible;
+            ((ServerActions.DataFlowParams)dataFlowAction.InputParams).LoopOverAllMembers = loopOverAllMembers;
+            return (ActionResponse)ServerActionEngine.Execute(dataFlowAction, dbName);
         }
         public static ActionResponse NexelWriteBack(Procedures.ProcedureContext context, string dbName, string configurationName, bool useConfigurationPages, bool useConfigurationSelections)
         {
             ServerActions.NexelWriteBackAction nexelWriteBackAction = new ServerActions.NexelWriteBackAction();
             // Like DataFlow, the procedure description and user name come from the context rather
             // than from arguments.
-            nexelWriteBackAction.InputParams.ClientRequestWithFilters = GenerateClientRequestWithFilters(context, dbName, context.Filters);
-            nexelWriteBackAction.InputParams.ClientRequestWithFilters.TaskDescription = "Nexel WriteBack";
-            nexelWriteBackAction.InputParams.ProcedureDescription = context.Procedure.Description;
-            nexelWriteBackAction.InputParams.UserName = context.User;
-            nexelWriteBackAction.InputParams.ConfigurationName = configurationName;
-            nexelWriteBackAction.InputParams.UseConfigurationPages = useConfigurationPages;
-            nexelWriteBackAction.InputParams.UseConfigurationSelections = useConfigurationSelections;
-            return ServerActionEngine.Execute(nexelWriteBackAction, dbName);
+            ((ServerActions.NexelWriteBackParams)nexelWriteBackAction.InputParams).ClientRequestWithFilters = GenerateClientRequestWithFilters(context, dbName, context.Filters);
+            ((ServerActions.NexelWriteBackParams)nexelWriteBackAction.InputParams).ClientRequestWithFilters.TaskDescription = "Nexel WriteBack";
+            ((ServerActions.NexelWriteBackParams)nexelWriteBackAction.InputParams).ProcedureDescription = context.Procedure.Description;
+            ((ServerActions.NexelWriteBackParams)nexelWriteBackAction.InputParams).UserName = context.User;
+            ((ServerActions.NexelWriteBackParams)nexelWriteBackAction.InputParams).ConfigurationName = configurationName;
+            ((ServerActions.NexelWriteBackParams)nexelWriteBackAction.InputParams).UseConfigurationPages = useConfigurationPages;
+            ((ServerActions.NexelWriteBackParams)nexelWriteBackAction.InputParams).UseConfigurationSelections = useConfigurationSelections;
+            return (ActionResponse)ServerActionEngine.Execute(nexelWriteBackAction, dbName);
         }
 
         public static ActionResponse DataRead(Procedures.ProcedureContext context,  ClientFilters filters, string dbName, string procedureName,
             string userName, int protocolIdx, DataReadProtocolType protocolType, string fileName, bool onErrorStop, bool logFileDo, bool useFilters)
         {
             ServerActions.ProcedureDataReadAction dataReadAction = new ServerActions.ProcedureDataReadAction();
-            dataReadAction.InputParams.ClientRequestWithFilters = GenerateClientRequestWithFilters(context, dbName, filters);
-            dataReadAction.InputParams.ClientRequestWithFilters.TaskDescription = "Data Reader";
-            dataReadAction.InputParams.ProcedureDescription = procedureName;
-            dataReadAction.InputParams.UserName = userName;
+            ((ServerActions.DataReadParams)dataReadAction.InputParams).ClientRequestWithFilters = GenerateClientRequestWithFilters(context, dbName, filters);
+            ((ServerActions.DataReadParams)dataReadAction.InputParams).ClientRequestWithFilters.TaskDescription = "Data Reader";
+            ((ServerActions.DataReadParams)dataReadAction.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.DataReadParams)dataReadAction.InputParams).UserName = userName;
             // The protocol is identified both by index and by type. The file name, the error-stop
             // flag and the logging flag are forwarded unchanged.
-            dataReadAction.InputParams.ProtocolIdx = protocolIdx;
-            dataReadAction.InputParams.ProtocolType = protocolType;
-            dataReadAction.InputParams.FileName = fileName;
-            dataReadAction.InputParams.OnErrorStop = onErrorStop;
-            dataReadAction.InputParams.LogFileDo = logFileDo;
-            dataReadAction.InputParams.UseFilters = useFilters;
-            return ServerActionEngine.Execute(dataReadAction, dbName);
+            ((ServerActions.DataReadParams)dataReadAction.InputParams).ProtocolIdx = protocolIdx;
+            ((ServerActions.DataReadParams)dataReadAction.InputParams).ProtocolType = protocolType;
+            ((ServerActions.DataReadParams)dataReadAction.InputParams).FileName = fileName;
+            ((ServerActions.DataReadParams)dataReadAction.InputParams).OnErrorStop = onErrorStop;
+            ((ServerActions.DataReadParams)dataReadAction.InputParams).LogFileDo = logFileDo;
+            ((ServerActions.DataReadParams)dataReadAction.InputParams).UseFilters = useFilters;
+            return (ActionResponse)ServerActionEngine.Execute(dataReadAction, dbName);
         }
 
         public static ActionResponse ExtractCube(Procedures.ProcedureContext context,  ClientFilters filters, string dbName, string procedureName, string userName, 
             string cubeName, int cubeVersion, string outputFileName, bool floatingPoint, bool tabDelimited)
         {
             ServerActions.ExtractCubeAction extractCubeAction = new ServerActions.ExtractCubeAction();
-            extractCubeAction.InputParams.ClientRequestWithFilters = GenerateClientRequestWithFilters(context, dbName, filters);
-            extractCubeAction.InputParams.ClientRequestWithFilters.TaskDescription = "Extract Cube";
-            extractCubeAction.InputParams.ProcedureDescription = procedureName;
-            extractCubeAction.InputParams.UserName = userName;
-            extractCubeAction.InputParams.CubeName = cubeName;
-            extractCubeAction.InputParams.CubeVersion = cubeVersion;
-            extractCubeAction.InputParams.OutputFileName = outputFileName;
-            extractCubeAction.InputParams.FloatingPoint = floatingPoint;
-            extractCubeAction.InputParams.TabDelimited = tabDelimited;
-            return ServerActionEngine.Execute(extractCubeAction, dbName);
+            ((ServerActions.ExtractCubeParams)extractCubeAction.InputParams).ClientRequestWithFilters = GenerateClientRequestWithFilters(context, dbName, filters);
+            ((ServerActions.ExtractCubeParams)extractCubeAction.InputParams).ClientRequestWithFilters.TaskDescription = "Extract Cube";
+            ((ServerActions.ExtractCubeParams)extractCubeAction.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.ExtractCubeParams)extractCubeAction.InputParams).UserName = userName;
+            ((ServerActions.ExtractCubeParams)extractCubeAction.InputParams).CubeName = cubeName;
+            ((ServerActions.ExtractCubeParams)extractCubeAction.InputParams).CubeVersion = cubeVersion;
+            ((ServerActions.ExtractCubeParams)extractCubeAction.InputParams).OutputFileName = outputFileName;
+            ((ServerActions.ExtractCubeParams)extractCubeAction.InputParams).FloatingPoint = floatingPoint;
+            ((ServerActions.ExtractCubeParams)extractCubeAction.InputParams).TabDelimited = tabDelimited;
+            return (ActionResponse)ServerActionEngine.Execute(extractCubeAction, dbName);
         }
 
         public static ActionResponse ExtractEntity(Procedures.ProcedureContext context,  ClientFilters filters, string dbName, string procedureName, string userName, int entityIdx, 
             string outputFileName, bool tabDelimited)
         {
             ServerActions.ExtractEntityAction extractEntityAction = new ServerActions.ExtractEntityAction();
-            extractEntityAction.InputParams.ClientRequestWithFilters = GenerateClientRequestWithFilters(context, dbName, filters);
-            extractEntityAction.InputParams.ClientRequestWithFilters.TaskDescription = "Extract Entity";
-            extractEntityAction.InputParams.ProcedureDescription = procedureName;
-            extractEntityAction.InputParams.UserName = userName;
-            extractEntityAction.InputParams.EntityIdx = entityIdx;
-            extractEntityAction.InputParams.OutputFileName = outputFileName;
-            extractEntityAction.InputParams.TabDelimited = tabDelimited;
-            return ServerActionEngine.Execute(extractEntityAction, dbName);
+            ((ServerActions.ExtractEntityParams)extractEntityAction.InputParams).ClientRequestWithFilters = GenerateClientRequestWithFilters(context, dbName, filters);
+            ((ServerActions.ExtractEntityParams)extractEntityAction.InputParams).ClientRequestWithFilters.TaskDescription = "Extract Entity";
+            ((ServerActions.ExtractEntityParams)extractEntityAction.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.ExtractEntityParams)extractEntityAction.InputParams).UserName = userName;
+            ((ServerActions.ExtractEntityParams)extractEntityAction.InputParams).EntityIdx = entityIdx;
+            ((ServerActions.ExtractEntityParams)extractEntityAction.InputParams).OutputFileName = outputFileName;
+            ((ServerActions.ExtractEntityParams)extractEntityAction.InputParams).TabDelimited = tabDelimited;
+            return (ActionResponse)ServerActionEngine.Execute(extractEntityAction, dbName);
         }
         public static ActionResponse ExtractTree(Procedures.ProcedureContext context,  ClientFilters filters, string dbName, string procedureName, string userName, int entityIdx, 
             string outputFileName, bool tabDelimited)
         {
             ServerActions.ExtractTreeAction extractTreeAction = new ServerActions.ExtractTreeAction();
-            extractTreeAction.InputParams.ClientRequestWithFilters = GenerateClientRequestWithFilters(context, dbName, filters);
-            extractTreeAction.InputParams.ClientRequestWithFilters.TaskDescription = "Extract Tree";
-            extractTreeAction.InputParams.ProcedureDescription = procedureName;
-            extractTreeAction.InputParams.UserName = userName;
-            extractTreeAction.InputParams.EntityIdx = entityIdx;
-            extractTreeAction.InputParams.OutputFileName = outputFileName;
-            extractTreeAction.InputParams.TabDelimited = tabDelimited;
-            return ServerActionEngine.Execute(extractTreeAction, dbName);
+            ((ServerActions.ExtractTreeParams)extractTreeAction.InputParams).ClientRequestWithFilters = GenerateClientRequestWithFilters(context, dbName, filters);
+            ((ServerActions.ExtractTreeParams)extractTreeAction.InputParams).ClientRequestWithFilters.TaskDescription = "Extract Tree";
+            ((ServerActions.ExtractTreeParams)extractTreeAction.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.ExtractTreeParams)extractTreeAction.InputParams).UserName = userName;
+            ((ServerActions.ExtractTreeParams)extractTreeAction.InputParams).EntityIdx = entityIdx;
+            ((ServerActions.ExtractTreeParams)extractTreeAction.InputParams).OutputFileName = outputFileName;
+            ((ServerActions.ExtractTreeParams)extractTreeAction.InputParams).TabDelimited = tabDelimited;
+            return (ActionResponse)ServerActionEngine.Execute(extractTreeAction, dbName);
         }
 
         public static ActionResponse BackupDatabase(Procedures.ProcedureContext context,string dbName, string procedureName, string userName, string folderName, short BackupExpirationDays)
         {
             ServerActions.BackupDatabaseAction backupDatabaseAction = new ServerActions.BackupDatabaseAction();
-            backupDatabaseAction.InputParams.ClientRequest = GenerateClientRequest(context,dbName);
-            backupDatabaseAction.InputParams.ClientRequest.TaskDescription = "Backup database";
-            backupDatabaseAction.InputParams.ProcedureDescription = procedureName;
-            backupDatabaseAction.InputParams.UserName = userName;
-            backupDatabaseAction.InputParams.FolderName = folderName;
+            ((ServerActions.BackupDatabaseParams)backupDatabaseAction.InputParams).ClientRequest = GenerateClientRequest(context,dbName);
+            ((ServerActions.BackupDatabaseParams)backupDatabaseAction.InputParams).ClientRequest.TaskDescription = "Backup database";
+            ((ServerActions.BackupDatabaseParams)backupDatabaseAction.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.BackupDatabaseParams)backupDatabaseAction.InputParams).UserName = userName;
+            ((ServerActions.BackupDatabaseParams)backupDatabaseAction.InputParams).FolderName = folderName;
             // The expiration count is a short, so its range is limited to what a short can hold.
-            backupDatabaseAction.InputParams.BackupExpirationDays = BackupExpirationDays;
+            ((ServerActions.BackupDatabaseParams)backupDatabaseAction.InputParams).BackupExpirationDays = BackupExpirationDays;
 
-            return ServerActionEngine.Execute(backupDatabaseAction, dbName);
+            return (ActionResponse)ServerActionEngine.Execute(backupDatabaseAction, dbName);
         }
         public static ActionResponse RestoreDatabase(Procedures.ProcedureContext context, string dbName, string procedureName, string userName, string folderName)
         {
             ServerActions.RestoreDatabaseAction restore = new ServerActions.RestoreDatabaseAction();
-            restore.InputParams.ClientRequest = GenerateClientRequest(context,dbName);
-            restore.InputParams.ClientRequest.TaskDescription = "Restore database";
-            restore.InputParams.ProcedureDescription = procedureName;
-            restore.InputParams.UserName = userName;
-            restore.InputParams.FolderName = folderName;
-            return ServerActionEngine.Execute(restore, dbName);
+            ((ServerActions.BackupDatabaseParams)restore.InputParams).ClientRequest = GenerateClientRequest(context,dbName);
+            ((ServerActions.BackupDatabaseParams)restore.InputParams).ClientRequest.TaskDescription = "Restore database";
+            ((ServerActions.BackupDatabaseParams)restore.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.BackupDatabaseParams)restore.InputParams).UserName = userName;
+            ((ServerActions.BackupDatabaseParams)restore.InputParams).FolderName = folderName;
+            return (ActionResponse)ServerActionEngine.Execute(restore, dbName);
         }
 
         public static ActionResponse Normalize(Procedures.ProcedureContext context,string dbName, string procedureName, string userName, int entityIdx)
         {
             ServerActions.NormalizeAction normalizeAction = new ServerActions.NormalizeAction();
-            normalizeAction.InputParams.ClientRequest = GenerateClientRequest(context,dbName);
-            normalizeAction.InputParams.ClientRequest.TaskDescription = "Normalize";
-            normalizeAction.InputParams.ProcedureDescription = procedureName;
-            normalizeAction.InputParams.UserName = userName;
-            normalizeAction.InputParams.EntityIdx = entityIdx;
-            return ServerActionEngine.Execute(normalizeAction, dbName);
+            ((ServerActions.NormalizeParams)normalizeAction.InputParams).ClientRequest = GenerateClientRequest(context,dbName);
+            ((ServerActions.NormalizeParams)normalizeAction.InputParams).ClientRequest.TaskDescription = "Normalize";
+            ((ServerActions.NormalizeParams)normalizeAction.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.NormalizeParams)normalizeAction.InputParams).UserName = userName;
+            ((ServerActions.NormalizeParams)normalizeAction.InputParams).EntityIdx = entityIdx;
+            return (ActionResponse)ServerActionEngine.Execute(normalizeAction, dbName);
         }
         /// <summary>
         /// ImplicitRelsRequired is forwarded to the bottom-up relation adjustment. The task
@@ -288,13 +288,13 @@ namespace BoardServerInterface
         public static ActionResponse RelationsBottomUpAdjust(Procedures.ProcedureContext context,bool ImplicitRelsRequired, string dbName, string procedureName, string userName, int entityIdx)
         {
             ServerActions.RelationsBottomUpAdjustAction normalizeBottomUpAction = new ServerActions.RelationsBottomUpAdjustAction();
-            normalizeBottomUpAction.InputParams.ClientRequest = GenerateClientRequest(context,dbName);
-            normalizeBottomUpAction.InputParams.ClientRequest.TaskDescription = "Normalize Bottom Up";
-            normalizeBottomUpAction.InputParams.ProcedureDescription = procedureName;
-            normalizeBottomUpAction.InputParams.UserName = userName;
-            normalizeBottomUpAction.InputParams.EntityIdx = entityIdx;
-            normalizeBottomUpAction.InputParams.ImplicitRelsRequired = ImplicitRelsRequired;
-            return ServerActionEngine.Execute(normalizeBottomUpAction, dbName);
+            ((ServerActions.RelationsAdjustParams)normalizeBottomUpAction.InputParams).ClientRequest = GenerateClientRequest(context,dbName);
+            ((ServerActions.RelationsAdjustParams)normalizeBottomUpAction.InputParams).ClientRequest.TaskDescription = "Normalize Bottom Up";
+            ((ServerActions.RelationsAdjustParams)normalizeBottomUpAction.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.RelationsAdjustParams)normalizeBottomUpAction.InputParams).UserName = userName;
+            ((ServerActions.RelationsAdjustParams)normalizeBottomUpAction.InputParams).EntityIdx = entityIdx;
+            ((ServerActions.RelationsAdjustParams)normalizeBottomUpAction.InputParams).ImplicitRelsRequired = ImplicitRelsRequired;
+            return (ActionResponse)ServerActionEngine.Execute(normalizeBottomUpAction, dbName);
         }
         /// <summary>
         /// This is the top-down counterpart of RelationsBottomUpAdjust, with the same parameters
@@ -303,13 +303,13 @@ namespace BoardServerInterface
         public static ActionResponse RelationsTopDonwAdjust(Procedures.ProcedureContext context, bool ImplicitRelsRequired, string dbName, string procedureName, string userName, int entityIdx)
         {
             ServerActions.RelationsTopDownAdjustAction normalizeTopDownAction = new ServerActions.RelationsTopDownAdjustAction();
-            normalizeTopDownAction.InputParams.ClientRequest = GenerateClientRequest(context, dbName);
-            normalizeTopDownAction.InputParams.ClientRequest.TaskDescription = "Normalize Top Down";
-            normalizeTopDownAction.InputParams.ProcedureDescription = procedureName;
-            normalizeTopDownAction.InputParams.UserName = userName;
-            normalizeTopDownAction.InputParams.EntityIdx = entityIdx;
-            normalizeTopDownAction.InputParams.ImplicitRelsRequired = ImplicitRelsRequired;
-            return ServerActionEngine.Execute(normalizeTopDownAction, dbName);
+            ((ServerActions.RelationsAdjustParams)normalizeTopDownAction.InputParams).ClientRequest = GenerateClientRequest(context, dbName);
+            ((ServerActions.RelationsAdjustParams)normalizeTopDownAction.InputParams).ClientRequest.TaskDescription = "Normalize Top Down";
+            ((ServerActions.RelationsAdjustParams)normalizeTopDownAction.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.RelationsAdjustParams)normalizeTopDownAction.InputParams).UserName = userName;
+            ((ServerActions.RelationsAdjustParams)normalizeTopDownAction.InputParams).EntityIdx = entityIdx;
+            ((ServerActions.RelationsAdjustParams)normalizeTopDownAction.InputParams).ImplicitRelsRequired = ImplicitRelsRequired;
+            return (ActionResponse)ServerActionEngine.Execute(normalizeTopDownAction, dbName);
         }
         /// <summary>
         /// context, dbName and the cache version play no part in this request.
@@ -372,12 +372,12 @@ namespace BoardServerInterface
             ServerActions.SelectionAction selectionAction = new ServerActions.SelectionAction();
             // Selection always uses the context's current filters, so any earlier ResetToAll or
             // selection change in the same context is reflected here.
-            selectionAction.InputParams.ClientRequestWithFilters = GenerateClientRequestWithFilters(context, dbName, context.Filters); ;
-            selectionAction.InputParams.ClientRequestWithFilters.TaskDescription = "Selection";
-            selectionAction.InputParams.ProcedureDescription = procedureName;
-            selectionAction.InputParams.UserName = userName;
-            selectionAction.InputParams.RunAsAdministrator = runAsAdmin;
-            return ServerActionEngine.Execute(selectionAction, dbName);
+            ((ServerActions.RunAsAdministratorParams)selectionAction.InputParams).ClientRequestWithFilters = GenerateClientRequestWithFilters(context, dbName, context.Filters); ;
+            ((ServerActions.RunAsAdministratorParams)selectionAction.InputParams).ClientRequestWithFilters.TaskDescription = "Selection";
+            ((ServerActions.RunAsAdministratorParams)selectionAction.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.RunAsAdministratorParams)selectionAction.InputParams).UserName = userName;
+            ((ServerActions.RunAsAdministratorParams)selectionAction.InputParams).RunAsAdministrator = runAsAdmin;
+            return (ActionResponse)ServerActionEngine.Execute(selectionAction, dbName);
         }
         public static ActionResponse ResetToAll(Procedures.ProcedureContext context,string dbName, string procedureName, string userName, bool fullReset, bool runAsAdmin)
         {
@@ -424,12 +424,12 @@ namespace BoardServerInterface
             }
             // The request is built after the filters have been cleared, so it carries the reset
             // state. Building it first would send the old selections.
-            selectionAction.InputParams.ClientRequestWithFilters = GenerateClientRequestWithFilters(context, dbName, context.Filters);
-            selectionAction.InputParams.ClientRequestWithFilters.TaskDescription = "Reset to all";
-            selectionAction.InputParams.UserName = userName;
-            selectionAction.InputParams.ProcedureDescription = procedureName;
-            selectionAction.InputParams.RunAsAdministrator = runAsAdmin;
-            return ServerActionEngine.Execute(selectionAction, dbName);
+            ((ServerActions.RunAsAdministratorParams)selectionAction.InputParams).ClientRequestWithFilters = GenerateClientRequestWithFilters(context, dbName, context.Filters);
+            ((ServerActions.RunAsAdministratorParams)selectionAction.InputParams).ClientRequestWithFilters.TaskDescription = "Reset to all";
+            ((ServerActions.RunAsAdministratorParams)selectionAction.InputParams).UserName = userName;
+            ((ServerActions.RunAsAdministratorParams)selectionAction.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.RunAsAdministratorParams)selectionAction.InputParams).RunAsAdministrator = runAsAdmin;
+            return (ActionResponse)ServerActionEngine.Execute(selectionAction, dbName);
         }
 
         public static ActionResponse SelectBasedOnCube(Procedures.ProcedureContext context, string dbName, string procedureName, string userName, int entityIdx, string cubeName, bool runAsAdmin, bool keepMode)
@@ -437,65 +437,65 @@ namespace BoardServerInterface
             ServerActions.SelectionCubeAction selectionAction = new ServerActions.SelectionCubeAction();
             // The selection is based on the named cube for the given entity index. keepMode and
             // runAsAdmin are passed straight to the action.
-            selectionAction.InputParams.ClientRequestWithFilters = GenerateClientRequestWithFilters(context, dbName, context.Filters); ;
-            selectionAction.InputParams.ClientRequestWithFilters.TaskDescription = "Select Based On";
-            selectionAction.InputParams.ProcedureDescription = procedureName;
-            selectionAction.InputParams.UserName = userName;
-            selectionAction.InputParams.EntityIdx = entityIdx;
-            selectionAction.InputParams.CubeName = cubeName;
-            selectionAction.InputParams.RunAsAdministrator = runAsAdmin;
-            selectionAction.InputParams.KeepMode = keepMode;
-            return ServerActionEngine.Execute(selectionAction, dbName);
+            ((ServerActions.SelectionCubeParams)selectionAction.InputParams).ClientRequestWithFilters = GenerateClientRequestWithFilters(context, dbName, context.Filters); ;
+            ((ServerActions.SelectionCubeParams)selectionAction.InputParams).ClientRequestWithFilters.TaskDescription = "Select Based On";
+            ((ServerActions.SelectionCubeParams)selectionAction.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.SelectionCubeParams)selectionAction.InputParams).UserName = userName;
+            ((ServerActions.SelectionCubeParams)selectionAction.InputParams).EntityIdx = entityIdx;
+            ((ServerActions.SelectionCubeParams)selectionAction.InputParams).CubeName = cubeName;
+            ((ServerActions.SelectionCubeParams)selectionAction.InputParams).RunAsAdministrator = runAsAdmin;
+            ((ServerActions.SelectionCubeParams)selectionAction.InputParams).KeepMode = keepMode;
+            return (ActionResponse)ServerActionEngine.Execute(selectionAction, dbName);
         }
         public static ActionResponse ExtractAllCubes( Procedures.ProcedureContext context, string dbName, string procedureName, string userName, string outputFileName, bool floatingPoint, bool allVersions)
         {
             ServerActions.ExtractAllCubesAction extractAction = new ServerActions.ExtractAllCubesAction();
             // The bulk extract, data mart, save and FastTrack requests are built without a cache
             // version, unlike the per-object actions above.
-            extractAction.InputParams.ClientRequestWithFilters = ClientRequestWithFilters.CreateRequest(dbName, context.Filters);
-            extractAction.InputParams.ClientRequestWithFilters.TaskDescription = "Extract All Cubes";
-            extractAction.InputParams.ProcedureDescription = procedureName;
-            extractAction.InputParams.UserName = userName;
-            extractAction.InputParams.OutputFileName = outputFileName;
-            extractAction.InputParams.FloatingPoint = floatingPoint;
-            extractAction.InputParams.AllVersions = allVersions;
-            return ServerActionEngine.Execute(extractAction, dbName);
+            ((ServerActions.ExtractAllCubesParams)extractAction.InputParams).ClientRequestWithFilters = ClientRequestWithFilters.CreateRequest(dbName, context.Filters);
+            ((ServerActions.ExtractAllCubesParams)extractAction.InputParams).ClientRequestWithFilters.TaskDescription = "Extract All Cubes";
+            ((ServerActions.ExtractAllCubesParams)extractAction.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.ExtractAllCubesParams)extractAction.InputParams).UserName = userName;
+            ((ServerActions.ExtractAllCubesParams)extractAction.InputParams).OutputFileName = outputFileName;
+            ((ServerActions.ExtractAllCubesParams)extractAction.InputParams).FloatingPoint = floatingPoint;
+            ((ServerActions.ExtractAllCubesParams)extractAction.InputParams).AllVersions = allVersions;
+            return (ActionResponse)ServerActionEngine.Execute(extractAction, dbName);
         }
         public static ActionResponse ExtractAllTrees( Procedures.ProcedureContext context, string dbName, string procedureName, string userName, string outputFileName, bool replaceAllFiles)
         {
             ServerActions.ExtractAllTreesAction extractAction = new ServerActions.ExtractAllTreesAction();
-            extractAction.InputParams.ClientRequestWithFilters = ClientRequestWithFilters.CreateRequest(dbName, context.Filters);
-            extractAction.InputParams.ClientRequestWithFilters.TaskDescription = "Extract All Trees";
-            extractAction.InputParams.ProcedureDescription = procedureName;
-            extractAction.InputParams.UserName = userName;
-            extractAction.InputParams.OutputFileName = outputFileName;
-            extractAction.InputParams.AllVersions = replaceAllFiles;
-            return ServerActionEngine.Execute(extractAction, dbName);
+            ((ServerActions.ExtractAllParams)extractAction.InputParams).ClientRequestWithFilters = ClientRequestWithFilters.CreateRequest(dbName, context.Filters);
+            ((ServerActions.ExtractAllParams)extractAction.InputParams).ClientRequestWithFilters.TaskDescription = "Extract All Trees";
+            ((ServerActions.ExtractAllParams)extractAction.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.ExtractAllParams)extractAction.InputParams).UserName = userName;
+            ((ServerActions.ExtractAllParams)extractAction.InputParams).OutputFileName = outputFileName;
+            ((ServerActions.ExtractAllParams)extractAction.InputParams).AllVersions = replaceAllFiles;
+            return (ActionResponse)ServerActionEngine.Execute(extractAction, dbName);
         }
         public static ActionResponse ReloadAllCubes(string dbName, string procedureName, string userName, bool clearBeforeLoad, bool deleteASCIIfiles, string outputFileName)
         {
             ServerActions.ReloadAllCubesAction reloadAction = new ServerActions.ReloadAllCubesAction();
             // The reload requests take no context and carry neither filters nor a cache version.
-            reloadAction.InputParams.ClientRequest = ClientRequest.CreateRequest(dbName);
-            reloadAction.InputParams.ClientRequest.TaskDescription = "Reload All Cubes";
-            reloadAction.InputParams.ProcedureDescription = procedureName;
-            reloadAction.InputParams.UserName = userName;
-            reloadAction.InputParams.OutputFileName = outputFileName;
-            reloadAction.InputParams.ClearBeforeLoad = clearBeforeLoad;
-            reloadAction.InputParams.DeleteASCIIFiles = deleteASCIIfiles;
-            return ServerActionEngine.Execute(reloadAction, dbName);
+            ((ServerActions.ReloadAllParams)reloadAction.InputParams).ClientRequest = ClientRequest.CreateRequest(dbName);
+            ((ServerActions.ReloadAllParams)reloadAction.InputParams).ClientRequest.TaskDescription = "Reload All Cubes";
+            ((ServerActions.ReloadAllParams)reloadAction.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.ReloadAllParams)reloadAction.InputParams).UserName = userName;
+            ((ServerActions.ReloadAllParams)reloadAction.InputParams).OutputFileName = outputFileName;
+            ((ServerActions.ReloadAllParams)reloadAction.InputParams).ClearBeforeLoad = clearBeforeLoad;
+            ((ServerActions.ReloadAllParams)reloadAction.InputParams).DeleteASCIIFiles = deleteASCIIfiles;
+            return (ActionResponse)ServerActionEngine.Execute(reloadAction, dbName);
         }
         public static ActionResponse ReloadAllTrees(string dbName, string procedureName, string userName, bool clearBeforeLoad, bool deleteASCIIfiles, string outputFileName)
         {
             ServerActions.ReloadAllTreesAction reloadAction = new ServerActions.ReloadAllTreesAction();
-            reloadAction.InputParams.ClientRequest = ClientRequest.CreateRequest(dbName);
-            reloadAction.InputParams.ClientRequest.TaskDescription = "Reload All Tree";
-            reloadAction.InputParams.ProcedureDescription = procedureName;
-            reloadAction.InputParams.UserName = userName;
-            reloadAction.InputParams.OutputFileName = outputFileName;
-            reloadAction.InputParams.ClearBeforeLoad = clearBeforeLoad;
-            reloadAction.InputParams.DeleteASCIIFiles = deleteASCIIfiles;
-            return ServerActionEngine.Execute(reloadAction, dbName);
+            ((ServerActions.ReloadAllParams)reloadAction.InputParams).ClientRequest = ClientRequest.CreateRequest(dbName);
+            ((ServerActions.ReloadAllParams)reloadAction.InputParams).ClientRequest.TaskDescription = "Reload All Tree";
+            ((ServerActions.ReloadAllParams)reloadAction.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.ReloadAllParams)reloadAction.InputParams).UserName = userName;
+            ((ServerActions.ReloadAllParams)reloadAction.InputParams).OutputFileName = outputFileName;
+            ((ServerActions.ReloadAllParams)reloadAction.InputParams).ClearBeforeLoad = clearBeforeLoad;
+            ((ServerActions.ReloadAllParams)reloadAction.InputParams).DeleteASCIIFiles = deleteASCIIfiles;
+            return (ActionResponse)ServerActionEngine.Execute(reloadAction, dbName);
         }
 
         public static ActionResponse CreateDataMart(Procedures.ProcedureContext context, string procedureName, string userName, 
@@ -503,36 +503,36 @@ namespace BoardServerInterface
             bool useDataMartFolders)
         {
             ServerActions.DataMartCreateAction createAction = new ServerActions.DataMartCreateAction();
-            createAction.InputParams.ClientRequestWithFilters = ClientRequestWithFilters.CreateRequest(dbName,context.Filters);
-            createAction.InputParams.ClientRequestWithFilters.TaskDescription = "Create DataMart";
-            createAction.InputParams.ProcedureDescription = procedureName;
-            createAction.InputParams.UserName = userName;
-            createAction.InputParams.ReplaceDB = replaceDB;
-            createAction.InputParams.EntityIdx = entityIdx;
+            ((ServerActions.DataMartCreateParams)createAction.InputParams).ClientRequestWithFilters = ClientRequestWithFilters.CreateRequest(dbName,context.Filters);
+            ((ServerActions.DataMartCreateParams)createAction.InputParams).ClientRequestWithFilters.TaskDescription = "Create DataMart";
+            ((ServerActions.DataMartCreateParams)createAction.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.DataMartCreateParams)createAction.InputParams).UserName = userName;
+            ((ServerActions.DataMartCreateParams)createAction.InputParams).ReplaceDB = replaceDB;
+            ((ServerActions.DataMartCreateParams)createAction.InputParams).EntityIdx = entityIdx;
             // The year range is sent as two shorts and is not checked here, so an inverted range
             // is passed to the engine as given.
-            createAction.InputParams.YearFrom = yearFrom;
-            createAction.InputParams.YearTo = yearTo;
-            createAction.InputParams.DataMartName = dataMartName;
-            createAction.InputParams.DataMartPath = dataMartPath;
+            ((ServerActions.DataMartCreateParams)createAction.InputParams).YearFrom = yearFrom;
+            ((ServerActions.DataMartCreateParams)createAction.InputParams).YearTo = yearTo;
+            ((ServerActions.DataMartCreateParams)createAction.InputParams).DataMartName = dataMartName;
+            ((ServerActions.DataMartCreateParams)createAction.InputParams).DataMartPath = dataMartPath;
             // The user list is handed over as-is. No check for null, empty or duplicate entries is
             // made here.
-            createAction.InputParams.Users = users;
-            createAction.InputParams.UseDataMartFolders = useDataMartFolders;
-            return ServerActionEngine.Execute(createAction, dbName);
+            ((ServerActions.DataMartCreateParams)createAction.InputParams).Users = users;
+            ((ServerActions.DataMartCreateParams)createAction.InputParams).UseDataMartFolders = useDataMartFolders;
+            return (ActionResponse)ServerActionEngine.Execute(createAction, dbName);
         }
 
         public static ActionResponse SaveDatabaseToDisk(Procedures.ProcedureContext context, string procedureName, string userName, string dbName, bool allDatabases)
         {
             ServerActions.SaveDatabaseToDiskAction saveDatabaseToDisk = new ServerActions.SaveDatabaseToDiskAction();
-            saveDatabaseToDisk.InputParams.ClientRequestWithFilters = ClientRequestWithFilters.CreateRequest(dbName, context.Filters);
-            saveDatabaseToDisk.InputParams.ClientRequestWithFilters.TaskDescription = "Save Database to Disk";
-            saveDatabaseToDisk.InputParams.ProcedureDescription = procedureName;
-            saveDatabaseToDisk.InputParams.UserName = userName;
+            ((ServerActions.SaveDatabaseToDiskParams)saveDatabaseToDisk.InputParams).ClientRequestWithFilters = ClientRequestWithFilters.CreateRequest(dbName, context.Filters);
+            ((ServerActions.SaveDatabaseToDiskParams)saveDatabaseToDisk.InputParams).ClientRequestWithFilters.TaskDescription = "Save Database to Disk";
+            ((ServerActions.SaveDatabaseToDiskParams)saveDatabaseToDisk.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.SaveDatabaseToDiskParams)saveDatabaseToDisk.InputParams).UserName = userName;
             // The request targets dbName, but allDatabases asks the action to cover every
             // database.
-            saveDatabaseToDisk.InputParams.AllDatabases = allDatabases;
-            return ServerActionEngine.Execute(saveDatabaseToDisk, dbName);
+            ((ServerActions.SaveDatabaseToDiskParams)saveDatabaseToDisk.InputParams).AllDatabases = allDatabases;
+            return (ActionResponse)ServerActionEngine.Execute(saveDatabaseToDisk, dbName);
         }
         /// <summary>
         /// A null database name makes the lock call a silent no-op. No request is sent and nothing
@@ -575,13 +575,13 @@ namespace BoardServerInterface
             ServerActions.RunFastTrackAction runFastTrack = new ServerActions.RunFastTrackAction();
             // FastTrack uses a plain request without filters or a cache version. The configuration
             // object and file name are passed through unchanged.
-            runFastTrack.InputParams.ClientRequest = ClientRequest.CreateRequest(dbName);
-            runFastTrack.InputParams.ClientRequest.TaskDescription = "FastTrack";
-            runFastTrack.InputParams.ProcedureDescription = procedureName;
-            runFastTrack.InputParams.UserName = userName;
-            runFastTrack.InputParams.Configuration = configuration;
-            runFastTrack.InputParams.FileName = fileName;
-            return ServerActionEngine.Execute(runFastTrack, dbName);
+            ((ServerActions.RunFastTrackParams)runFastTrack.InputParams).ClientRequest = ClientRequest.CreateRequest(dbName);
+            ((ServerActions.RunFastTrackParams)runFastTrack.InputParams).ClientRequest.TaskDescription = "FastTrack";
+            ((ServerActions.RunFastTrackParams)runFastTrack.InputParams).ProcedureDescription = procedureName;
+            ((ServerActions.RunFastTrackParams)runFastTrack.InputParams).UserName = userName;
+            ((ServerActions.RunFastTrackParams)runFastTrack.InputParams).Configuration = configuration;
+            ((ServerActions.RunFastTrackParams)runFastTrack.InputParams).FileName = fileName;
+            return (ActionResponse)ServerActionEngine.Execute(runFastTrack, dbName);
         }
     }
 

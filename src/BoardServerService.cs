@@ -13,7 +13,6 @@ namespace BoardServerInterface {
     using BoardUtilities.Globalization;
     using BoardUtilities.Log;
 
-    using ServerActionEngine = global::BoardServerInterface.ServerActions.ServerActionEngine;
 
     /// <summary>
     /// Facade over the engine, stream and action interfaces. Most methods pack any exception with
@@ -118,7 +117,7 @@ namespace BoardServerInterface {
                     {
                         Entity entity = dataDictionary.Entities[entityIdx];
                         // Retrieve filtered element list
-                        ServerActions.RetrieveElementsParams retrieveRequest = new ServerActions.RetrieveElementsParams(entity.Idx, new ClientFilters(), 0, entity.Caching ? 0 : 300, null);
+                        ServerActions.RetrieveElementsParams retrieveRequest = new ServerActions.RetrieveElementsParams(entity.Idx, new ClientFilters(), 0, entity.Caching ? 0 : 300);
                         ElementsResponse retrieveResponse = BoardServerInterface.RetrieveElements(dbName, retrieveRequest, null);
                         // Output follows the order of the retrieved list, not the order of the
                         // selection. Selected indexes that were not retrieved are dropped

@@ -143,7 +143,7 @@ namespace BoardServerInterface
 
             // The screen path updates filters under the lock and refreshes controls outside it, so
             // the UI dispatch never runs while the lock is held.
-            if ( ( source.ContextType == ActionSource.SourceType.Screen ) &&
+            if ( ( source.ContextType == ContextType.SCREEN ) &&
                 ( BoardContext.Current.DoesTheScreenExist( source.ID ) ) )
             {
                 lock ( lock2 )

@@ -4,8 +4,6 @@ using BoardServiceContract;
 using System.IO;
 using BoardSharedStructures;
 using BoardBaseClasses;
-using BoardClientObject;
-using BoardHttpHandler;
 
 namespace BoardServerInterface.ServerActions
 {

@@ -39,4 +39,11 @@ namespace BoardServerInterface.ServerActions
         /// </summary>
         IServerActionResponse ServerFunctionCall(string DbName);
     }   
+
+    /// <summary>
+    /// Marker interface for the input parameters of a Server Side Action
+    /// </summary>
+    public interface IInputParameters
+    {
+    }
 }

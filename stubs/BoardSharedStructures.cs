@@ -1,0 +1,945 @@
+// Stand-in for the BoardSharedStructures namespace of the product's other assemblies, which are not here.
+using System;
+using System.Globalization;
+using System.Windows;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.Serialization;
+using BoardBaseClasses;
+using BoardServerInterface.Security;
+using BoardSharedStructures.DBManagement;
+using BoardSharedStructures.Security.FolderEnum;
+using BoardUtilities;
+using BoardUtilities.Exceptions;
+using BoardUtilities.Globalization;
+using SearchOption = BoardSharedStructures.SearchOption;
+
+namespace BoardSharedStructures
+{
+    public interface IServerActionResponse
+    {
+    }
+
+    [Serializable]
+    public class ServerResponse : IServerActionResponse
+    {
+        public DataDictionary DD { get; set; }
+        public DbSecuritySettings DbSecuritySettings { get; set; }
+        public string MachineCookie { get; set; }
+    }
+
+    [Serializable]
+    public class ActionResponse : IServerActionResponse
+    {
+    }
+
+    [Serializable]
+    public class DbVerifyActionResponse : ActionResponse
+    {
+    }
+
+    [Serializable]
+    public class SelectResponse : ServerResponse
+    {
+        public ClientFilters ClientFilters { get; set; }
+        public ServerFilters ServerFilters { get; set; }
+        public static SelectResponse Create(UserSelection userSelection, string dbName, int entityIdx)
+        {
+            // The selection answered for one entity becomes the database's selection in new filters.
+            UserSelectionList list = new UserSelectionList();
+            if (userSelection != null)
+            {
+                userSelection.EntityIdx = entityIdx;
+                list.Items.Add(userSelection);
+            }
+            ClientFilters filters = new ClientFilters();
+            filters.Selections[dbName] = list;
+            return new SelectResponse { ClientFilters = filters, ServerFilters = new ServerFilters() };
+        }
+    }
+
+    [Serializable]
+    public class LayoutResponse : SelectResponse
+    {
+        public TimeSpan ServerExecutionTime { get; set; }
+        public ErrorCode ErrorCode { get; set; }
+    }
+
+    [Serializable]
+    public class ConnectResponse : ServerResponse
+    {
+        public string ServerCultureInfo { get; set; }
+        public bool IsBigBeng { get; set; }
+        public bool CrawlerStatus { get; set; }
+        public bool DenyLayout { get; set; }
+        public bool DenySelect { get; set; }
+        public bool DenyExportAndPrint { get; set; }
+        public bool DenyProcedureEditing { get; set; }
+        public bool IsBroadcastingEnabled { get; set; }
+        public bool IsAdmin { get; set; }
+        public List<string> AvailableDatabases { get; set; }
+        public BoardServerInterface.Security.LicenseType License { get; set; }
+        public string BackupDirectory { get; set; }
+        public string UserCapsuleLanguage { get; set; }
+        public bool BeamEnabled { get; set; }
+        public bool NexelEnabled { get; set; }
+        public bool BlockStatisticalFunctionsEnablingProp { get; set; }
+        public bool ClusteringEnabled { get; set; }
+        public string CorporateColors { get; set; }
+        public string ToolboxCustomization { get; set; }
+        public bool AllowCorporateIdentityDesign { get; set; }
+        public bool AllowValet { get; set; }
+        public GenericSerializableHashtable<string, BoardSharedStructures.Security.FolderEnum.FolderRight> FolderRights { get; set; }
+        public bool IsSecurityFolderProfileEnabled { get; set; }
+        public bool ForceNewPasswordAfterLogin { get; set; }
+        public List<string> OldPasswords { get; set; }
+        public bool ManagePassword { get; set; }
+    }
+
+    [Serializable]
+    public class ElementsResponse : IServerActionResponse
+    {
+        public List<Element> Elements { get; set; }
+        public int ArrayPosition { get; set; }
+    }
+
+    [Serializable]
+    public class ElementListServerResponse : ServerResponse
+    {
+        public List<Element> Elements { get; set; }
+        public int ArrayPosition { get; set; }
+    }
+
+    [Serializable]
+    public class NewElementIdxServerResponse : ServerResponse
+    {
+        public int NewElementIdx { get; set; }
+    }
+
+    [Serializable]
+    public class CellResponse : IServerActionResponse
+    {
+    }
+
+    [Serializable]
+    public class ParseFileResponse : IServerActionResponse
+    {
+    }
+
+    [Serializable]
+    public class CSVParseFileResponse
+    {
+    }
+
+    [Serializable]
+    public class DataReadSqlTablesResponse : IServerActionResponse
+    {
+    }
+
+    [Serializable]
+    public class UserSelectionList : IServerActionResponse
+    {
+        public List<UserSelection> Items { get; set; } = new List<UserSelection>();
+    }
+
+    [Serializable]
+    public class RulesXmlList : IServerActionResponse
+    {
+    }
+
+    [Serializable]
+    public class DataReadProtocols : IServerActionResponse
+    {
+    }
+
+    [Serializable]
+    public class ProtocolConnection : IServerActionResponse
+    {
+    }
+
+    [Serializable]
+    public class ClientRequest
+    {
+        public ClientRequest()
+        {
+        }
+        public static ClientRequest EmptyRequest
+        {
+            get { return CreateRequest(string.Empty); }
+        }
+        public static ClientRequest CreateRequest(string dbName)
+        {
+            return CreateRequest(dbName, string.Empty, false);
+        }
+        public static ClientRequest CreateRequest(string dbName, bool watchProgress)
+        {
+            return CreateRequest(dbName, string.Empty, watchProgress);
+        }
+        public static ClientRequest CreateRequest(string dbName, Guid screenId)
+        {
+            return ClientRequestWithFilters.CreateRequest(dbName, new ClientFilters(), screenId);
+        }
+        public static ClientRequest CreateRequest(string dbName, string taskDescription, bool watchProgress)
+        {
+            return CreateRequest(dbName, taskDescription, watchProgress, BoardContext.Current.GetCacheVersion(dbName));
+        }
+        public static ClientRequest CreateRequest(string dbName, string taskDescription, bool watchProgress, string cacheVersion)
+        {
+            ClientRequest request = new ClientRequest();
+            request.Fill(dbName, taskDescription, watchProgress, cacheVersion);
+            return request;
+        }
+        public string DbName { get; set; }
+        public Guid TaskID { get; set; }
+        public string TaskDescription { get; set; }
+        public bool WatchProgress { get; set; }
+        public string MachineCookie { get; set; }
+        public string InstanceUniqueID { get; set; }
+        public string CacheVersion { get; set; }
+        public string Username { get; set; }
+        public string Password { get; set; }
+
+        /// <summary>
+        /// Fills what every request carries: its database, a new task, and the session's cookie,
+        /// instance, user and cached dictionary version.
+        /// </summary>
+        internal void Fill(string dbName, string taskDescription, bool watchProgress, string cacheVersion)
+        {
+            DbName = dbName;
+            TaskID = Guid.NewGuid();
+            TaskDescription = taskDescription;
+            WatchProgress = watchProgress;
+            MachineCookie = BoardContext.Current.MachineCookie;
+            InstanceUniqueID = BoardContext.Current.InstanceUniqueID;
+            CacheVersion = cacheVersion;
+            Username = BoardContext.Current.GetCurrentUsername();
+        }
+    }
+
+    [Serializable]
+    public class ClientRequestWithFilters : ClientRequest
+    {
+        public ClientRequestWithFilters()
+        {
+        }
+        public static ClientRequestWithFilters CreateRequest(string dbName, ClientFilters filters)
+        {
+            return CreateRequest(dbName, filters, null, null, Guid.Empty);
+        }
+        public static ClientRequestWithFilters CreateRequest(string dbName, ClientFilters filters, Guid screenId)
+        {
+            return CreateRequest(dbName, filters, null, null, screenId);
+        }
+        public static ClientRequestWithFilters CreateRequest(string dbName, ClientFilters filters, string screenName, string capsulePath)
+        {
+            return CreateRequest(dbName, filters, screenName, capsulePath, Guid.Empty);
+        }
+        public static ClientRequestWithFilters CreateRequest(string dbName, ClientFilters filters, string screenName, string capsulePath, Guid screenId)
+        {
+            ClientRequestWithFilters request = CreateRequest(dbName, string.Empty, false, filters, BoardContext.Current.GetCacheVersion(dbName));
+            request.ScreenName = screenName;
+            request.CapsulePath = capsulePath;
+            request.ScreenID = screenId.ToString();
+            return request;
+        }
+        public static ClientRequestWithFilters CreateRequest(string dbName, string taskDescription, bool watchProgress, ClientFilters filters, string cacheVersion)
+        {
+            ClientRequestWithFilters request = new ClientRequestWithFilters();
+            request.Fill(dbName, taskDescription, watchProgress, cacheVersion);
+            request.ClientFilters = filters;
+            return request;
+        }
+        public ClientFilters ClientFilters { get; set; }
+        public string ScreenID { get; set; }
+        public bool IsNexelDesigner { get; set; }
+        public string ScreenName { get; set; }
+        public string CapsulePath { get; set; }
+    }
+
+    [Serializable]
+    public class ClientFilters
+    {
+        public ClientFilters()
+            : this(new GenericSerializableHashtable<string, UserSelectionList>(), new GenericSerializableHashtable<string, UserSelectionList>())
+        {
+        }
+        public ClientFilters(GenericSerializableHashtable<string, UserSelectionList> selections, GenericSerializableHashtable<string, UserSelectionList> pages)
+        {
+            Selections = selections;
+            Pages = pages;
+            ActiveCountSelection = new GenericSerializableHashtable<string, int>();
+        }
+        public GenericSerializableHashtable<string, UserSelectionList> Selections { get; set; }
+        public GenericSerializableHashtable<string, UserSelectionList> Pages { get; set; }
+        public bool IsInitialized
+        {
+            get { return Selections != null && Pages != null; }
+        }
+        public GenericSerializableHashtable<string, int> ActiveCountSelection { get; set; }
+    }
+
+    [Serializable]
+    public class ServerFilters
+    {
+    }
+
+    public static class ClientFiltersExtension
+    {
+        public static Tuple<ClientFilters, ServerFilters> PackFilters(this IEnumerable<LayoutResponse> responses)
+        {
+            throw new NotSupportedException("PackFilters: not written yet");
+        }
+    }
+
+    [Serializable]
+    public class UserSelection
+    {
+        public int EntityIdx { get; set; }
+        public List<UserSelectionItem> ElementsList { get; set; } = new List<UserSelectionItem>();
+    }
+
+    [Serializable]
+    public class UserSelectionItem
+    {
+        public int ElementIdx { get; set; }
+    }
+
+    [Serializable]
+    public class MasterSelection
+    {
+        public Guid MasterGuid { get; set; }
+    }
+
+    [Serializable]
+    public class CoreLayout
+    {
+        public string DatabaseName { get; set; }
+        public bool AutoAlignCubeVersions { get; set; }
+        public static CoreLayout ModifyLayoutForATOTuners(CoreLayout layout, IBoardToolboxControlWithLayout control)
+        {
+            throw new NotSupportedException("ModifyLayoutForATOTuners: not written yet");
+        }
+        public static CoreLayout ModifyLayoutForMasterSelection(Guid controlId, MasterSelection masterSelection, CoreLayout layout, string dbName, ClientFilters filters, bool flag)
+        {
+            throw new NotSupportedException("ModifyLayoutForMasterSelection: not written yet");
+        }
+    }
+
+    [Serializable]
+    public class ExecuteLayoutArgument
+    {
+        public ExecuteLayoutArgument(string dbName, Guid ownerScreen, CoreLayout layout, ClientFilters filters, MasterSelection masterSelection)
+        {
+            DBName = dbName;
+            OwnerScreen = ownerScreen;
+            Layout = layout;
+            Filters = filters;
+            MasterSelection = masterSelection;
+        }
+        public string DBName { get; set; }
+        public Guid OwnerScreen { get; set; }
+        public CoreLayout Layout { get; set; }
+        public ClientFilters Filters { get; set; }
+        public MasterSelection MasterSelection { get; set; }
+    }
+
+    [Serializable]
+    public class DataDictionary
+    {
+        public string CacheVersion { get; set; }
+        public GenericSerializableHashtable<int, Entity> Entities { get; set; } = new GenericSerializableHashtable<int, Entity>();
+        public GenericSerializableHashtable<string, Cube> Cubes { get; set; } = new GenericSerializableHashtable<string, Cube>();
+        public List<DB_Group> Groups { get; set; } = new List<DB_Group>();
+
+        [NonSerialized]
+        private Dictionary<string, ElementsResponse> m_CachedElements;
+
+        private static string CacheFile(string dbName)
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "BoardServerInterfaceCache");
+            Directory.CreateDirectory(folder);
+            return Path.Combine(folder, dbName + ".dd");
+        }
+
+        private Dictionary<string, ElementsResponse> CachedElements
+        {
+            get { return m_CachedElements ?? (m_CachedElements = new Dictionary<string, ElementsResponse>()); }
+        }
+
+        public void SaveInCache(string dbName)
+        {
+            File.WriteAllBytes(CacheFile(dbName), this.SerializeToBytes());
+        }
+        public void AssignEntityGroups()
+        {
+            foreach (Entity entity in Entities.Values)
+            {
+                entity.Groups = Groups.Where(g => g.EntityIdxs.Contains(entity.Idx)).Select(g => g.Name).ToList();
+            }
+        }
+        public void AssignCubesGroups()
+        {
+            foreach (Cube cube in Cubes.Values)
+            {
+                cube.Groups = Groups.Where(g => g.CubeNames.Contains(cube.Name)).Select(g => g.Name).ToList();
+            }
+        }
+        public static DataDictionary Deserialize(string dbName)
+        {
+            // Nothing cached, or a file that cannot be read, answers null.
+            string file = CacheFile(dbName);
+            try
+            {
+                return File.Exists(file) ? (DataDictionary)File.ReadAllBytes(file).DeserializeFromBytes() : null;
+            }
+            catch (SerializationException)
+            {
+                return null;
+            }
+        }
+        public bool HasCachedElements(string dbName, int entityIdx)
+        {
+            return CachedElements.ContainsKey(dbName + "|" + entityIdx);
+        }
+        public ElementsResponse GetCachedElements(string dbName, int entityIdx)
+        {
+            ElementsResponse elements;
+            CachedElements.TryGetValue(dbName + "|" + entityIdx, out elements);
+            return elements;
+        }
+        public void WriteCachedElements(ElementsResponse elements, string dbName, int entityIdx)
+        {
+            CachedElements[dbName + "|" + entityIdx] = elements;
+        }
+    }
+
+    [Serializable]
+    public class Entity : CoreEntity
+    {
+        public List<string> Groups { get; set; } = new List<string>();
+    }
+
+    [Serializable]
+    public class CoreEntity
+    {
+        public int Idx { get; set; }
+        public string Name { get; set; }
+        public bool Caching { get; set; }
+        public int MaxItemNr { get; set; }
+    }
+
+    [Serializable]
+    public class Element
+    {
+        public int Idx { get; set; }
+        public string Code { get; set; }
+        public string Description { get; set; }
+    }
+
+    [Serializable]
+    public class Cube
+    {
+        public string Name { get; set; }
+        public List<int> EntityIdxs { get; set; } = new List<int>();
+        public List<string> Groups { get; set; } = new List<string>();
+    }
+
+    [Serializable]
+    public class ATONewElement
+    {
+    }
+
+    [Serializable]
+    public class SpreadCellChangedClass
+    {
+    }
+
+    [Serializable]
+    public class RowFormat
+    {
+    }
+
+    [Serializable]
+    public class NormalizationPath
+    {
+    }
+
+    [Serializable]
+    public class Sparsity
+    {
+    }
+
+    [Serializable]
+    public class SparsityOperation
+    {
+    }
+
+    [Serializable]
+    public class CubeSize
+    {
+    }
+
+    public enum CubesLoadedPeriodsType
+    {
+        None
+    }
+
+    [Serializable]
+    public class CrawlerResult
+    {
+    }
+
+    public enum CrawlerSourceEnum
+    {
+        None
+    }
+
+    public enum CubeVersionsCreationMode
+    {
+        None
+    }
+
+    public enum DBActionEnum
+    {
+        None
+    }
+
+    public enum RamBoosterLevel
+    {
+        None
+    }
+
+    public enum SearchOption
+    {
+        Contains
+    }
+
+    public enum VarianceModeEnum
+    {
+        None
+    }
+
+    public enum ErrorCode
+    {
+        None
+    }
+
+    public enum ScreenType
+    {
+        LinkingPage
+    }
+
+    [Serializable]
+    public class DbSecuritySettings
+    {
+    }
+
+    [Serializable]
+    public class DataReadProtocol : IServerActionResponse
+    {
+    }
+
+    [Serializable]
+    public class AsciiDataReadProtocol : DataReadProtocol
+    {
+        public bool TheobaldConnector { get; set; }
+    }
+
+    [Serializable]
+    public class ODBCDataReadProtocol : DataReadProtocol
+    {
+    }
+
+    [Serializable]
+    public class ROLAPDataReadProtocol : DataReadProtocol
+    {
+    }
+
+    [Serializable]
+    public class DrillThroughDataReadProtocol : DataReadProtocol
+    {
+    }
+
+    [Serializable]
+    public class DataReaderFile
+    {
+    }
+
+    [Serializable]
+    public class TheobaldConnection
+    {
+    }
+
+    [Serializable]
+    public class SAPRepositoryMetadata
+    {
+    }
+
+    [Serializable]
+    public class SAPQueryMetaData
+    {
+    }
+
+    [Serializable]
+    public class BoardConnectorAdapter
+    {
+    }
+
+    [Serializable]
+    public class BoardConnectorConnection
+    {
+    }
+
+    [Serializable]
+    public class BoardConnectorQuery
+    {
+        public string Statement { get; set; }
+    }
+
+    [Serializable]
+    public class BoardConnectorField
+    {
+    }
+
+    [Serializable]
+    public class BoardConnectorTable
+    {
+    }
+
+    [Serializable]
+    public class BoardConnectorRepositoryMetadata
+    {
+    }
+
+    [Serializable]
+    public class BoardConnectorQueryMetaData
+    {
+    }
+
+    [Serializable]
+    public class BeamScenarioModel
+    {
+    }
+
+    [Serializable]
+    public class BeamClusteringModel
+    {
+    }
+
+    [Serializable]
+    public class NexelConfiguration
+    {
+        public string Name { get; set; }
+    }
+
+    [Serializable]
+    public class MailboxMessage
+    {
+        public Guid Id { get; set; }
+        public DateTime Date { get; set; }
+        public string Subject { get; set; }
+        public string Text { get; set; }
+    }
+
+    public class MessageComparer : IComparer<MailboxMessage>
+    {
+        public int Compare(MailboxMessage x, MailboxMessage y)
+        {
+            // Newest first, as a mailbox reads.
+            return y.Date.CompareTo(x.Date);
+        }
+    }
+
+    [Serializable]
+    public class BoardTaskInfo
+    {
+    }
+
+    [Serializable]
+    public class CapsuleTileProperties
+    {
+    }
+
+    [Serializable]
+    public class RenameDatabaseName
+    {
+    }
+
+    [Serializable]
+    public class FullSelectableDirectory
+    {
+    }
+
+    [Serializable]
+    public class CapsuleTreeRenderingInfo
+    {
+        public FullSelectableDirectory DeleteBoardCapsules()
+        {
+            throw new NotSupportedException("DeleteBoardCapsules: not written yet");
+        }
+    }
+
+    [Serializable]
+    public class HostDescription
+    {
+        public string Host { get; set; }
+        public int BasePort { get; set; }
+        public bool IsRemoteHost { get; set; }
+        public bool IsConnected { get; set; }
+        public bool ProvidesPassword { get; set; }
+        public string Username { get; set; }
+        public string GetPassword()
+        {
+            throw new NotSupportedException("GetPassword: not written yet");
+        }
+    }
+
+    [Serializable]
+    public class BLOBType
+    {
+    }
+
+    [Serializable]
+    public class BoardServerException : BoardUtilities.Exceptions.BoardException
+    {
+        public BoardServerException(ErrorCode errorCode)
+            : base(Localize.Me("The server answered with error " + errorCode))
+        {
+        }
+        protected BoardServerException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+    }
+
+    [Serializable]
+    public class BoardClientException : BoardUtilities.Exceptions.BoardException
+    {
+        public ExceptionTypeEnum Type { get; set; }
+        public BoardClientException(string message)
+            : base(message)
+        {
+        }
+        public BoardClientException(string message, ExceptionTypeEnum type)
+            : base(message)
+        {
+            Type = type;
+        }
+        internal BoardClientException(string message, Exception innerException)
+            : base(message, innerException)
+        {
+        }
+        protected BoardClientException(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+    }
+
+    public enum ExceptionTypeEnum
+    {
+        Critical,
+        MessageBox
+    }
+
+    public class BLOBFileInfo
+    {
+        public Stream Stream { get; set; }
+    }
+
+    public class BLOBFileWriteInfo
+    {
+        public BLOBType BlobType { get; set; }
+        public SpreadCellChangedClass Cell { get; set; }
+        public CoreLayout Layout { get; set; }
+        public Stream Stream { get; set; }
+        public ClientRequestWithFilters Request { get; set; }
+        public BLOBFileWriteInfo(ClientRequestWithFilters request, Stream stream, CoreLayout layout, SpreadCellChangedClass cell, BLOBType blobType)
+        {
+            Request = request;
+            Stream = stream;
+            Layout = layout;
+            Cell = cell;
+            BlobType = blobType;
+        }
+    }
+
+    public class BLOBFileRequest
+    {
+        public BLOBType BlobType { get; set; }
+        public string DbName { get; set; }
+        public BLOBFileRequest(string dbName, BLOBType blobType)
+        {
+            DbName = dbName;
+            BlobType = blobType;
+        }
+    }
+
+    public class BLOBFileNameRequest
+    {
+        public string FileName { get; set; }
+        public BLOBFileNameRequest(string fileName)
+        {
+            FileName = fileName;
+        }
+    }
+
+    public class DummyStreamInfo
+    {
+        public long Length { get; set; }
+        public Stream Stream { get; set; }
+        public DummyStreamInfo(Stream stream, long length)
+        {
+            Stream = stream;
+            Length = length;
+        }
+    }
+
+    public class CapsuleFileRequest
+    {
+        public string Path { get; set; }
+        public CapsuleFileRequest(string path)
+        {
+            Path = path;
+        }
+    }
+
+    public class CapsuleFileInfo
+    {
+        public bool Overwrite { get; set; }
+        public long Length { get; set; }
+        public string Path { get; set; }
+        public CapsuleFileInfo(Stream stream, string path, long length, bool overwrite)
+        {
+            Stream = stream;
+            Path = path;
+            Length = length;
+            Overwrite = overwrite;
+        }
+        public Stream Stream { get; set; }
+    }
+
+    public class ScreenFileRequest
+    {
+        public string InstanceUniqueID { get; set; }
+        public Guid ScreenGuid { get; set; }
+        public string CapsulePath { get; set; }
+        public ScreenFileRequest(string capsulePath, Guid screenGuid, string instanceUniqueID)
+        {
+            CapsulePath = capsulePath;
+            ScreenGuid = screenGuid;
+            InstanceUniqueID = instanceUniqueID;
+        }
+    }
+
+    public class ScreenFileInfo
+    {
+        public long Length { get; set; }
+        public Guid ScreenGuid { get; set; }
+        public string CapsulePath { get; set; }
+        public ScreenFileInfo(Stream stream, string capsulePath, Guid screenGuid, long length)
+        {
+            Stream = stream;
+            CapsulePath = capsulePath;
+            ScreenGuid = screenGuid;
+            Length = length;
+        }
+        public Stream Stream { get; set; }
+        public DateTime DeserializeDateTime { get; set; }
+    }
+
+    public class MediaFileRequest
+    {
+        public Guid Guid { get; set; }
+        public string CapsulePath { get; set; }
+        public MediaFileRequest(string capsulePath, Guid guid)
+        {
+            CapsulePath = capsulePath;
+            Guid = guid;
+        }
+    }
+
+    public class MediaFileInfo
+    {
+        public long Length { get; set; }
+        public Guid Guid { get; set; }
+        public string CapsulePath { get; set; }
+        public MediaFileInfo(Stream stream, string capsulePath, Guid guid, long length)
+        {
+            Stream = stream;
+            CapsulePath = capsulePath;
+            Guid = guid;
+            Length = length;
+        }
+        public Stream Stream { get; set; }
+    }
+
+    public class DatabaseFileRequest
+    {
+        public List<string> Files { get; set; }
+        public string DbName { get; set; }
+        public DatabaseFileRequest(string dbName, List<string> files)
+        {
+            DbName = dbName;
+            Files = files;
+        }
+    }
+
+    public class DatabaseFileInfo
+    {
+        public long Length { get; set; }
+        public string DbName { get; set; }
+        public DatabaseFileInfo(string dbName, Stream stream, long length, List<string> moreActions)
+        {
+            DbName = dbName;
+            Stream = stream;
+            Length = length;
+            MoreActions = moreActions;
+        }
+        public Stream Stream { get; set; }
+        public List<string> MoreActions { get; set; }
+    }
+
+    public class BeamFileRequest
+    {
+        public BeamFileType FileType { get; set; }
+        public string ScenarioName { get; set; }
+        public string DbName { get; set; }
+        public BeamFileRequest(string dbName, string scenarioName, BeamFileType fileType)
+        {
+            DbName = dbName;
+            ScenarioName = scenarioName;
+            FileType = fileType;
+        }
+    }
+
+    public enum BeamFileType
+    {
+        Excel,
+        Image
+    }
+
+    public class ExcelFileRequest
+    {
+        public ClientRequest Request { get; set; }
+        public ExcelFileRequest(ClientRequest request)
+        {
+            Request = request;
+        }
+    }
+
+    public class GlobalizationDictionaryRequest
+    {
+        public DateTime LastUpdateDateTime { get; set; }
+        public string Language { get; set; }
+        public GlobalizationDictionaryRequest(string language, DateTime lastUpdateDateTime)
+        {
+            Language = language;
+            LastUpdateDateTime = lastUpdateDateTime;
+        }
+    }
+
+    public class GlobalizationDictionaryFileInfo
+    {
+    }
+}

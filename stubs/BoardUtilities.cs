@@ -1,0 +1,222 @@
+// Stand-in for the BoardUtilities namespace of the product's other assemblies, which are not here.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using System.Runtime.Serialization;
+using BoardCapsuleManager;
+using BoardSharedStructures;
+using Procedures;
+
+namespace BoardUtilities
+{
+    [Serializable]
+    public class GenericSerializableHashtable<TKey, TValue> : Dictionary<TKey, TValue>, IServerActionResponse
+    {
+        public GenericSerializableHashtable()
+        {
+        }
+        protected GenericSerializableHashtable(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+        public GenericSerializableHashtable<TKey, TValue> Clone()
+        {
+            GenericSerializableHashtable<TKey, TValue> copy = new GenericSerializableHashtable<TKey, TValue>();
+            foreach (KeyValuePair<TKey, TValue> pair in this)
+            {
+                copy.Add(pair.Key, pair.Value);
+            }
+            return copy;
+        }
+        public TKey GetKey(TValue value)
+        {
+            // The first key holding the value; the default key (Guid.Empty, null) when none does.
+            foreach (KeyValuePair<TKey, TValue> pair in this)
+            {
+                if (EqualityComparer<TValue>.Default.Equals(pair.Value, value))
+                {
+                    return pair.Key;
+                }
+            }
+            return default(TKey);
+        }
+    }
+
+    [Serializable]
+    public class GenericSerializableHashtableFast<TKey, TValue> : Dictionary<TKey, TValue>
+    {
+        protected GenericSerializableHashtableFast(SerializationInfo info, StreamingContext context)
+            : base(info, context)
+        {
+        }
+    }
+
+    [Serializable]
+    public class TypedPair<TFirst, TSecond>
+    {
+        public TypedPair(TFirst first, TSecond second)
+        {
+            First = first;
+            Second = second;
+        }
+        public TFirst First { get; set; }
+        public TSecond Second { get; set; }
+    }
+
+    public enum PageSize
+    {
+        None
+    }
+
+    public enum DataReadProtocolType
+    {
+        None
+    }
+
+    public static class BoardDiagnostic
+    {
+        public static void TraceEnter([CallerMemberName] string name = "")
+        {
+            System.Diagnostics.Trace.WriteLine("Enter " + name);
+        }
+        public static void TraceExit([CallerMemberName] string name = "")
+        {
+            System.Diagnostics.Trace.WriteLine("Exit " + name);
+        }
+        public static void TraceDataDictionaryUpdate(string dbName, DataDictionary dd)
+        {
+            System.Diagnostics.Trace.WriteLine("Data dictionary of " + dbName + " updated to version " + dd.CacheVersion);
+        }
+    }
+
+    public static class ExceptionManagement
+    {
+        public static Exception PackServerException(this Exception exception)
+        {
+            return PackServerException(exception, null);
+        }
+        public static Exception PackServerException(this Exception exception, string message)
+        {
+            // A client exception is already in the shape callers handle; anything else is wrapped.
+            if (exception is BoardClientException && message == null)
+            {
+                return exception;
+            }
+            return new BoardClientException(message ?? exception.Message, exception);
+        }
+    }
+
+    public static class SerializationExtensions
+    {
+        public static byte[] SerializeToBytes(this object obj)
+        {
+            if (obj == null)
+            {
+                return null;
+            }
+            using (MemoryStream stream = new MemoryStream())
+            {
+                new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Serialize(stream, obj);
+                return stream.ToArray();
+            }
+        }
+        public static object DeserializeFromBytes(this byte[] bytes)
+        {
+            if (bytes == null)
+            {
+                return null;
+            }
+            using (MemoryStream stream = new MemoryStream(bytes))
+            {
+                return new System.Runtime.Serialization.Formatters.Binary.BinaryFormatter().Deserialize(stream);
+            }
+        }
+    }
+
+    public static class StreamExtensions
+    {
+        public static MemoryStream ToMemoryStream(this Stream stream)
+        {
+            MemoryStream copy = new MemoryStream();
+            stream.CopyTo(copy);
+            copy.Position = 0;
+            return copy;
+        }
+    }
+
+    public static class SerializationHelper
+    {
+        public static BoardCapsuleManager.Capsule DeserializeCapsuleFromStream(MemoryStream stream)
+        {
+            throw new NotSupportedException("DeserializeCapsuleFromStream: not written yet");
+        }
+        public static Stream SerializeCapsuleToStream(BoardCapsuleManager.Capsule capsule)
+        {
+            throw new NotSupportedException("SerializeCapsuleToStream: not written yet");
+        }
+        public static Stream SerializeMediaFileToStream(string filePath)
+        {
+            throw new NotSupportedException("SerializeMediaFileToStream: not written yet");
+        }
+        public static void DeserializeMediaFileFromStream(Stream stream, Guid guid)
+        {
+            throw new NotSupportedException("DeserializeMediaFileFromStream: not written yet");
+        }
+        public static Procedures.Procedure DeserializeProcedureFromString(string procedure)
+        {
+            throw new NotSupportedException("DeserializeProcedureFromString: not written yet");
+        }
+    }
+
+    public static class Cloner
+    {
+        public static T Clone<T>(T source)
+        {
+            return (T)source.SerializeToBytes().DeserializeFromBytes();
+        }
+    }
+
+    public class BoardBackgroundWorker<TArgument, TResult>
+    {
+        public event EventHandler<BoardDoWorkEventArgs<TArgument, TResult>> DoWork;
+        public event EventHandler<BoardRunWorkerCompletedEventArgs<TResult>> RunWorkerCompleted;
+        public event EventHandler<BoardRunWorkerFailedEventArgs> RunWorkerFailed;
+        public void RunWorkerAsync(TArgument argument)
+        {
+            // DoWork runs on a pool thread; with no WPF dispatcher here, the completion events are raised
+            // on that thread right after it.
+            System.Threading.ThreadPool.QueueUserWorkItem(state =>
+            {
+                BoardDoWorkEventArgs<TArgument, TResult> work = new BoardDoWorkEventArgs<TArgument, TResult> { Argument = argument };
+                try
+                {
+                    DoWork?.Invoke(this, work);
+                }
+                catch (Exception e)
+                {
+                    RunWorkerFailed?.Invoke(this, new BoardRunWorkerFailedEventArgs { Error = e });
+                    return;
+                }
+                RunWorkerCompleted?.Invoke(this, new BoardRunWorkerCompletedEventArgs<TResult> { Result = work.Result });
+            });
+        }
+    }
+
+    public class BoardDoWorkEventArgs<TArgument, TResult> : EventArgs
+    {
+        public TArgument Argument { get; set; }
+        public TResult Result { get; set; }
+    }
+
+    public class BoardRunWorkerCompletedEventArgs<TResult> : EventArgs
+    {
+        public TResult Result { get; set; }
+    }
+
+    public class BoardRunWorkerFailedEventArgs : EventArgs
+    {
+        public Exception Error { get; set; }
+    }
+}

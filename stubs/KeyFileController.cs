@@ -1,0 +1,19 @@
+// Stand-in for the KeyFileController namespace of the product's other assemblies, which are not here.
+using System;
+
+namespace KeyFileController
+{
+    public enum LicenseEnum
+    {
+        GALARIA
+    }
+
+    public class ClientLicenseInfo
+    {
+        public LicenseEnum License { get; set; }
+        public bool MDBenabled { get; set; }
+        public bool RDBenabled { get; set; }
+        public bool MSOfficeForAll { get; set; }
+        public bool MobileForAll { get; set; }
+    }
+}
