@@ -27,7 +27,18 @@ namespace BoardCommunicationLayer
 
         public LayoutResponse NET_DataEntry(ClientRequestWithFilters request, CoreLayout coreLayout, Guid controlID, SpreadCellChangedClass[] cells, bool autoAlignCubeVersions, bool arg6, bool avoidSaving)
         {
-            throw new NotSupportedException("NET_DataEntry: not written yet");
+            lock (SyncRoot)
+            {
+                EngineDatabase db = Database(request);
+                if (!avoidSaving)
+                {
+                    foreach (SpreadCellChangedClass cell in cells)
+                    {
+                        db.CellsOf(cell.CubeName)[EngineDatabase.CellKey(cell.Coordinates)] = cell.NewValue;
+                    }
+                }
+                return Layout(db, coreLayout, request.ClientFilters);
+            }
         }
 
         public LayoutResponse NET_DataEntryCommitChanges(ClientRequestWithFilters request, CoreLayout coreLayout, Guid controlID, GenericSerializableHashtable<short, TypedPair<string, bool>> basedOnBlocks, bool autoAlignCubeVersions)
@@ -82,7 +93,10 @@ namespace BoardCommunicationLayer
 
         public LayoutResponse NET_LayoutToSpread(ClientRequestWithFilters request, CoreLayout coreLayout, Guid controlID)
         {
-            throw new NotSupportedException("NET_LayoutToSpread: not written yet");
+            lock (SyncRoot)
+            {
+                return Layout(Database(request), coreLayout, request.ClientFilters);
+            }
         }
 
         public bool NET_SaveColorCustomization(ClientRequest request, string colors)

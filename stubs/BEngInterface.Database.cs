@@ -1,6 +1,7 @@
 // Engine stand-in, Database family: the in-memory engine answering src/'s database calls.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using BoardCommunicationLayer;
 using BoardSharedStructures;
 using BoardSharedStructures.DBManagement;
@@ -11,6 +12,24 @@ namespace BoardCommunicationLayer
 {
     public partial class BEngInterface
     {
+        private static bool Matches(string text, SearchOption searchOption, string pattern, bool isRegex)
+        {
+            text = text ?? string.Empty;
+            if (isRegex)
+            {
+                return System.Text.RegularExpressions.Regex.IsMatch(text, pattern, System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+            }
+            switch (searchOption)
+            {
+                case SearchOption.StartsWith:
+                    return text.StartsWith(pattern, StringComparison.OrdinalIgnoreCase);
+                case SearchOption.Exact:
+                    return string.Equals(text, pattern, StringComparison.OrdinalIgnoreCase);
+                default:
+                    return text.IndexOf(pattern, StringComparison.OrdinalIgnoreCase) >= 0;
+            }
+        }
+
         public ServerResponse ATO_ElementDescritionSave(ClientRequest request, int entityIdx, int elementIdx, string description)
         {
             throw new NotSupportedException("ATO_ElementDescritionSave: not written yet");
@@ -68,7 +87,28 @@ namespace BoardCommunicationLayer
 
         public ServerResponse DTB_CubeDefine(ClientRequest request, Cube cube, CubeVersionsCreationMode cubeVersionsCreationMode, List<DB_Group> groupList, bool beamCalling, bool beamAutoComplete)
         {
-            throw new NotSupportedException("DTB_CubeDefine: not written yet");
+            lock (SyncRoot)
+            {
+                EngineDatabase db = Database(request);
+                Cube existing = db.FindCube(cube.Name);
+                if (existing != null)
+                {
+                    db.DD.Cubes.Remove(existing.Name);
+                }
+                db.DD.Cubes[cube.Name] = new Cube { Name = cube.Name, EntityIdxs = new List<int>(cube.EntityIdxs) };
+                // Empty collections (and a redefinition that changes the cube's entities) drop the cells.
+                if (existing == null || cubeVersionsCreationMode == CubeVersionsCreationMode.EmptyCollection
+                    || cubeVersionsCreationMode == CubeVersionsCreationMode.RemoveAllAndCreateOne
+                    || !existing.EntityIdxs.SequenceEqual(cube.EntityIdxs))
+                {
+                    db.Cells.Remove(cube.Name);
+                }
+                if (groupList != null)
+                {
+                    db.DD.Groups = groupList;
+                }
+                return db.ChangedResponse();
+            }
         }
 
         public ServerResponse DTB_CubeDefineVariances(ClientRequest request, Cube cube)
@@ -113,12 +153,57 @@ namespace BoardCommunicationLayer
 
         public ServerResponse DTB_EntitiesDefinitionSet(ClientRequest request, List<DB_Group> groupList, GenericSerializableHashtable<CoreEntity, DBActionEnum> entitiesChanged, int entitiesCutOff, bool entitiesBooster)
         {
-            throw new NotSupportedException("DTB_EntitiesDefinitionSet: not written yet");
+            lock (SyncRoot)
+            {
+                EngineDatabase db = Database(request);
+                foreach (KeyValuePair<CoreEntity, DBActionEnum> change in entitiesChanged)
+                {
+                    CoreEntity entity = change.Key;
+                    if (change.Value == DBActionEnum.Delete)
+                    {
+                        db.DD.Entities.Remove(entity.Idx);
+                        db.Elements.Remove(entity.Idx);
+                        continue;
+                    }
+                    // An added entity keeps a free Idx it asks for, or gets the next one.
+                    if (change.Value == DBActionEnum.Add && (entity.Idx <= 0 || db.DD.Entities.ContainsKey(entity.Idx)))
+                    {
+                        entity.Idx = db.DD.Entities.Count == 0 ? 1 : db.DD.Entities.Keys.Max() + 1;
+                    }
+                    db.DD.Entities[entity.Idx] = new Entity { Idx = entity.Idx, Name = entity.Name, Caching = entity.Caching, MaxItemNr = entity.MaxItemNr };
+                }
+                if (groupList != null)
+                {
+                    db.DD.Groups = groupList;
+                }
+                return db.ChangedResponse();
+            }
         }
 
         public ServerResponse DTB_EntityElementsSet(ClientRequest request, int entityIdx, List<TypedPair<Element, DBActionEnum>> elementsChanges)
         {
-            throw new NotSupportedException("DTB_EntityElementsSet: not written yet");
+            lock (SyncRoot)
+            {
+                EngineDatabase db = Database(request);
+                List<Element> elements = db.ElementsOf(entityIdx);
+                foreach (TypedPair<Element, DBActionEnum> change in elementsChanges)
+                {
+                    Element element = change.First;
+                    elements.RemoveAll(e => e.Idx == element.Idx && change.Second != DBActionEnum.Add);
+                    if (change.Second == DBActionEnum.Delete)
+                    {
+                        continue;
+                    }
+                    // An added element keeps a free Idx it asks for, or gets the next one.
+                    if (change.Second == DBActionEnum.Add && (element.Idx <= 0 || elements.Any(e => e.Idx == element.Idx)))
+                    {
+                        element.Idx = elements.Count == 0 ? 1 : elements.Max(e => e.Idx) + 1;
+                    }
+                    elements.Add(new Element { Idx = element.Idx, Code = element.Code, Description = element.Description });
+                }
+                elements.Sort((a, b) => a.Idx.CompareTo(b.Idx));
+                return db.ChangedResponse();
+            }
         }
 
         public ServerResponse DTB_EntityRowsFormatDelete(ClientRequest request, int entityIdx, string styleName)
@@ -183,7 +268,17 @@ namespace BoardCommunicationLayer
 
         public DB_Name DTB_OpenByName(ClientRequest request)
         {
-            throw new NotSupportedException("DTB_OpenByName: not written yet");
+            lock (SyncRoot)
+            {
+                // The dictionary travels only when the client's cached version differs.
+                EngineDatabase db = Database(request);
+                DB_Name response = new DB_Name { DbSecuritySettings = db.Store<DbSecuritySettings>("security") };
+                if (request.CacheVersion != db.DD.CacheVersion)
+                {
+                    response.DD = Cloner.Clone(db.DD);
+                }
+                return response;
+            }
         }
 
         public ServerResponse DTB_RelationDefine(ClientRequest request, int lessEntityIdx, List<int> moreEntitiesIdx)
@@ -283,12 +378,29 @@ namespace BoardCommunicationLayer
 
         public Element NET_ElementByIdx(ClientRequest request, int entityIdx, int elementIdx)
         {
-            throw new NotSupportedException("NET_ElementByIdx: not written yet");
+            lock (SyncRoot)
+            {
+                return Database(request).ElementsOf(entityIdx).FirstOrDefault(e => e.Idx == elementIdx);
+            }
         }
 
         public ElementListServerResponse NET_EntityElements(ClientRequestWithFilters request, int entityIdx, int startIndex, int rowsNeeded, SearchOption searchOption, string searchPattern, bool isRegex, bool returnInactiveElements)
         {
-            throw new NotSupportedException("NET_EntityElements: not written yet");
+            lock (SyncRoot)
+            {
+                IEnumerable<Element> elements = Database(request).ElementsOf(entityIdx);
+                if (!string.IsNullOrEmpty(searchPattern))
+                {
+                    elements = elements.Where(e => Matches(e.Code, searchOption, searchPattern, isRegex) || Matches(e.Description, searchOption, searchPattern, isRegex));
+                }
+                // RowsNeeded 0 asks for every row from StartIndex on.
+                elements = elements.Skip(startIndex);
+                if (rowsNeeded > 0)
+                {
+                    elements = elements.Take(rowsNeeded);
+                }
+                return new ElementListServerResponse { Elements = elements.ToList(), ArrayPosition = startIndex };
+            }
         }
     }
 

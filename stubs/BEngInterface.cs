@@ -86,6 +86,54 @@ namespace BoardCommunicationLayer
                 return (T)store;
             }
         }
+
+        /// <summary>
+        /// The elements of an entity that the filters keep: the selection of that entity in the
+        /// database's filters, or every element when the entity has no selection.
+        /// </summary>
+        internal static List<Element> SelectedElements(EngineDatabase db, int entityIdx, ClientFilters filters)
+        {
+            List<Element> elements = db.ElementsOf(entityIdx);
+            UserSelectionList list;
+            if (filters == null || filters.Selections == null || !filters.Selections.TryGetValue(db.Name, out list) || list == null)
+            {
+                return elements.ToList();
+            }
+            UserSelection selection = list.Items.LastOrDefault(s => s.EntityIdx == entityIdx);
+            if (selection == null)
+            {
+                return elements.ToList();
+            }
+            HashSet<int> kept = new HashSet<int>(selection.ElementsList.Select(i => i.ElementIdx));
+            return elements.Where(e => kept.Contains(e.Idx)).ToList();
+        }
+
+        /// <summary>
+        /// Computes a layout: one row per selected element of its row entity, one value per block,
+        /// each the sum of that block's cube cells for the element. A block on an unknown cube, or a
+        /// cube not dimensioned by the row entity, answers an error code and no rows.
+        /// </summary>
+        internal static LayoutResponse Layout(EngineDatabase db, CoreLayout layout, ClientFilters filters)
+        {
+            LayoutResponse response = new LayoutResponse { ClientFilters = filters ?? new ClientFilters(), ServerFilters = new ServerFilters() };
+            List<Cube> cubes = layout.Blocks.Select(b => db.FindCube(b.CubeName)).ToList();
+            if (cubes.Any(c => c == null || !c.EntityIdxs.Contains(layout.RowEntityIdx)))
+            {
+                response.ErrorCode = ErrorCode.UnknownCube;
+                return response;
+            }
+            foreach (Element element in SelectedElements(db, layout.RowEntityIdx, filters))
+            {
+                LayoutRow row = new LayoutRow { Element = element };
+                foreach (Cube cube in cubes)
+                {
+                    int position = cube.EntityIdxs.IndexOf(layout.RowEntityIdx);
+                    row.Values.Add(db.CellsOf(cube.Name).Where(c => EngineDatabase.Coordinates(c.Key)[position] == element.Idx).Sum(c => c.Value));
+                }
+                response.Rows.Add(row);
+            }
+            return response;
+        }
     }
 
     public partial class BEngStreamInterface

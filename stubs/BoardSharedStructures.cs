@@ -64,6 +64,7 @@ namespace BoardSharedStructures
     {
         public TimeSpan ServerExecutionTime { get; set; }
         public ErrorCode ErrorCode { get; set; }
+        public List<LayoutRow> Rows { get; set; } = new List<LayoutRow>();
     }
 
     [Serializable]
@@ -316,6 +317,8 @@ namespace BoardSharedStructures
     {
         public string DatabaseName { get; set; }
         public bool AutoAlignCubeVersions { get; set; }
+        public int RowEntityIdx { get; set; }
+        public List<LayoutBlock> Blocks { get; set; } = new List<LayoutBlock>();
         public static CoreLayout ModifyLayoutForATOTuners(CoreLayout layout, IBoardToolboxControlWithLayout control)
         {
             throw new NotSupportedException("ModifyLayoutForATOTuners: not written yet");
@@ -324,6 +327,19 @@ namespace BoardSharedStructures
         {
             throw new NotSupportedException("ModifyLayoutForMasterSelection: not written yet");
         }
+    }
+
+    [Serializable]
+    public class LayoutBlock
+    {
+        public string CubeName { get; set; }
+    }
+
+    [Serializable]
+    public class LayoutRow
+    {
+        public Element Element { get; set; }
+        public List<double> Values { get; set; } = new List<double>();
     }
 
     [Serializable]
@@ -453,6 +469,9 @@ namespace BoardSharedStructures
     [Serializable]
     public class SpreadCellChangedClass
     {
+        public string CubeName { get; set; }
+        public List<int> Coordinates { get; set; } = new List<int>();
+        public double NewValue { get; set; }
     }
 
     [Serializable]
@@ -497,12 +516,17 @@ namespace BoardSharedStructures
 
     public enum CubeVersionsCreationMode
     {
-        None
+        EmptyCollection,
+        RemoveAllAndCreateOne,
+        AlignToTimeRange,
+        DoNotAlignToTimeRange
     }
 
     public enum DBActionEnum
     {
-        None
+        Add,
+        Update,
+        Delete
     }
 
     public enum RamBoosterLevel
@@ -512,7 +536,9 @@ namespace BoardSharedStructures
 
     public enum SearchOption
     {
-        Contains
+        Contains,
+        StartsWith,
+        Exact
     }
 
     public enum VarianceModeEnum
@@ -522,7 +548,8 @@ namespace BoardSharedStructures
 
     public enum ErrorCode
     {
-        None
+        None,
+        UnknownCube
     }
 
     public enum ScreenType
