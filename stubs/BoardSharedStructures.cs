@@ -126,16 +126,21 @@ namespace BoardSharedStructures
     [Serializable]
     public class ParseFileResponse : IServerActionResponse
     {
+        public List<string> Lines { get; set; } = new List<string>();
     }
 
     [Serializable]
     public class CSVParseFileResponse
     {
+        public List<string> Headers { get; set; } = new List<string>();
+        public List<string[]> Rows { get; set; } = new List<string[]>();
+        public int TotalRows { get; set; }
     }
 
     [Serializable]
     public class DataReadSqlTablesResponse : IServerActionResponse
     {
+        public List<string> Tables { get; set; } = new List<string>();
     }
 
     [Serializable]
@@ -152,11 +157,18 @@ namespace BoardSharedStructures
     [Serializable]
     public class DataReadProtocols : IServerActionResponse
     {
+        /// <summary>
+        /// The protocols and the groups of each kind ("Ascii", "SAP", "BoardConnector", "ODBC", "DT", "ROLAP").
+        /// </summary>
+        public Dictionary<string, List<DataReadProtocol>> Protocols { get; set; } = new Dictionary<string, List<DataReadProtocol>>();
+        public Dictionary<string, List<DB_Group>> Groups { get; set; } = new Dictionary<string, List<DB_Group>>();
     }
 
     [Serializable]
     public class ProtocolConnection : IServerActionResponse
     {
+        public string Name { get; set; }
+        public string ConnectionString { get; set; }
     }
 
     [Serializable]
@@ -565,17 +577,30 @@ namespace BoardSharedStructures
     [Serializable]
     public class DataReadProtocol : IServerActionResponse
     {
+        public int Idx { get; set; }
+        public string Name { get; set; }
     }
 
     [Serializable]
     public class AsciiDataReadProtocol : DataReadProtocol
     {
         public bool TheobaldConnector { get; set; }
+        public string FilePath { get; set; }
+        public char Delimiter { get; set; }
+        public bool HasHeader { get; set; }
+        public string CubeName { get; set; }
+
+        /// <summary>
+        /// The entity each leading column names by element code; the column after them is the value.
+        /// </summary>
+        public List<int> EntityIdxs { get; set; } = new List<int>();
     }
 
     [Serializable]
     public class ODBCDataReadProtocol : DataReadProtocol
     {
+        public string Connection { get; set; }
+        public string Table { get; set; }
     }
 
     [Serializable]
@@ -591,21 +616,28 @@ namespace BoardSharedStructures
     [Serializable]
     public class DataReaderFile
     {
+        public string Name { get; set; }
+        public long Size { get; set; }
     }
 
     [Serializable]
     public class TheobaldConnection
     {
+        public string Name { get; set; }
+        public string Url { get; set; }
     }
 
     [Serializable]
     public class SAPRepositoryMetadata
     {
+        public List<string> Queries { get; set; } = new List<string>();
     }
 
     [Serializable]
     public class SAPQueryMetaData
     {
+        public string Query { get; set; }
+        public List<string> Fields { get; set; } = new List<string>();
     }
 
     [Serializable]
@@ -616,32 +648,45 @@ namespace BoardSharedStructures
     [Serializable]
     public class BoardConnectorConnection
     {
+        public string Name { get; set; }
     }
 
     [Serializable]
     public class BoardConnectorQuery
     {
+        public string Name { get; set; }
+
+        /// <summary>
+        /// "[select * | col, col from] table", on the tables of the connection.
+        /// </summary>
         public string Statement { get; set; }
+        public string Connection { get; set; }
     }
 
     [Serializable]
     public class BoardConnectorField
     {
+        public string Name { get; set; }
+        public string Type { get; set; }
     }
 
     [Serializable]
     public class BoardConnectorTable
     {
+        public string Name { get; set; }
     }
 
     [Serializable]
     public class BoardConnectorRepositoryMetadata
     {
+        public List<string> Queries { get; set; } = new List<string>();
     }
 
     [Serializable]
     public class BoardConnectorQueryMetaData
     {
+        public string Query { get; set; }
+        public List<string> Fields { get; set; } = new List<string>();
     }
 
     [Serializable]
