@@ -32,6 +32,15 @@ namespace BoardSharedStructures
     [Serializable]
     public class ActionResponse : IServerActionResponse
     {
+        /// <summary>
+        /// What ran, on what, and what it did.
+        /// </summary>
+        public string Message { get; set; }
+
+        /// <summary>
+        /// The filters a selection step answers.
+        /// </summary>
+        public ClientFilters ClientFilters { get; set; }
     }
 
     [Serializable]
@@ -507,11 +516,15 @@ namespace BoardSharedStructures
     [Serializable]
     public class CrawlerResult
     {
+        public string DbName { get; set; }
+        public string Name { get; set; }
     }
 
     public enum CrawlerSourceEnum
     {
-        None
+        Entity,
+        Cube,
+        Procedure
     }
 
     public enum CubeVersionsCreationMode
@@ -647,17 +660,30 @@ namespace BoardSharedStructures
     [Serializable]
     public class BeamScenarioModel
     {
+        public string Name { get; set; }
+        public string CubeName { get; set; }
+        public int EntityIdx { get; set; }
     }
 
     [Serializable]
     public class BeamClusteringModel
     {
+        public string Name { get; set; }
+        public string CubeName { get; set; }
+        public int EntityIdx { get; set; }
+        public int Clusters { get; set; }
     }
 
     [Serializable]
     public class NexelConfiguration
     {
         public string Name { get; set; }
+
+        /// <summary>
+        /// The layout written back: its last block is the target cube.
+        /// </summary>
+        public CoreLayout Layout { get; set; }
+        public ClientFilters Filters { get; set; }
     }
 
     [Serializable]
@@ -681,6 +707,11 @@ namespace BoardSharedStructures
     [Serializable]
     public class BoardTaskInfo
     {
+        public Guid TaskID { get; set; }
+        public string DbName { get; set; }
+        public string Description { get; set; }
+        public string ProcedureName { get; set; }
+        public string UserName { get; set; }
     }
 
     [Serializable]

@@ -72,7 +72,12 @@ namespace BoardUtilities
 
     public enum DataReadProtocolType
     {
-        None
+        Ascii,
+        SAP,
+        BoardConnector,
+        ODBC,
+        DT,
+        ROLAP
     }
 
     public static class BoardDiagnostic

@@ -7,8 +7,13 @@ using Procedures.Action;
 
 namespace Procedures
 {
+    [Serializable]
     public class ProcedureContext
     {
+        /// <summary>
+        /// Identifies a run: its checkpoint and its frozen state are kept by this id.
+        /// </summary>
+        public Guid Id { get; set; }
         public Dictionary<string, string> DataDictionaryVersions { get; set; }
         public ClientFilters Filters { get; set; }
         public Procedure Procedure { get; set; }
