@@ -400,7 +400,7 @@ namespace BoardServerInterface
                 }
             }
             ServerActions.SelectionAction selectionAction = new ServerActions.SelectionAction();
-            if (fullReset)
+            if (fullReset && !runAsAdmin)
             {
                 // The keys are copied into a list before the loop because assigning through the
                 // indexer while enumerating the live key collection would invalidate the
@@ -413,7 +413,7 @@ namespace BoardServerInterface
                 foreach (string key in keys)
                     context.Filters.Pages[key] = null;
             }
-            else
+            else if (!runAsAdmin)
             {
                 // Only this database's selection and page entries are cleared. Entries for other
                 // databases are left untouched, and a missing key is skipped rather than added.

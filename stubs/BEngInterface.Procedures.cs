@@ -433,16 +433,16 @@ namespace BoardCommunicationLayer
                 }
                 // Only text protocols read files.
                 AsciiDataReadProtocol ascii = protocolType == DataReadProtocolType.Ascii ? protocol as AsciiDataReadProtocol : null;
-                Cube cube = ascii == null ? null : db.FindCube(Member<string>(ascii, "CubeName"));
+                Cube cube = ascii == null ? null : db.FindCube(ascii.CubeName);
                 if (cube == null)
                 {
                     return Step(clientRequestWithFilters, procedureDescription, userName,
                         "Data Reader " + protocolType + " protocol " + protocolIdx + " of " + db.Name + ": no text protocol on a cube, nothing read");
                 }
-                string path = BatchFile(db, string.IsNullOrEmpty(fileName) ? Member<string>(ascii, "FilePath") : fileName);
+                string path = BatchFile(db, string.IsNullOrEmpty(fileName) ? ascii.FilePath : fileName);
                 int rejected;
-                List<string[]> rows = ReadRows(path, Member<char>(ascii, "Delimiter"), Member<bool>(ascii, "HasHeader"));
-                int written = LoadRows(db, cube, Member<List<int>>(ascii, "EntityIdxs"), rows, false, useFilters ? clientRequestWithFilters.ClientFilters : null, onErrorStop, out rejected);
+                List<string[]> rows = ReadRows(path, ascii.Delimiter, ascii.HasHeader);
+                int written = LoadRows(db, cube, ascii.EntityIdxs, rows, false, useFilters ? clientRequestWithFilters.ClientFilters : null, onErrorStop, out rejected);
                 return Step(clientRequestWithFilters, procedureDescription, userName,
                     "Data Reader protocol " + protocolIdx + " of " + db.Name + " from " + path + " into " + cube.Name + ": " + written + " line(s) read, " + rejected + " rejected");
             }
@@ -856,7 +856,7 @@ namespace BoardCommunicationLayer
         {
             lock (SyncRoot)
             {
-                return Directory.GetFiles(BatchFile(Database(request), string.Empty)).Select(f => new DataReaderFile()).ToList();
+                return Directory.GetFiles(BatchFile(Database(request), string.Empty)).Select(f => new DataReaderFile { Name = Path.GetFileName(f), Size = new FileInfo(f).Length }).ToList();
             }
         }
 
@@ -993,14 +993,6 @@ namespace BoardCommunicationLayer
         private static ProcedureContext ReadContext(string context)
         {
             return (ProcedureContext)Convert.FromBase64String(context).DeserializeFromBytes();
-        }
-
-        /// <summary>
-        /// A member of a text protocol, read by name: the Readers family declares them.
-        /// </summary>
-        private static T Member<T>(AsciiDataReadProtocol protocol, string name)
-        {
-            return (T)protocol.GetType().GetProperty(name).GetValue(protocol);
         }
 
         private Dictionary<string, string> CapsuleProcedures(string capsulePath)

@@ -257,10 +257,11 @@ namespace BoardServerInterface.Tests
             Assert.Equal(new[] { "R2" }, context.Filters.Selections.Keys);
             Assert.Empty(context.Filters.Pages);
 
-            // Administrator, full: src/ nulls both tables and then reads their keys (reported slip).
+            // Administrator, full: both tables are dropped.
             context = two();
-            Assert.Throws<NullReferenceException>(() => BSPI.ResetToAll(context, "R1", "P", "u", true, true));
+            BSPI.ResetToAll(context, "R1", "P", "u", true, true);
             Assert.Null(context.Filters.Selections);
+            Assert.Null(context.Filters.Pages);
         }
 
         [Fact]
@@ -280,8 +281,10 @@ namespace BoardServerInterface.Tests
             Assert.Equal(new double[] { 5, 0, 0, 0, 2 }, Totals(db, "Orders"));
 
             Assert.EndsWith("0 cell(s) moved", BSPI.Normalize(context, db, "P", "u", TestDatabase.Customer).Message);
-            // No text protocol is stored here (the Readers family keeps them): nothing is read.
-            Assert.EndsWith("nothing read", BSPI.DataRead(context, null, db, "P", "u", 1, DataReadProtocolType.Ascii, file, false, false, false).Message);
+            Assert.EndsWith("nothing read", BSPI.DataRead(context, null, db, "P", "u", 9, DataReadProtocolType.Ascii, file, false, false, false).Message);
+            File.WriteAllLines(file, new[] { "C2,P1,10", "C9,P1,1" });
+            int protocol = BSI.DataReader_SetTextProtocol(db, new AsciiDataReadProtocol { Delimiter = ',', CubeName = "Sales", EntityIdxs = { TestDatabase.Customer, TestDatabase.Product } }, null);
+            Assert.EndsWith("1 line(s) read, 1 rejected", BSPI.DataRead(context, null, db, "P", "u", protocol, DataReadProtocolType.Ascii, file, false, false, false).Message);
             Assert.Equal(new[] { TestDatabase.Customer }, BSPI.GetEntitiesByTree(context, db, "u", "P", TestDatabase.Customer));
             Assert.Null(BSPI.GetEntitiesByTree(context, null, "u", "P", TestDatabase.Customer));
 
