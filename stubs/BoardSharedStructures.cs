@@ -121,6 +121,7 @@ namespace BoardSharedStructures
     [Serializable]
     public class CellResponse : IServerActionResponse
     {
+        public double Value { get; set; }
     }
 
     [Serializable]
@@ -287,9 +288,19 @@ namespace BoardSharedStructures
 
     public static class ClientFiltersExtension
     {
+        /// <summary>
+        /// One set of filters from several responses: each database's selections and pages as the
+        /// last response carrying them gives them.
+        /// </summary>
         public static Tuple<ClientFilters, ServerFilters> PackFilters(this IEnumerable<LayoutResponse> responses)
         {
-            throw new NotSupportedException("PackFilters: not written yet");
+            ClientFilters packed = new ClientFilters();
+            foreach (ClientFilters filters in responses.Select(r => r.ClientFilters).Where(f => f != null && f.IsInitialized))
+            {
+                filters.Selections.ToList().ForEach(s => packed.Selections[s.Key] = s.Value);
+                filters.Pages.ToList().ForEach(p => packed.Pages[p.Key] = p.Value);
+            }
+            return Tuple.Create(packed, new ServerFilters());
         }
     }
 
@@ -319,13 +330,20 @@ namespace BoardSharedStructures
         public bool AutoAlignCubeVersions { get; set; }
         public int RowEntityIdx { get; set; }
         public List<LayoutBlock> Blocks { get; set; } = new List<LayoutBlock>();
+        /// <summary>
+        /// The layout as the control's tuners leave it: a control here carries no tuner, so it is unchanged.
+        /// </summary>
         public static CoreLayout ModifyLayoutForATOTuners(CoreLayout layout, IBoardToolboxControlWithLayout control)
         {
-            throw new NotSupportedException("ModifyLayoutForATOTuners: not written yet");
+            return layout;
         }
+        /// <summary>
+        /// The layout as the screen's master selection leaves it: a MasterSelection here names only
+        /// its master control and carries no selection to apply, so it is unchanged.
+        /// </summary>
         public static CoreLayout ModifyLayoutForMasterSelection(Guid controlId, MasterSelection masterSelection, CoreLayout layout, string dbName, ClientFilters filters, bool flag)
         {
-            throw new NotSupportedException("ModifyLayoutForMasterSelection: not written yet");
+            return layout;
         }
     }
 
@@ -725,6 +743,7 @@ namespace BoardSharedStructures
     [Serializable]
     public class BLOBType
     {
+        public string Name { get; set; }
     }
 
     [Serializable]
