@@ -218,11 +218,11 @@ namespace BoardServerInterface.Tests
         [Fact]
         public void SelectionStepsAnswerTheNewFilters()
         {
-            const string db = "SelectDb";
+            const string db = "SelectStepsDb";
             TestDatabase.Create(db, 1, 0, 0, 0, 5, 6);
             ProcedureContext context = Context(Customers(db, 1, 2));
             ActionResponse selection = BSPI.Selection(context, db, "P", "u", false);
-            Assert.Equal("Selection on SelectDb: Customer 2 of 3, Product 2 of 2", selection.Message);
+            Assert.Equal("Selection on SelectStepsDb: Customer 2 of 3, Product 2 of 2", selection.Message);
 
             Func<ActionResponse, IEnumerable<int>> selected = r => r.ClientFilters.Selections[db].Items.Single(s => s.EntityIdx == TestDatabase.Customer).ElementsList.Select(i => i.ElementIdx);
             Assert.Equal(new[] { 1, 3 }, selected(BSPI.SelectBasedOnCube(context, db, "P", "u", TestDatabase.Customer, "Sales", false, false)));
@@ -282,7 +282,7 @@ namespace BoardServerInterface.Tests
 
             Assert.EndsWith("0 cell(s) moved", BSPI.Normalize(context, db, "P", "u", TestDatabase.Customer).Message);
             Assert.EndsWith("nothing read", BSPI.DataRead(context, null, db, "P", "u", 9, DataReadProtocolType.Ascii, file, false, false, false).Message);
-            File.WriteAllLines(file, new[] { "C2,P1,10", "C9,P1,1" });
+            File.WriteAllLines(file, new[] { "C2,P1,10", "X9,P1,1" });
             int protocol = BSI.DataReader_SetTextProtocol(db, new AsciiDataReadProtocol { Delimiter = ',', CubeName = "Sales", EntityIdxs = { TestDatabase.Customer, TestDatabase.Product } }, null);
             Assert.EndsWith("1 line(s) read, 1 rejected", BSPI.DataRead(context, null, db, "P", "u", protocol, DataReadProtocolType.Ascii, file, false, false, false).Message);
             Assert.Equal(new[] { TestDatabase.Customer }, BSPI.GetEntitiesByTree(context, db, "u", "P", TestDatabase.Customer));
