@@ -21,6 +21,8 @@ namespace BoardSharedStructures.DBManagement
     [Serializable]
     public class DBManager_TimeProperties : BoardSharedStructures.IServerActionResponse
     {
+        public int FirstYear { get; set; }
+        public int LastYear { get; set; }
     }
 
     public enum DbManagerLockType

@@ -32,6 +32,7 @@ namespace BoardSharedStructures
     [Serializable]
     public class ActionResponse : IServerActionResponse
     {
+        public string Message { get; set; }
     }
 
     [Serializable]
@@ -147,6 +148,7 @@ namespace BoardSharedStructures
     [Serializable]
     public class RulesXmlList : IServerActionResponse
     {
+        public List<string> Rules { get; set; } = new List<string>();
     }
 
     [Serializable]
@@ -464,6 +466,9 @@ namespace BoardSharedStructures
     [Serializable]
     public class ATONewElement
     {
+        public int EntityIdx { get; set; }
+        public string Code { get; set; }
+        public string Description { get; set; }
     }
 
     [Serializable]
@@ -477,31 +482,44 @@ namespace BoardSharedStructures
     [Serializable]
     public class RowFormat
     {
+        public string Color { get; set; }
     }
 
+    /// <summary>
+    /// Normalizes a cube along one of its entities.
+    /// </summary>
     [Serializable]
     public class NormalizationPath
     {
+        public string CubeName { get; set; }
+        public int EntityIdx { get; set; }
     }
 
     [Serializable]
     public class Sparsity
     {
+        public string Name { get; set; }
+        public List<int> EntityIdxs { get; set; } = new List<int>();
     }
 
     [Serializable]
     public class SparsityOperation
     {
+        public DBActionEnum Action { get; set; }
+        public Sparsity Sparsity { get; set; }
     }
 
     [Serializable]
     public class CubeSize
     {
+        public string CubeName { get; set; }
+        public int Cells { get; set; }
     }
 
     public enum CubesLoadedPeriodsType
     {
-        None
+        None,
+        Loaded
     }
 
     [Serializable]
@@ -543,7 +561,9 @@ namespace BoardSharedStructures
 
     public enum VarianceModeEnum
     {
-        None
+        None,
+        Commit,
+        Rollback
     }
 
     public enum ErrorCode
