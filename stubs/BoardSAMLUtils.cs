@@ -6,5 +6,9 @@ namespace BoardSAMLUtils
     [Serializable]
     public class SAMLAuthenticationRequest
     {
+        /// <summary>
+        /// Where the sign-in request is sent.
+        /// </summary>
+        public string Url { get; set; }
     }
 }

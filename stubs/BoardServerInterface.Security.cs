@@ -5,11 +5,16 @@ namespace BoardServerInterface.Security
 {
     public enum LicenseType
     {
+        None,
         BEngOnly
     }
 
     [Serializable]
     public class UserStat
     {
+        /// <summary>
+        /// When the user last changed the password; DateTime.MinValue when never.
+        /// </summary>
+        public DateTime LastPasswordChange { get; set; }
     }
 }

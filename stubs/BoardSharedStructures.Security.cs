@@ -1,11 +1,14 @@
 // Stand-in for the BoardSharedStructures.Security namespace of the product's other assemblies, which are not here.
 using System;
+using BoardServerInterface.Security;
+using BoardUtilities;
 
 namespace BoardSharedStructures.Security
 {
     [Serializable]
     public class BoardAuthenticationObject
     {
+        public string PasswordHash { get; set; }
     }
 
     [Serializable]
@@ -26,5 +29,9 @@ namespace BoardSharedStructures.Security
     [Serializable]
     public class GetAvailableLicensesResponse
     {
+        /// <summary>
+        /// The licences still available, by type.
+        /// </summary>
+        public GenericSerializableHashtable<LicenseType, int> Available { get; set; } = new GenericSerializableHashtable<LicenseType, int>();
     }
 }

@@ -554,12 +554,17 @@ namespace BoardSharedStructures
 
     public enum ScreenType
     {
+        Standard,
         LinkingPage
     }
 
     [Serializable]
     public class DbSecuritySettings
     {
+        /// <summary>
+        /// The database's security profiles, by name.
+        /// </summary>
+        public GenericSerializableHashtable<string, BoardSharedStructures.Security.BoardDbProfile> Profiles { get; set; } = new GenericSerializableHashtable<string, BoardSharedStructures.Security.BoardDbProfile>();
     }
 
     [Serializable]
@@ -686,24 +691,70 @@ namespace BoardSharedStructures
     [Serializable]
     public class CapsuleTileProperties
     {
+        public string Title { get; set; }
     }
 
     [Serializable]
     public class RenameDatabaseName
     {
+        public string OldName { get; set; }
+        public string NewName { get; set; }
     }
 
+    /// <summary>
+    /// A directory of the capsule tree: its subdirectories and the paths of its capsules.
+    /// </summary>
     [Serializable]
     public class FullSelectableDirectory
     {
+        public string Name { get; set; }
+        public string Path { get; set; }
+        public List<FullSelectableDirectory> Directories { get; set; } = new List<FullSelectableDirectory>();
+        public List<string> Capsules { get; set; } = new List<string>();
     }
 
+    /// <summary>
+    /// The capsule tree as the server sends it: the paths of its directories and of its capsules.
+    /// </summary>
     [Serializable]
     public class CapsuleTreeRenderingInfo
     {
+        public List<string> Directories { get; set; } = new List<string>();
+        public List<string> Capsules { get; set; } = new List<string>();
+
+        /// <summary>
+        /// The tree of directories from the root "/": each path hangs under the directory its
+        /// parent path names (a directory named only in a longer path is made on the way).
+        /// </summary>
         public FullSelectableDirectory DeleteBoardCapsules()
         {
-            throw new NotSupportedException("DeleteBoardCapsules: not written yet");
+            FullSelectableDirectory root = new FullSelectableDirectory { Name = string.Empty, Path = "/" };
+            foreach (string path in Directories)
+            {
+                DirectoryOf(root, path);
+            }
+            foreach (string path in Capsules)
+            {
+                DirectoryOf(root, path.Substring(0, Math.Max(path.LastIndexOf('/'), 0))).Capsules.Add(path);
+            }
+            return root;
+        }
+
+        private static FullSelectableDirectory DirectoryOf(FullSelectableDirectory root, string path)
+        {
+            FullSelectableDirectory directory = root;
+            foreach (string name in path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                string childPath = directory.Path.TrimEnd('/') + "/" + name;
+                FullSelectableDirectory child = directory.Directories.FirstOrDefault(d => string.Equals(d.Path, childPath, StringComparison.OrdinalIgnoreCase));
+                if (child == null)
+                {
+                    child = new FullSelectableDirectory { Name = name, Path = childPath };
+                    directory.Directories.Add(child);
+                }
+                directory = child;
+            }
+            return directory;
         }
     }
 
@@ -968,5 +1019,7 @@ namespace BoardSharedStructures
 
     public class GlobalizationDictionaryFileInfo
     {
+        public Stream Stream { get; set; }
+        public DateTime LastUpdateDateTime { get; set; }
     }
 }

@@ -47,6 +47,9 @@ namespace BoardUtilities
     [Serializable]
     public class GenericSerializableHashtableFast<TKey, TValue> : Dictionary<TKey, TValue>
     {
+        public GenericSerializableHashtableFast()
+        {
+        }
         protected GenericSerializableHashtableFast(SerializationInfo info, StreamingContext context)
             : base(info, context)
         {
@@ -148,21 +151,44 @@ namespace BoardUtilities
 
     public static class SerializationHelper
     {
+        /// <summary>
+        /// The folder of the client's media cache, under the temp folder.
+        /// </summary>
+        private static readonly string MediaCache = Path.Combine(Path.GetTempPath(), "MediaCache");
+
+        /// <summary>
+        /// The capsule the whole stream holds, whatever its position; null for an empty stream.
+        /// </summary>
         public static BoardCapsuleManager.Capsule DeserializeCapsuleFromStream(MemoryStream stream)
         {
-            throw new NotSupportedException("DeserializeCapsuleFromStream: not written yet");
+            return stream.Length == 0 ? null : (BoardCapsuleManager.Capsule)stream.ToArray().DeserializeFromBytes();
         }
         public static Stream SerializeCapsuleToStream(BoardCapsuleManager.Capsule capsule)
         {
-            throw new NotSupportedException("SerializeCapsuleToStream: not written yet");
+            return new MemoryStream(capsule.SerializeToBytes());
         }
+
+        /// <summary>
+        /// The file's name and bytes, serialized.
+        /// </summary>
         public static Stream SerializeMediaFileToStream(string filePath)
         {
-            throw new NotSupportedException("SerializeMediaFileToStream: not written yet");
+            return new MemoryStream(new TypedPair<string, byte[]>(Path.GetFileName(filePath), File.ReadAllBytes(filePath)).SerializeToBytes());
         }
+
+        /// <summary>
+        /// Writes the media file into the media cache as its guid with the file's extension; an
+        /// empty stream (no such media) writes nothing.
+        /// </summary>
         public static void DeserializeMediaFileFromStream(Stream stream, Guid guid)
         {
-            throw new NotSupportedException("DeserializeMediaFileFromStream: not written yet");
+            byte[] bytes = stream.ToMemoryStream().ToArray();
+            if (bytes.Length > 0)
+            {
+                TypedPair<string, byte[]> media = (TypedPair<string, byte[]>)bytes.DeserializeFromBytes();
+                Directory.CreateDirectory(MediaCache);
+                File.WriteAllBytes(Path.Combine(MediaCache, guid + Path.GetExtension(media.First)), media.Second);
+            }
         }
         public static Procedures.Procedure DeserializeProcedureFromString(string procedure)
         {

@@ -1,0 +1,261 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text;
+using BoardBaseClasses;
+using BoardCapsuleManager;
+using BoardCommunicationLayer;
+using BoardSharedStructures;
+using BoardUtilities;
+using Xunit;
+using BSI = BoardServerInterface.BoardServerInterface;
+
+namespace BoardServerInterface.Tests
+{
+    /// <summary>
+    /// Capsules, screens, media, database images, globalization dictionaries and server checks
+    /// (J28-J30, J33, J34), each path under its own directory.
+    /// </summary>
+    public class CapsulesTests
+    {
+        private static void InDesignMode(Action action)
+        {
+            BoardContext.Current.IsDesignMode = true;
+            try
+            {
+                action();
+            }
+            finally
+            {
+                BoardContext.Current.IsDesignMode = false;
+            }
+        }
+
+        private static void AsAnotherClient(Action action)
+        {
+            string instance = BoardContext.Current.InstanceUniqueID;
+            BoardContext.Current.InstanceUniqueID = Guid.NewGuid().ToString();
+            try
+            {
+                action();
+            }
+            finally
+            {
+                BoardContext.Current.InstanceUniqueID = instance;
+            }
+        }
+
+        [Fact]
+        public void CapsulesAreStoredRenamedLockedAndShownAsATree()
+        {
+            BSI.MakeDirectory("/J28/Empty");
+            BSI.SaveCapsule(new Capsule { Path = "/J28/Sales", Databases = { "Old", "Other" } });
+            Assert.Throws<BoardClientException>(() => BSI.SaveCapsule(new Capsule { Path = "/J28/Sales" }));
+            BSI.RenameCapsuleDatabases("/J28/Sales", new List<RenameDatabaseName> { new RenameDatabaseName { OldName = "Old", NewName = "New" } });
+            Assert.Equal(new[] { "New", "Other" }, BSI.GetCapsule("/J28/Sales").Databases);
+            Assert.Null(BSI.GetCapsule("/J28/Missing"));
+
+            BSI.SaveCapsuleTileProperties("/J28/Sales", new CapsuleTileProperties { Title = "Sales 2024" });
+            BSI.RenameCapsule("/J28/Sales", "/J28/Plan/Sales");
+            Assert.Equal("Sales 2024", BSI.GetCapsuleTileProperties("/J28/Plan/Sales").Title);
+
+            Assert.Equal(1, BSI.LockCapsule("/J28/Plan/Sales"));
+            Assert.Equal(2, BSI.LockCapsule("/J28/Plan/Sales"));
+            AsAnotherClient(() => Assert.Throws<BoardClientException>(() => BSI.LockCapsule("/J28/Plan/Sales")));
+            BSI.UnlockCapsule("/J28/Plan/Sales");
+            BSI.UnlockCapsule("/J28/Plan/Sales");
+            AsAnotherClient(() => Assert.Equal(1, BSI.LockCapsule("/J28/Plan/Sales")));
+            BSI.LockCapsuleProcedure("/J28/Plan/Sales", "Load", "Loads", DateTime.Now);
+            AsAnotherClient(() => Assert.Throws<BoardClientException>(() => BSI.LockCapsuleProcedure("/J28/Plan/Sales", "Load", "Loads", DateTime.Now)));
+            BSI.UnlockCapsuleProcedure("/J28/Plan/Sales", "Load", "Loads");
+
+            FullSelectableDirectory j28 = BSI.GetCapsulesTree().Directories.Single(d => d.Name == "J28");
+            Assert.Equal(new[] { "Empty", "Plan" }, j28.Directories.Select(d => d.Name));
+            Assert.Equal(new[] { "/J28/Plan/Sales" }, j28.Directories[1].Capsules);
+            Assert.Equal("/J28/Plan", BSI.GetFullCapsulesTree().Directories.Single(d => d.Name == "J28").Directories[1].Path);
+            Assert.Contains(BSI.GetCapsulesTreeIgnorePreferences().Directories, d => d.Name == "J28");
+            BoardContext.Current.AssignedLicenseType = Security.LicenseType.BEngOnly;
+            try
+            {
+                Assert.Contains(BSI.GetCapsulesTreeIgnorePreferences().Directories, d => d.Name == "J28");
+            }
+            finally
+            {
+                BoardContext.Current.AssignedLicenseType = Security.LicenseType.None;
+            }
+
+            j28 = BSI.RenameDirectory("/J28/Plan", "/J28/Budget").Directories.Single(d => d.Name == "J28");
+            Assert.Equal(new[] { "/J28/Budget/Sales" }, j28.Directories.Single(d => d.Name == "Budget").Capsules);
+            j28 = BSI.DeleteCapsule("/J28/Budget/Sales").Directories.Single(d => d.Name == "J28");
+            Assert.Equal(new[] { "Empty" }, j28.Directories.Select(d => d.Name));
+            Assert.DoesNotContain(BSI.DeleteDirectory("/J28").Directories, d => d.Name == "J28");
+        }
+
+        [Fact]
+        public void ScreensAreStoredWithTheirTimeAndLockedAgainstOlderCopies()
+        {
+            Guid screen = Guid.NewGuid();
+            BSI.SaveCapsule(new Capsule { Path = "/J29/Screens", ScreenList = new GenericSerializableHashtable<Guid, string> { { screen, "Main" } } });
+            InDesignMode(() => BSI.SaveScreen(screen, new MemoryStream(Encoding.UTF8.GetBytes("first")), "/J29/Screens"));
+            DateTime opened;
+            Assert.Equal("first", Encoding.UTF8.GetString(((MemoryStream)BSI.GetScreen("/J29/Screens", screen, out opened)).ToArray()));
+            Assert.Equal(opened, DateTime.Parse(BSI.GetScreenModifiedDate("/J29/Screens", screen), null, System.Globalization.DateTimeStyles.RoundtripKind));
+            Assert.Equal(5, new BoardServerService().GetScreenSize("/J29/Screens", "Main"));
+
+            BSI.LockScreen("/J29/Screens", screen, opened);
+            AsAnotherClient(() => Assert.Throws<BoardClientException>(() => BSI.LockScreen("/J29/Screens", screen, opened)));
+            BSI.UnlockScreen("/J29/Screens", screen);
+            BSI.CheckScreenHasNewVersion("/J29/Screens", screen, opened);
+            InDesignMode(() => BSI.SaveScreen(screen, new MemoryStream(Encoding.UTF8.GetBytes("second")), "/J29/Screens"));
+            Assert.Throws<BoardClientException>(() => BSI.CheckScreenHasNewVersion("/J29/Screens", screen, opened));
+            Assert.Throws<BoardClientException>(() => BSI.LockScreen("/J29/Screens", screen, opened));
+
+            InDesignMode(() => BSI.DeleteScreen("/J29/Screens", screen, ScreenType.Standard));
+            Assert.Equal(0, BSI.GetScreen("/J29/Screens", screen, out opened).Length);
+            Assert.Equal(string.Empty, BSI.GetScreenModifiedDate("/J29/Screens", screen));
+        }
+
+        [Fact]
+        public void MediaGoesFromAFileToTheServerAndIntoTheMediaCache()
+        {
+            Guid media = Guid.NewGuid();
+            string file = Path.Combine(Path.GetTempPath(), media + "-logo.png");
+            string cached = Path.Combine(Path.GetTempPath(), "MediaCache", media + ".png");
+            File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
+            try
+            {
+                BSI.SaveCapsule(new Capsule { Path = "/J29/Media" });
+                InDesignMode(() => BSI.AddMedia("/J29/Media", file, media));
+                BSI.GetMedia("/J29/Media", media);
+                Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(cached));
+
+                File.Delete(cached);
+                BSI.DeleteMedia("/J29/Media", media);
+                BSI.GetMedia("/J29/Media", media);
+                Assert.False(File.Exists(cached));
+            }
+            finally
+            {
+                File.Delete(file);
+                File.Delete(cached);
+            }
+        }
+
+        [Fact]
+        public void WriteGuardsOfScreensMediaAndCapsuleFiles()
+        {
+            Guid standard = Guid.NewGuid(), linking = Guid.NewGuid();
+            BoardContext.Current.Screens.Add(standard, new Screen { ScreenType = ScreenType.Standard });
+            BoardContext.Current.Screens.Add(linking, new Screen { ScreenType = ScreenType.LinkingPage });
+            string file = Path.GetTempFileName(), local = Path.GetTempFileName();
+            File.WriteAllText(file, "capsule file");
+            File.WriteAllText(local, "kept");
+            try
+            {
+                BSI.SaveCapsule(new Capsule { Path = "/Guards/Capsule" });
+                // User mode: only linking pages and forced media pass.
+                Assert.Throws<BoardClientException>(() => BSI.SaveScreen(standard, new MemoryStream(), "/Guards/Capsule"));
+                BSI.SaveScreen(linking, new MemoryStream(new byte[] { 7 }), "/Guards/Capsule");
+                Assert.Throws<BoardClientException>(() => BSI.DeleteScreen("/Guards/Capsule", linking, ScreenType.Standard));
+                BSI.DeleteScreen("/Guards/Capsule", linking, ScreenType.LinkingPage);
+                Assert.Throws<BoardClientException>(() => BSI.AddMedia("/Guards/Capsule", file, Guid.NewGuid()));
+                BSI.AddMedia("/Guards/Capsule", file, Guid.NewGuid(), true);
+                Assert.Throws<BoardClientException>(() => BSI.UploadCapsuleFile(file, "/Guards/File", true));
+                Assert.Throws<BoardClientException>(() => BSI.DownloadCapsuleFile("/Guards/Capsule", local));
+                Assert.Throws<BoardClientException>(() => BSI.CopyCapsuleFile("/Guards/Capsule", "/Guards/Copy"));
+                BSI.DeletePrintTemplate("/Guards/Capsule", Guid.NewGuid());
+
+                InDesignMode(() =>
+                {
+                    BSI.UploadCapsuleFile(file, "/Guards/File", false);
+                    BSI.CopyCapsuleFile("/Guards/File", "/Guards/Copy");
+                    string downloaded = local + ".copy";
+                    BSI.DownloadCapsuleFile("/Guards/Copy", downloaded);
+                    Assert.Equal("capsule file", File.ReadAllText(downloaded));
+                    File.Delete(downloaded);
+
+                    // An existing local file is left as it is, and the user is told.
+                    BSI.DownloadCapsuleFile("/Guards/Copy", local);
+                    Assert.Equal("kept", File.ReadAllText(local));
+                    Assert.Equal("The given file already exists.", BoardMessageBox.Shown.Last());
+                });
+
+                BoardContext.Current.IsFaultedState = true;
+                try
+                {
+                    Assert.Throws<BoardClientException>(() => BSI.DeletePrintTemplate("/Guards/Capsule", Guid.NewGuid()));
+                    Assert.Throws<BoardClientException>(() => BSI.AddMedia("/Guards/Capsule", file, Guid.NewGuid(), true));
+                    Assert.Throws<BoardClientException>(() => BSI.DeleteMedia("/Guards/Capsule", Guid.NewGuid()));
+                    InDesignMode(() => Assert.Throws<BoardClientException>(() => BSI.UploadCapsuleFile(file, "/Guards/Other", true)));
+                }
+                finally
+                {
+                    BoardContext.Current.IsFaultedState = false;
+                }
+            }
+            finally
+            {
+                BoardContext.Current.Screens.Remove(standard);
+                BoardContext.Current.Screens.Remove(linking);
+                File.Delete(file);
+                File.Delete(local);
+            }
+        }
+
+        [Fact]
+        public void DatabaseImageCarriesTheFilesAskedForIntoAnotherDatabase()
+        {
+            TestDatabase.Create("ImageSource", 1, 2, 3, 4, 5, 6);
+            TestDatabase.Create("ImageTarget", 9, 9);
+            new BoardServerService().CubeDefine("ImageTarget", new Cube { Name = "Stale", EntityIdxs = { TestDatabase.Customer } },
+                CubeVersionsCreationMode.DoNotAlignToTimeRange, null, false, false);
+            BSI.UpdateCells(Guid.Empty, new List<SpreadCellChangedClass> { new SpreadCellChangedClass { CubeName = "Stale", Coordinates = { 1 }, NewValue = 1 } },
+                TestDatabase.Layout("ImageTarget"), new ClientFilters(), null, null, null, false, false, Guid.Empty);
+            var files = BSI.TRPGetDbListOfFiles("ImageSource");
+            Assert.Contains("Dictionary", files.Keys);
+            Assert.True(files["Sales.cube"].First > 0);
+            Assert.Equal(files["Sales.cube"].Second, BSI.TRPGetDbListOfFiles("ImageSource")["Sales.cube"].Second);
+
+            var image = BSI.TRPDbImageGet("ImageSource", new List<string> { "Sales.cube", "Stale.cube" });
+            try
+            {
+                Assert.Equal(new[] { "Stale.cube" }, image.Item2);
+                BSI.TRPDbImageSet("ImageTarget", image.Item1, image.Item2);
+            }
+            finally
+            {
+                File.Delete(image.Item1);
+            }
+            Assert.Equal("Loaded Sales.cube into ImageTarget; removed Stale.cube", BSI.TRP_DbImageSetGetResult("ImageTarget"));
+            Assert.Null(BSI.TRP_DbImageSetGetResult("ImageTarget"));
+            Assert.DoesNotContain("Stale.cube", BSI.TRPGetDbListOfFiles("ImageTarget").Keys);
+            LayoutResponse layout = new BoardServerService().ExecuteLayout(TestDatabase.Layout("ImageTarget"), new ClientFilters(), null, Guid.Empty, null);
+            Assert.Equal(new[] { 3.0, 7, 11 }, layout.Rows.Select(r => r.Values[0]));
+
+            // The engine refuses an image of a database it does not have; the partial file goes.
+            string[] before = Directory.GetFiles(".");
+            Assert.Throws<BoardClientException>(() => BSI.TRPDbImageGet("NoSuchImageDatabase", null));
+            Assert.Equal(before, Directory.GetFiles("."));
+        }
+
+        [Fact]
+        public void GlobalizationDictionaryComesOnlyWhenNewer()
+        {
+            BEngStreamInterface.Current.AddGlobalizationDictionary("xx-Test", Encoding.UTF8.GetBytes("Save=Salva"));
+            GlobalizationDictionaryFileInfo newer = new BoardServerService().GetGlobalizationDictionary("xx-Test", DateTime.MinValue);
+            Assert.Equal("Save=Salva", new StreamReader(newer.Stream).ReadToEnd());
+            GlobalizationDictionaryFileInfo same = new BoardServerService().GetGlobalizationDictionary("xx-Test", newer.LastUpdateDateTime);
+            Assert.Equal(0, same.Stream.Length);
+            Assert.Equal(newer.LastUpdateDateTime, same.LastUpdateDateTime);
+        }
+
+        [Fact]
+        public void ServerAnswersPingAndBenchmarks()
+        {
+            Assert.True(BSI.Ping());
+            Assert.Matches(@"^\d+ dictionaries \(\d+ bytes\) copied in [\d.]+ ms$", BSI.ServerBenchmark());
+            Assert.True(BSI.NetworkBenchmark(64) >= TimeSpan.Zero);
+        }
+    }
+}
