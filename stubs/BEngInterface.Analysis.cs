@@ -45,6 +45,7 @@ namespace BoardCommunicationLayer
         {
             lock (SyncRoot)
             {
+                RegisterTask(request, procedureName, serverSideProcedureUserName);
                 return Layout(Database(request), coreLayout, request.ClientFilters);
             }
         }

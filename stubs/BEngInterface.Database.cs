@@ -905,11 +905,13 @@ namespace BoardCommunicationLayer
 
         public ActionResponse FLW_RelationsBottomUpAdjust(ClientRequest request, bool implicitRelsRequired, string procedureName, string serverSideProcedureName, int entityIdx)
         {
+            RegisterTask(request, procedureName, serverSideProcedureName);
             return AdjustRelations(request, "RelationsBottomUpAdjust", implicitRelsRequired, entityIdx, true);
         }
 
         public ActionResponse FLW_RelationsTopDownAdjust(ClientRequest request, bool implicitRelsRequired, string procedureName, string serverSideProcedureName, int entityIdx)
         {
+            RegisterTask(request, procedureName, serverSideProcedureName);
             return AdjustRelations(request, "RelationsTopDownAdjust", implicitRelsRequired, entityIdx, false);
         }
 
@@ -919,6 +921,7 @@ namespace BoardCommunicationLayer
             {
                 // Commit takes the cells as the new copy the variances compare with; Rollback puts
                 // the copy back into the cells.
+                RegisterTask(request, null, null);
                 EngineDatabase db = Database(request);
                 Dictionary<string, Dictionary<string, double>> variances = db.Store<Dictionary<string, Dictionary<string, double>>>("variances");
                 Dictionary<string, double> copy;

@@ -253,7 +253,7 @@ namespace BoardCommunicationLayer
             lock (SyncRoot)
             {
                 ValetBlend(request, ValetDetect(fileToLoad, encoding), cubeReplace);
-                return new ActionResponse();
+                return Step(request, null, null, "Valet detect and blend of " + fileToLoad + " into " + request.DbName);
             }
         }
 

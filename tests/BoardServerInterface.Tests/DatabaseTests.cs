@@ -112,6 +112,19 @@ namespace BoardServerInterface.Tests
         }
 
         [Fact]
+        public void ElementsBasedOnACubeFollowTheRetrievedListAndUnknownEntitiesGiveNone()
+        {
+            const string db = "BasedOnDb";
+            TestDatabase.Create(db, 1, 0, 0, 0, 5, 6);
+            var filters = new ClientFilters();
+            filters.Selections[db] = new UserSelectionList { Items = { new UserSelection { EntityIdx = Product, ElementsList = { new UserSelectionItem { ElementIdx = 2 } } } } };
+            Assert.Equal(new[] { 3 }, Service.GetElementsBasedOn(db, filters, Customer, "Sales", false).Select(e => e.Idx));
+            SelectResponse selected = Service.GetFiltersBasedOn(db, filters, Customer, "Sales", false);
+            Assert.Equal(new[] { 3 }, selected.ClientFilters.Selections[db].Items.Single(s => s.EntityIdx == Customer).ElementsList.Select(i => i.ElementIdx));
+            Assert.Empty(Service.GetElementsBasedOn(db, filters, 9, "Sales", false));
+        }
+
+        [Fact]
         public void RetrieveElementsRefusesUnknownEntitiesAndCachesCachingOnes()
         {
             const string db = "CachingDb";
