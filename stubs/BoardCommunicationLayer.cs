@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.ServiceModel;
+using System.ServiceModel.Description;
 using BoardSharedStructures;
 using BoardSharedStructures.DBManagement;
 using BoardUtilities;
@@ -10,9 +11,48 @@ namespace BoardCommunicationLayer
 {
     public static class RemoteChannelUtils<TChannel>
     {
+        /// <summary>
+        /// A factory for the contract's endpoint on the host: net.tcp://{Host}:{BasePort}/{contract
+        /// name}, timeout in seconds.
+        /// </summary>
         public static ChannelFactory<TChannel> GetWcfChannelFactory(HostDescription host, int timeout)
         {
-            throw new NotSupportedException("GetWcfChannelFactory: not written yet");
+            return new ChannelFactory<TChannel>(Binding(timeout), new EndpointAddress(Address(host)));
+        }
+
+        /// <summary>
+        /// Hosts a service of the contract where GetWcfChannelFactory looks for it: the tests and the
+        /// example serve the stand-in services this way. A client may leave its channels open (each
+        /// holds a session and, under Mono, a call), hence the high throttles.
+        /// </summary>
+        public static ServiceHost Open(TChannel service, HostDescription host)
+        {
+            ServiceHost serviceHost = new ServiceHost(service);
+            serviceHost.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentSessions = 1000, MaxConcurrentCalls = 1000 });
+            serviceHost.AddServiceEndpoint(typeof(TChannel), Binding(300), Address(host));
+            serviceHost.Open();
+            return serviceHost;
+        }
+
+        private static Uri Address(HostDescription host)
+        {
+            return new Uri(string.Format("net.tcp://{0}:{1}/{2}", host.Host, host.BasePort, typeof(TChannel).Name));
+        }
+
+        /// <summary>
+        /// No transport security, and quotas large enough for whole databases as byte[].
+        /// </summary>
+        private static NetTcpBinding Binding(int timeout)
+        {
+            NetTcpBinding binding = new NetTcpBinding(SecurityMode.None);
+            binding.MaxReceivedMessageSize = int.MaxValue;
+            binding.MaxBufferSize = int.MaxValue;
+            binding.ReaderQuotas.MaxArrayLength = int.MaxValue;
+            binding.ReaderQuotas.MaxStringContentLength = int.MaxValue;
+            binding.ReaderQuotas.MaxBytesPerRead = int.MaxValue;
+            binding.SendTimeout = TimeSpan.FromSeconds(timeout);
+            binding.ReceiveTimeout = TimeSpan.FromSeconds(timeout);
+            return binding;
         }
     }
 

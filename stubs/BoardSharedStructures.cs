@@ -716,9 +716,10 @@ namespace BoardSharedStructures
         public bool IsConnected { get; set; }
         public bool ProvidesPassword { get; set; }
         public string Username { get; set; }
+        public string Password { get; set; }
         public string GetPassword()
         {
-            throw new NotSupportedException("GetPassword: not written yet");
+            return Password;
         }
     }
 

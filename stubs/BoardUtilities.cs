@@ -164,9 +164,15 @@ namespace BoardUtilities
         {
             throw new NotSupportedException("DeserializeMediaFileFromStream: not written yet");
         }
+        /// <summary>
+        /// Reads a procedure saved as XML (XmlSerializer of Procedure).
+        /// </summary>
         public static Procedures.Procedure DeserializeProcedureFromString(string procedure)
         {
-            throw new NotSupportedException("DeserializeProcedureFromString: not written yet");
+            using (StringReader reader = new StringReader(procedure))
+            {
+                return (Procedures.Procedure)new System.Xml.Serialization.XmlSerializer(typeof(Procedures.Procedure)).Deserialize(reader);
+            }
         }
     }
 
