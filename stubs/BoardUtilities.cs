@@ -195,9 +195,15 @@ namespace BoardUtilities
                 File.WriteAllBytes(Path.Combine(MediaCache, guid + Path.GetExtension(media.First)), media.Second);
             }
         }
+        /// <summary>
+        /// Reads a procedure saved as XML (XmlSerializer of Procedure).
+        /// </summary>
         public static Procedures.Procedure DeserializeProcedureFromString(string procedure)
         {
-            throw new NotSupportedException("DeserializeProcedureFromString: not written yet");
+            using (StringReader reader = new StringReader(procedure))
+            {
+                return (Procedures.Procedure)new System.Xml.Serialization.XmlSerializer(typeof(Procedures.Procedure)).Deserialize(reader);
+            }
         }
     }
 
