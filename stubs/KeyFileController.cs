@@ -5,9 +5,14 @@ namespace KeyFileController
 {
     public enum LicenseEnum
     {
+        None,
         GALARIA
     }
 
+    /// <summary>
+    /// What the client's key file grants: no key file is read here, so a caller that has none
+    /// passes the default, no licence.
+    /// </summary>
     public class ClientLicenseInfo
     {
         public LicenseEnum License { get; set; }

@@ -180,13 +180,20 @@ namespace BoardServerInterface.Tests
                 Assert.Contains("Reader", client.GetDbProfiles(db).Keys);
                 client.CrawlerScan(db);
                 Assert.NotNull(client.CrawlerFind(db, "C1"));
-                client.ReportFailedProcedure(Guid.NewGuid(), "Monthly", "today", "DataRead", "failed");
-                Assert.NotNull(client.GetMessages());
-                client.DeleteMessage(Guid.NewGuid());
-                client.UpdateCheckpointProcedure(string.Empty);
-                client.DeleteCheckpointProcedure(Guid.NewGuid());
-                client.RunFrozenProcedure(string.Empty);
-                client.DeleteFrozenProcedure(Guid.NewGuid());
+                var context = new ProcedureContext { Id = Guid.NewGuid() };
+                client.ReportFailedProcedure(context.Id, "Monthly", "today", "DataRead", "failed");
+                Assert.Contains(client.GetMessages(), m => m.Id == context.Id);
+                client.DeleteMessage(context.Id);
+                Assert.DoesNotContain(client.GetMessages(), m => m.Id == context.Id);
+                string frozen = Convert.ToBase64String(context.SerializeToBytes());
+                client.UpdateCheckpointProcedure(frozen);
+                Assert.Equal(frozen, BSI.GetCheckpointProcedure(context.Id));
+                client.DeleteCheckpointProcedure(context.Id);
+                Assert.Null(BSI.GetCheckpointProcedure(context.Id));
+                client.RunFrozenProcedure(frozen);
+                Assert.Equal(frozen, BSI.GetFrozenProcedure(context.Id));
+                client.DeleteFrozenProcedure(context.Id);
+                Assert.Null(BSI.GetFrozenProcedure(context.Id));
 
                 // A connect answers the stored customizations (kept by the Analysis family).
                 BSI.SaveColorCustomization("#336699");
