@@ -59,16 +59,13 @@ namespace BoardCommunicationLayer
             lock (SyncRoot)
             {
                 EngineDatabase db = Database(request);
-                if (!avoidSaving)
+                if (avoidSaving)
                 {
-                    foreach (SpreadCellChangedClass cell in cells)
-                    {
-                        db.CellsOf(cell.CubeName)[EngineDatabase.CellKey(cell.Coordinates)] = cell.NewValue;
-                    }
+                    HeldCells(db, request.ScreenID, controlID).AddRange(Cloner.Clone(cells));
                 }
                 else
                 {
-                    HeldCells(db, request.ScreenID, controlID).AddRange(Cloner.Clone(cells));
+                    Write(db, cells);
                 }
                 return Layout(db, coreLayout, request.ClientFilters);
             }
@@ -104,7 +101,7 @@ namespace BoardCommunicationLayer
                         row["Cube"] = cube.Name;
                         for (int i = 0; i < cell.Key.Length; i++)
                         {
-                            row[db.DD.Entities[cube.EntityIdxs[i]].Name] = db.ElementsOf(cube.EntityIdxs[i]).First(e => e.Idx == cell.Key[i]).Code;
+                            row[db.DD.Entities[cube.EntityIdxs[i]].Name] = Code(db, cube.EntityIdxs[i], cell.Key[i]);
                         }
                         row["Value"] = cell.Value;
                         table.Rows.Add(row);
@@ -394,12 +391,6 @@ namespace BoardCommunicationLayer
             return new UserSelection { EntityIdx = entityIdx, ElementsList = elements.Select(e => new UserSelectionItem { ElementIdx = e.Idx }).ToList() };
         }
 
-        private static List<UserSelection> SelectionsOf(EngineDatabase db, ClientFilters filters)
-        {
-            UserSelectionList list;
-            return filters != null && filters.Selections != null && filters.Selections.TryGetValue(db.Name, out list) && list != null ? list.Items.ToList() : new List<UserSelection>();
-        }
-
         /// <summary>
         /// The answer of a selection: the request's filters with the database's selections replaced.
         /// </summary>
@@ -512,12 +503,17 @@ namespace BoardCommunicationLayer
         private static LayoutResponse CommitHeld(EngineDatabase db, ClientRequestWithFilters request, CoreLayout layout, Guid controlID)
         {
             List<SpreadCellChangedClass> cells = HeldCells(db, request.ScreenID, controlID);
+            Write(db, cells);
+            cells.Clear();
+            return Layout(db, layout, request.ClientFilters);
+        }
+
+        private static void Write(EngineDatabase db, IEnumerable<SpreadCellChangedClass> cells)
+        {
             foreach (SpreadCellChangedClass cell in cells)
             {
                 db.CellsOf(cell.CubeName)[EngineDatabase.CellKey(cell.Coordinates)] = cell.NewValue;
             }
-            db.Store<Dictionary<string, List<SpreadCellChangedClass>>>("dataEntries").Remove(request.ScreenID + "|" + controlID);
-            return Layout(db, layout, request.ClientFilters);
         }
     }
 

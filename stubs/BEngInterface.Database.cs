@@ -90,28 +90,6 @@ namespace BoardCommunicationLayer
         }
 
         /// <summary>
-        /// Takes or releases a lock; one held by another session (machine cookie and instance) is refused.
-        /// </summary>
-        private void Lock(ClientRequest request, string key, bool take)
-        {
-            lock (SyncRoot)
-            {
-                Dictionary<string, string> locks = Store<Dictionary<string, string>>("dbmanager locks");
-                string owner = request.MachineCookie + "|" + request.InstanceUniqueID;
-                string holder;
-                if (locks.TryGetValue(key, out holder) && holder != owner)
-                {
-                    throw new InvalidOperationException(key + " is locked by another session");
-                }
-                locks.Remove(key);
-                if (take)
-                {
-                    locks.Add(key, owner);
-                }
-            }
-        }
-
-        /// <summary>
         /// Drops the relation links whose less (bottom-up) or more (top-down) element no longer
         /// exists, on the relations of the entity (0: all); with implicit relations required,
         /// adds the relations that chains of relations imply, their links composed.
@@ -220,30 +198,28 @@ namespace BoardCommunicationLayer
 
         public List<string> DBM_GetQueryMessages(ClientRequest request)
         {
-            lock (SyncRoot)
-            {
-                return Store<List<string>>("rolap messages").ToList();
-            }
+            // No ROLAP source is connected here, so no query has left a message.
+            return new List<string>();
         }
 
         public void DBM_LockDBManager(ClientRequest request, string database, DbManagerLockType dbManagerLockType)
         {
-            Lock(request, "DB manager " + database + " " + dbManagerLockType, true);
+            Lock(request, "DB manager " + database + " " + dbManagerLockType);
         }
 
         public void DBM_LockDBProcedure(ClientRequest request, string database, string name)
         {
-            Lock(request, "Procedure " + database + " " + name, true);
+            Lock(request, "Procedure " + database + " " + name);
         }
 
         public void DBM_UnlockDBManager(ClientRequest request, string database, DbManagerLockType dbManagerLockType)
         {
-            Lock(request, "DB manager " + database + " " + dbManagerLockType, false);
+            Unlock(request, "DB manager " + database + " " + dbManagerLockType);
         }
 
         public void DBM_UnlockDBProcedure(ClientRequest request, string database, string name)
         {
-            Lock(request, "Procedure " + database + " " + name, false);
+            Unlock(request, "Procedure " + database + " " + name);
         }
 
         public bool DTB_CodeExists(ClientRequest request, int entityIdx, int elementIdx, string elementCode)
@@ -291,9 +267,7 @@ namespace BoardCommunicationLayer
                     cells.TryGetValue(key, out sum);
                     cells[key] = sum + cell.Value;
                 }
-                db.DD.Cubes.Remove(to.Name);
-                db.DD.Cubes[to.Name] = to;
-                db.Cells[to.Name] = cells;
+                db.Cells[DefineCube(db, to.Name, to.EntityIdxs).Name] = cells;
                 if (groupList != null)
                 {
                     db.DD.Groups = groupList;
@@ -307,18 +281,11 @@ namespace BoardCommunicationLayer
             lock (SyncRoot)
             {
                 EngineDatabase db = Database(request);
-                Cube existing = db.FindCube(cube.Name);
-                if (existing != null)
-                {
-                    db.DD.Cubes.Remove(existing.Name);
-                }
-                db.DD.Cubes[cube.Name] = new Cube { Name = cube.Name, EntityIdxs = new List<int>(cube.EntityIdxs) };
                 // Empty collections (and a redefinition that changes the cube's entities) drop the cells.
-                if (existing == null || cubeVersionsCreationMode == CubeVersionsCreationMode.EmptyCollection
-                    || cubeVersionsCreationMode == CubeVersionsCreationMode.RemoveAllAndCreateOne
-                    || !existing.EntityIdxs.SequenceEqual(cube.EntityIdxs))
+                Cube defined = DefineCube(db, cube.Name, new List<int>(cube.EntityIdxs));
+                if (cubeVersionsCreationMode == CubeVersionsCreationMode.EmptyCollection || cubeVersionsCreationMode == CubeVersionsCreationMode.RemoveAllAndCreateOne)
                 {
-                    db.Cells.Remove(cube.Name);
+                    db.Cells.Remove(defined.Name);
                 }
                 if (groupList != null)
                 {
@@ -557,10 +524,9 @@ namespace BoardCommunicationLayer
         {
             lock (SyncRoot)
             {
-                // The layout is kept under the block's ID; its cubes must exist.
+                // An expression may only name cubes that exist.
                 EngineDatabase db = Database(request);
                 coreLayout.Blocks.ForEach(b => KnownCube(db, b.CubeName));
-                db.Store<Dictionary<Guid, CoreLayout>>("expressions")[blockID] = Cloner.Clone(coreLayout);
                 return new ServerResponse();
             }
         }
@@ -905,14 +871,20 @@ namespace BoardCommunicationLayer
 
         public ActionResponse FLW_RelationsBottomUpAdjust(ClientRequest request, bool implicitRelsRequired, string procedureName, string serverSideProcedureName, int entityIdx)
         {
-            RegisterTask(request, procedureName, serverSideProcedureName);
-            return AdjustRelations(request, "RelationsBottomUpAdjust", implicitRelsRequired, entityIdx, true);
+            lock (SyncRoot)
+            {
+                RegisterTask(request, procedureName, serverSideProcedureName);
+                return AdjustRelations(request, "RelationsBottomUpAdjust", implicitRelsRequired, entityIdx, true);
+            }
         }
 
         public ActionResponse FLW_RelationsTopDownAdjust(ClientRequest request, bool implicitRelsRequired, string procedureName, string serverSideProcedureName, int entityIdx)
         {
-            RegisterTask(request, procedureName, serverSideProcedureName);
-            return AdjustRelations(request, "RelationsTopDownAdjust", implicitRelsRequired, entityIdx, false);
+            lock (SyncRoot)
+            {
+                RegisterTask(request, procedureName, serverSideProcedureName);
+                return AdjustRelations(request, "RelationsTopDownAdjust", implicitRelsRequired, entityIdx, false);
+            }
         }
 
         public ActionResponse FLW_VariationsReset(ClientRequest request, string cubeName, VarianceModeEnum variance)

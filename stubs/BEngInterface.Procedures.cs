@@ -1137,12 +1137,8 @@ namespace BoardCommunicationLayer
         /// </summary>
         private static List<string> CellsIn(EngineDatabase db, Cube cube, ClientFilters filters)
         {
-            if (filters == null)
-            {
-                return db.CellsOf(cube.Name).Keys.ToList();
-            }
-            List<HashSet<int>> kept = cube.EntityIdxs.Select(e => new HashSet<int>(SelectedElements(db, e, filters).Select(x => x.Idx))).ToList();
-            return db.CellsOf(cube.Name).Keys.Where(k => EngineDatabase.Coordinates(k).Select((idx, i) => kept[i].Contains(idx)).All(b => b)).ToList();
+            return CellsKept(db, cube, cube.EntityIdxs.Select(e => filters == null ? null : KeptIdxs(db, e, filters)).ToList())
+                .Select(c => EngineDatabase.CellKey(c.Key)).ToList();
         }
 
         private static List<string> CubeLines(EngineDatabase db, Cube cube, ClientFilters filters, string delimiter, bool floatingPoint)

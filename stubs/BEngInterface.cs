@@ -93,19 +93,18 @@ namespace BoardCommunicationLayer
         /// </summary>
         internal static List<Element> SelectedElements(EngineDatabase db, int entityIdx, ClientFilters filters)
         {
-            List<Element> elements = db.ElementsOf(entityIdx);
+            UserSelection selection = SelectionsOf(db, filters).LastOrDefault(s => s.EntityIdx == entityIdx);
+            HashSet<int> kept = selection == null ? null : new HashSet<int>(selection.ElementsList.Select(i => i.ElementIdx));
+            return db.ElementsOf(entityIdx).Where(e => kept == null || kept.Contains(e.Idx)).ToList();
+        }
+
+        /// <summary>
+        /// The database's selections in the filters (a copy of the list), none without filters.
+        /// </summary>
+        internal static List<UserSelection> SelectionsOf(EngineDatabase db, ClientFilters filters)
+        {
             UserSelectionList list;
-            if (filters == null || filters.Selections == null || !filters.Selections.TryGetValue(db.Name, out list) || list == null)
-            {
-                return elements.ToList();
-            }
-            UserSelection selection = list.Items.LastOrDefault(s => s.EntityIdx == entityIdx);
-            if (selection == null)
-            {
-                return elements.ToList();
-            }
-            HashSet<int> kept = new HashSet<int>(selection.ElementsList.Select(i => i.ElementIdx));
-            return elements.Where(e => kept.Contains(e.Idx)).ToList();
+            return filters != null && filters.Selections != null && filters.Selections.TryGetValue(db.Name, out list) && list != null ? list.Items.ToList() : new List<UserSelection>();
         }
 
         /// <summary>

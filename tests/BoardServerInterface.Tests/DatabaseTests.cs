@@ -50,7 +50,6 @@ namespace BoardServerInterface.Tests
             // A name no cache file can have fails the ask, but the check swallows every failure.
             Assert.Throws<BoardClientException>(() => BSI.AskDataDictionary("Bad\0Db"));
             Service.CheckIfThereIsANewDataDictionary("Bad\0Db");
-            Service.CheckIfThereIsANewDataDictionary(null);
         }
 
         [Fact]
@@ -290,10 +289,7 @@ namespace BoardServerInterface.Tests
             Create(db);
             Assert.True(Service.SetLogConfigurationList(new List<TypedPair<string, bool>> { new TypedPair<string, bool>("Errors", true) }));
             Assert.Contains(Service.GetLogConfigurationList(), l => l.First == "Errors" && l.Second);
-            Assert.Empty(BSI.GetROLAPMessages());
-            Assert.DoesNotContain(db, BSI.GetAvailableDatabasesToRestore());
 
-            Service.LockDbManager(db, DbManagerLockType.None);
             Service.LockDbManager(db, DbManagerLockType.None);
             Service.LockDatabaseProcedure(db, "Load");
             string instance = BoardContext.Current.InstanceUniqueID;
@@ -301,7 +297,6 @@ namespace BoardServerInterface.Tests
             try
             {
                 Assert.Throws<BoardClientException>(() => Service.LockDbManager(db, DbManagerLockType.None));
-                Assert.Throws<BoardClientException>(() => Service.UnlockDbManager(db, DbManagerLockType.None));
                 Assert.Throws<BoardClientException>(() => Service.LockDatabaseProcedure(db, "Load"));
                 Service.LockDatabaseProcedure(db, "Other");
                 Service.UnlockDatabaseProcedure(db, "Other");

@@ -204,6 +204,7 @@ namespace BoardServerInterface.Tests
             TestDatabase.Create(db, 1, 2, 3, 4, 5, 6);
             ProcedureContext context = Context(Customers(db, 1));
             BSPI.BackupDatabase(context, db, "P", "u", "f1", 7);
+            Assert.Contains(Path.Combine("f1", db), BSI.GetAvailableDatabasesToRestore());
             BSPI.ClearCubes(context, null, db, "P", "u", new List<string> { "Sales" }, false);
             Assert.EndsWith("nothing restored", BSPI.RestoreDatabase(context, db, "P", "u", "f2").Message);
             BSPI.RestoreDatabase(context, db, "P", "u", "f1");
