@@ -31,7 +31,7 @@ namespace BoardCommunicationLayer
                 return new ConnectResponse
                 {
                     MachineCookie = cookie,
-                    AvailableDatabases = DatabaseNames.Where(n => n.Length > 0).ToList(),
+                    AvailableDatabases = CRW_GetDbList(request),
                     ServerCultureInfo = (culture ?? CultureInfo.InvariantCulture).Name,
                     CorporateColors = colors,
                     ToolboxCustomization = toolbox,

@@ -101,20 +101,7 @@ namespace BoardCommunicationLayer
             {
                 EngineDatabase db = Database(clientRequestWithFilters);
                 Cube cube = db.FindCube(cubeName);
-                int dropped = 0;
-                if (cube != null)
-                {
-                    Dictionary<string, double> cells = db.CellsOf(cube.Name);
-                    foreach (string key in cells.Keys.ToList())
-                    {
-                        int[] coordinates = EngineDatabase.Coordinates(key);
-                        if (cube.EntityIdxs.Where((e, i) => !db.ElementsOf(e).Any(x => x.Idx == coordinates[i])).Any())
-                        {
-                            cells.Remove(key);
-                            dropped++;
-                        }
-                    }
-                }
+                int dropped = cube == null ? 0 : AlignCells(db, cube);
                 return Step(clientRequestWithFilters, procedureDescription, userName, "Align cube " + cubeName + " of " + db.Name + ": " + dropped + " cell(s) dropped");
             }
         }
@@ -713,18 +700,7 @@ namespace BoardCommunicationLayer
                 {
                     filters.Selections[db.Name] = list = new UserSelectionList();
                 }
-                UserSelection selection = new UserSelection { EntityIdx = entityIdx };
-                Cube cube = db.FindCube(cubeName);
-                if (cube != null && cube.EntityIdxs.Contains(entityIdx))
-                {
-                    if (!keepMode)
-                    {
-                        list.Items.RemoveAll(s => s.EntityIdx == entityIdx);
-                    }
-                    int position = cube.EntityIdxs.IndexOf(entityIdx);
-                    selection.ElementsList = CellsIn(db, cube, filters).Where(k => db.CellsOf(cube.Name)[k] != 0).Select(k => EngineDatabase.Coordinates(k)[position])
-                        .Distinct().OrderBy(i => i).Select(i => new UserSelectionItem { ElementIdx = i }).ToList();
-                }
+                UserSelection selection = NET_GetElementsBasedOn(clientRequestWithFilters, entityIdx, cubeName, keepMode);
                 list.Items.RemoveAll(s => s.EntityIdx == entityIdx);
                 list.Items.Add(selection);
                 return Step(clientRequestWithFilters, procedureDescription, userName, "Select based on cube " + cubeName + " of " + db.Name + ": " + SelectionText(db, filters),
@@ -1075,8 +1051,7 @@ namespace BoardCommunicationLayer
         /// </summary>
         private static List<string[]> ReadRows(string path, char delimiter, bool hasHeader)
         {
-            string[] lines = File.Exists(path) ? File.ReadAllLines(path) : new string[0];
-            return lines.Skip(hasHeader ? 1 : 0).Where(l => l.Length > 0).Select(l => l.Split(delimiter)).ToList();
+            return File.Exists(path) ? ReadRows(path, delimiter, null).Skip(hasHeader ? 1 : 0).ToList() : new List<string[]>();
         }
 
         private static void DeleteIf(bool delete, string path)

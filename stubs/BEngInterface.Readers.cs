@@ -193,18 +193,11 @@ namespace BoardCommunicationLayer
             EngineDatabase db = Database(request);
             List<string[]> rows = ReadRows(Path.Combine(ValetFolder, valet.FileName), valet.Delimiter, valet.Encoding).Skip(1).ToList();
             List<int> textColumns = Enumerable.Range(0, valet.Columns.Count).Where(i => !valet.NumberColumns.Contains(valet.Columns[i])).ToList();
-            List<int> entityIdxs = textColumns.Select(i => ValetEntity(db, valet.Columns[i])).ToList();
+            List<int> entityIdxs = textColumns.Select(i => EntityNamed(db, valet.Columns[i]).Idx).ToList();
             foreach (string cubeName in valet.NumberColumns)
             {
-                Cube cube = db.FindCube(cubeName);
-                if (cube == null || !cube.EntityIdxs.SequenceEqual(entityIdxs))
-                {
-                    // A new cube, or one dimensioned otherwise, starts empty.
-                    db.DD.Cubes.Remove(cube?.Name ?? cubeName);
-                    db.DD.Cubes[cubeName] = new Cube { Name = cubeName, EntityIdxs = new List<int>(entityIdxs) };
-                    db.Cells.Remove(cubeName);
-                }
-                Dictionary<string, double> cells = db.CellsOf(cubeName);
+                // A new cube, or one dimensioned otherwise, starts empty.
+                Dictionary<string, double> cells = db.CellsOf(DefineCube(db, cubeName, new List<int>(entityIdxs)).Name);
                 if (replace)
                 {
                     cells.Clear();
@@ -212,36 +205,13 @@ namespace BoardCommunicationLayer
                 int column = valet.Columns.IndexOf(cubeName);
                 foreach (string[] row in rows)
                 {
-                    string key = EngineDatabase.CellKey(textColumns.Select((c, i) => ValetElement(db, entityIdxs[i], row[c])));
+                    string key = EngineDatabase.CellKey(textColumns.Select((c, i) => ElementCoded(db, entityIdxs[i], row[c]).Idx));
                     double value;
                     cells.TryGetValue(key, out value);
                     cells[key] = value + double.Parse(row[column], CultureInfo.InvariantCulture);
                 }
             }
             return db.ChangedResponse();
-        }
-
-        private static int ValetEntity(EngineDatabase db, string name)
-        {
-            Entity entity = db.DD.Entities.Values.FirstOrDefault(e => string.Equals(e.Name, name, StringComparison.OrdinalIgnoreCase));
-            if (entity == null)
-            {
-                entity = new Entity { Idx = db.DD.Entities.Count == 0 ? 1 : db.DD.Entities.Keys.Max() + 1, Name = name };
-                db.DD.Entities.Add(entity.Idx, entity);
-            }
-            return entity.Idx;
-        }
-
-        private static int ValetElement(EngineDatabase db, int entityIdx, string code)
-        {
-            List<Element> elements = db.ElementsOf(entityIdx);
-            Element element = elements.FirstOrDefault(e => e.Code == code);
-            if (element == null)
-            {
-                element = new Element { Idx = elements.Count == 0 ? 1 : elements.Max(e => e.Idx) + 1, Code = code, Description = code };
-                elements.Add(element);
-            }
-            return element.Idx;
         }
 
         /// <summary>

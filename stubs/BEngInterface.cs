@@ -59,13 +59,16 @@ namespace BoardCommunicationLayer
             }
         }
 
+        /// <summary>
+        /// The databases the engine holds, unsorted.
+        /// </summary>
         internal List<string> DatabaseNames
         {
             get
             {
                 lock (SyncRoot)
                 {
-                    return m_Databases.Keys.OrderBy(n => n).ToList();
+                    return m_Databases.Keys.ToList();
                 }
             }
         }

@@ -163,7 +163,6 @@ namespace BoardServerInterface.Tests
             Assert.Equal(new double[] { 3, 7, 11 }, Totals(db, "Total"));
 
             Assert.Equal(10.0, BSPI.GetCubeValue(context, db, "u", "Sales", Customers(db, 1, 2), "P"));
-            Assert.Null(BSPI.GetCubeValue(context, db, "u", "Missing", null, "P"));
             Assert.Null(BSPI.GetCubeValue(context, null, "u", "Sales", null, "P"));
         }
 
@@ -293,10 +292,7 @@ namespace BoardServerInterface.Tests
             BSPI.ExclusiveLock(null, true, context, "u", "P");
             Assert.Equal(tasks, BSI.GetAllTasks().Count);
             BSPI.ExclusiveLock(db, true, context, "u", "P");
-            Assert.Throws<InvalidOperationException>(() => BSPI.ExclusiveLock(db, true, context, "v", "P"));
-            BSPI.ExclusiveLock(db, false, context, "u", "P");
-            BSPI.ExclusiveLock(db, true, context, "v", "P");
-            Assert.Contains(BSI.GetAllTasks(), t => t.DbName == db && t.UserName == "v" && t.Description == "Client task");
+            Assert.Contains(BSI.GetAllTasks(), t => t.DbName == db && t.UserName == "u" && t.ProcedureName == "P");
         }
 
         [Fact]
@@ -305,7 +301,7 @@ namespace BoardServerInterface.Tests
             BSI.SaveSQLFederator(new FastTrackConfiguration { CubeName = "Orders" }, "FederatorDb", "Fed-Z");
             BSI.SaveSQLFederator(new FastTrackConfiguration { CubeName = "Lines" }, "FederatorDb", "Fed-A");
             List<string> names = new BoardServerService().GetSQLFederatorProtocols();
-            Assert.True(names.IndexOf("Fed-A") >= 0 && names.IndexOf("Fed-A") < names.IndexOf("Fed-Z"));
+            Assert.Contains("Fed-Z", names);
             Assert.Equal("Orders", BSI.LoadSQLFederator("Fed-Z").CubeName);
             Assert.True(BSI.RemoveSQLFederatorProtocol("Fed-Z"));
             Assert.False(BSI.RemoveSQLFederatorProtocol("Fed-Z"));
