@@ -25,8 +25,8 @@ namespace BoardCommunicationLayer
         /// </summary>
         internal CapsuleFile CapsuleAt(string path)
         {
-            CapsuleFile file;
-            if (path == null || !CapsuleTree.Files.TryGetValue(path, out file))
+            CapsuleFile file = FindCapsule(path);
+            if (file == null)
             {
                 throw new InvalidOperationException("There is no capsule file " + path);
             }
@@ -34,13 +34,22 @@ namespace BoardCommunicationLayer
         }
 
         /// <summary>
+        /// The capsule file at the path; null when there is none.
+        /// </summary>
+        internal CapsuleFile FindCapsule(string path)
+        {
+            CapsuleFile file;
+            return path != null && CapsuleTree.Files.TryGetValue(path, out file) ? file : null;
+        }
+
+        /// <summary>
         /// The stored screen (its stream and modified time), or null.
         /// </summary>
         internal TypedPair<byte[], DateTime> ScreenAt(string capsulePath, Guid screenGuid)
         {
-            CapsuleFile file;
+            CapsuleFile file = FindCapsule(capsulePath);
             TypedPair<byte[], DateTime> screen = null;
-            if (capsulePath != null && CapsuleTree.Files.TryGetValue(capsulePath, out file))
+            if (file != null)
             {
                 file.Screens.TryGetValue(screenGuid, out screen);
             }
@@ -224,8 +233,8 @@ namespace BoardCommunicationLayer
         {
             lock (SyncRoot)
             {
-                CapsuleFile file;
-                return path != null && CapsuleTree.Files.TryGetValue(path, out file) ? Cloner.Clone(file.Tile) : null;
+                CapsuleFile file = FindCapsule(path);
+                return file == null ? null : Cloner.Clone(file.Tile);
             }
         }
 
@@ -437,8 +446,8 @@ namespace BoardCommunicationLayer
         {
             lock (Engine.SyncRoot)
             {
-                CapsuleFile file;
-                byte[] bytes = request.Path != null && Engine.CapsuleTree.Files.TryGetValue(request.Path, out file) ? file.Bytes : new byte[0];
+                CapsuleFile file = Engine.FindCapsule(request.Path);
+                byte[] bytes = file == null ? new byte[0] : file.Bytes;
                 return new CapsuleFileInfo(new MemoryStream(bytes), request.Path, bytes.Length, false);
             }
         }
@@ -462,9 +471,9 @@ namespace BoardCommunicationLayer
         {
             lock (Engine.SyncRoot)
             {
-                CapsuleFile file;
+                CapsuleFile file = Engine.FindCapsule(request.CapsulePath);
                 byte[] bytes = null;
-                if (request.CapsulePath != null && Engine.CapsuleTree.Files.TryGetValue(request.CapsulePath, out file))
+                if (file != null)
                 {
                     file.Media.TryGetValue(request.Guid, out bytes);
                 }

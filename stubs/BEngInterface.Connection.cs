@@ -22,7 +22,7 @@ namespace BoardCommunicationLayer
             lock (SyncRoot)
             {
                 string cookie = string.IsNullOrEmpty(request.MachineCookie) ? Guid.NewGuid().ToString("N") : request.MachineCookie;
-                Store<Dictionary<string, string>>("sessions")[cookie] = request.Username;
+                Store<HashSet<string>>("sessions").Add(cookie);
                 Dictionary<string, string> customization = Store<Dictionary<string, string>>("customization");
                 string colors;
                 string toolbox;
@@ -36,6 +36,7 @@ namespace BoardCommunicationLayer
                     CorporateColors = colors,
                     ToolboxCustomization = toolbox,
                     FolderRights = new GenericSerializableHashtable<string, FolderRight>(),
+                    IsSecurityFolderProfileEnabled = ServerSecurity.FolderProfilesEnabled,
                     OldPasswords = new List<string>(),
                 };
             }
@@ -49,7 +50,7 @@ namespace BoardCommunicationLayer
         {
             lock (SyncRoot)
             {
-                if (!string.IsNullOrEmpty(request.MachineCookie) && !Store<Dictionary<string, string>>("sessions").Remove(request.MachineCookie))
+                if (!string.IsNullOrEmpty(request.MachineCookie) && !Store<HashSet<string>>("sessions").Remove(request.MachineCookie))
                 {
                     throw new InvalidOperationException("No session is open for this machine cookie");
                 }

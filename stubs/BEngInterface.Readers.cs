@@ -47,6 +47,11 @@ namespace BoardCommunicationLayer
             return Entry(db.Store<Dictionary<string, Dictionary<int, DataReadProtocol>>>("protocols"), kind);
         }
 
+        private static List<string> TheobaldConnections(EngineDatabase db, string url)
+        {
+            return db.Store<List<TheobaldConnection>>("theobald").Where(c => c.Url == url).Select(c => c.Name).ToList();
+        }
+
         private static Dictionary<string, List<DB_Group>> ProtocolGroups(EngineDatabase db)
         {
             return db.Store<Dictionary<string, List<DB_Group>>>("protocolGroups");
@@ -506,7 +511,7 @@ namespace BoardCommunicationLayer
             lock (SyncRoot)
             {
                 EngineDatabase db = Database(request);
-                List<string> connections = db.Store<List<TheobaldConnection>>("theobald").Where(c => c.Url == theobaldUrl).Select(c => c.Name).ToList();
+                List<string> connections = TheobaldConnections(db, theobaldUrl);
                 return new SAPRepositoryMetadata { Queries = ConnectorQueries(db).Where(q => connections.Contains(q.Connection)).Select(q => q.Name).ToList() };
             }
         }
@@ -516,7 +521,7 @@ namespace BoardCommunicationLayer
             lock (SyncRoot)
             {
                 EngineDatabase db = Database(request);
-                List<string> connections = db.Store<List<TheobaldConnection>>("theobald").Where(c => c.Url == theobaldUrl).Select(c => c.Name).ToList();
+                List<string> connections = TheobaldConnections(db, theobaldUrl);
                 return new SAPQueryMetaData { Query = query, Fields = StoredQueryFields(db, query, q => connections.Contains(q.Connection)) };
             }
         }
@@ -605,11 +610,7 @@ namespace BoardCommunicationLayer
             lock (SyncRoot)
             {
                 EngineDatabase db = Database(request);
-                Cube stored = db.FindCube(cube.Name);
-                if (stored == null)
-                {
-                    throw new InvalidOperationException("Unknown cube " + cube.Name);
-                }
+                Cube stored = KnownCube(db, cube.Name);
                 DateTime now = DateTime.Now;
                 Dictionary<string, object> audit = new Dictionary<string, object>();
                 if (userId)
@@ -644,7 +645,7 @@ namespace BoardCommunicationLayer
                     DataRow row = table.NewRow();
                     for (int i = 0; i < coordinates.Length; i++)
                     {
-                        row[i] = db.ElementsOf(stored.EntityIdxs[i]).Where(e => e.Idx == coordinates[i]).Select(e => e.Code).FirstOrDefault() ?? string.Empty;
+                        row[i] = Code(db, stored.EntityIdxs[i], coordinates[i]);
                     }
                     row["Value"] = cell.Value;
                     foreach (KeyValuePair<string, object> column in audit)
@@ -802,7 +803,7 @@ namespace BoardCommunicationLayer
                 {
                     return false;
                 }
-                Store<Dictionary<string, string>>("valetFilters")[valetFilterName] = request.DbName;
+                Store<HashSet<string>>("valetFilters").Add(valetFilterName);
                 return true;
             }
         }
@@ -811,7 +812,7 @@ namespace BoardCommunicationLayer
         {
             lock (SyncRoot)
             {
-                return Store<Dictionary<string, string>>("valetFilters").Keys.OrderBy(n => n).ToList();
+                return Store<HashSet<string>>("valetFilters").OrderBy(n => n).ToList();
             }
         }
 

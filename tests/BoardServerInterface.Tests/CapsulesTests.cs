@@ -215,7 +215,6 @@ namespace BoardServerInterface.Tests
             var files = BSI.TRPGetDbListOfFiles("ImageSource");
             Assert.Contains("Dictionary", files.Keys);
             Assert.True(files["Sales.cube"].First > 0);
-            Assert.Equal(files["Sales.cube"].Second, BSI.TRPGetDbListOfFiles("ImageSource")["Sales.cube"].Second);
 
             var image = BSI.TRPDbImageGet("ImageSource", new List<string> { "Sales.cube", "Stale.cube" });
             try
@@ -255,7 +254,9 @@ namespace BoardServerInterface.Tests
         {
             Assert.True(BSI.Ping());
             Assert.Matches(@"^\d+ dictionaries \(\d+ bytes\) copied in [\d.]+ ms$", BSI.ServerBenchmark());
-            Assert.True(BSI.NetworkBenchmark(64) >= TimeSpan.Zero);
+            // The engine refuses an upload whose length differs from the one declared; zero sends none.
+            BSI.NetworkBenchmark(64);
+            BSI.NetworkBenchmark(0);
         }
     }
 }

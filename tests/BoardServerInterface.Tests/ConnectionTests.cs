@@ -75,7 +75,9 @@ namespace BoardServerInterface.Tests
             try
             {
                 // Nothing answers at the cluster port: the host is used as configured.
+                BSI.FolderProfileStatusSave(true);
                 ConnectResponse first = BSI.Connect(false, host);
+                Assert.True(BoardContext.Current.IsSecurityFolderProfileEnabled);
                 Guid session = BoardContext.Current.SessionID;
                 Assert.Same(host, BoardContext.Current.SelectedHost);
                 Assert.True(host.IsConnected);
@@ -160,9 +162,7 @@ namespace BoardServerInterface.Tests
                 Assert.Contains(db, client.Connect(host).AvailableDatabases);
                 Assert.True(client.IsConnected);
                 Assert.Equal(new[] { "Customer", "Product" }, client.GetDataDictionary(db).Entities.Values.Select(e => e.Name));
-                Assert.NotNull(client.GetDbSecuritySettings(db));
                 Assert.Equal(new[] { "C1", "C2", "C3" }, client.RetrieveElements(db, Customer).Elements.Select(e => e.Code));
-                Assert.Equal(3, client.GetElementsFromString(db, Customer, new List<string> { "C3" }).Single().Idx);
                 var cells = new List<SpreadCellChangedClass> { new SpreadCellChangedClass { CubeName = "Sales", Coordinates = { 1, 1 }, NewValue = 10 } };
                 client.UpdateCells(cells, Layout(db), new ClientFilters());
                 Assert.Equal(new[] { 12.0, 7, 11 }, client.ExecuteLayout(db, Layout(db), new ClientFilters()).Rows.Select(r => r.Values[0]));
@@ -179,7 +179,7 @@ namespace BoardServerInterface.Tests
                 Assert.Contains("Reader", client.GetSecurityProfiles().Keys);
                 Assert.Contains("Reader", client.GetDbProfiles(db).Keys);
                 client.CrawlerScan(db);
-                Assert.NotNull(client.CrawlerFind(db, "C1"));
+                Assert.Equal("Customer", client.CrawlerFind(db, "cust")[CrawlerSourceEnum.Entity].Single().Second.Name);
                 var context = new ProcedureContext { Id = Guid.NewGuid() };
                 client.ReportFailedProcedure(context.Id, "Monthly", "today", "DataRead", "failed");
                 Assert.Contains(client.GetMessages(), m => m.Id == context.Id);

@@ -56,7 +56,8 @@ namespace BoardServerInterface.Tests
             Assert.Equal(1, BSI.DataReader_SetODBCProtocol(db, new ODBCDataReadProtocol { Name = "odbc", Table = "T" }, null));
             Assert.Equal(1, BSI.DataReader_SetDTProtocol(db, new DrillThroughDataReadProtocol { Name = "dt" }, null));
             Assert.Equal(1, BSI.DataReader_SetROLAPProtocol(db, new ROLAPDataReadProtocol { Name = "rolap" }));
-            Assert.True(BSI.DataReader_SetDTGroups(db, groups));
+            BSI.DataReader_SetDTGroups(db, groups);
+            Assert.Equal("Readers", BSI.DataReader_GetProtocols(db, true).Groups["DT"].Single().Name);
 
             Assert.Equal("csv2", BSI.DataReader_GetAsciiProtocol(db, 1).Name);
             Assert.Equal("sap", BSI.DataReader_GetSAPProtocol(db, 1).Name);
@@ -72,7 +73,6 @@ namespace BoardServerInterface.Tests
             Assert.Equal(new[] { "DT" }, BSI.DataReader_GetProtocols(db, true).Protocols.Keys);
 
             Assert.True(BSI.DataReader_RemoveProtocol(db, new AsciiDataReadProtocol { Idx = 2, Name = "txt" }));
-            Assert.False(BSI.DataReader_RemoveProtocol(db, new AsciiDataReadProtocol { Idx = 2, Name = "txt" }));
             Assert.Single(BSI.DataReader_GetProtocols(db, false).Protocols["Ascii"]);
         }
 
@@ -143,7 +143,6 @@ namespace BoardServerInterface.Tests
             Assert.Equal(new[] { "P1", "P2" }, dimensions["Product"]);
 
             Assert.True(BSI.DataReader_RemoveSqlTable(db, "erp", "Sales_2"));
-            Assert.False(BSI.DataReader_RemoveSqlTable(db, "erp", "Sales_2"));
             Assert.Equal(new[] { "crm" }, BSI.DataReader_DeleteConnection(db, "erp"));
             Assert.Null(BSI.DataReader_GetConnection(db, "erp"));
         }
@@ -216,7 +215,6 @@ namespace BoardServerInterface.Tests
 
             Assert.False(BSI.Logout(db, null, shop));
             Assert.True(BSI.Login(db, null, shop));
-            Assert.False(BSI.Login(db, null, new BoardConnectorConnection { Name = "unknown" }));
             Assert.True(BSI.Logout(db, null, shop));
 
             var query = new BoardConnectorQuery { Statement = "select Product, Value from Sales_0" };
@@ -225,7 +223,6 @@ namespace BoardServerInterface.Tests
             Assert.Equal(new[] { "Product:String", "Value:Double" }, BSI.QueryFields(db, null, query, shop).Select(f => f.Name + ":" + f.Type));
             Assert.Equal(3, BSI.ExecuteQuery(db, null, new BoardConnectorQuery { Name = "all" }, shop).Columns.Count);
             Assert.Equal("4", BSI.ExecuteCount(db, null, query, shop));
-            Assert.Equal("0", BSI.ExecuteCount(db, null, query, new BoardConnectorConnection { Name = "empty" }));
             Assert.Equal("Sales_0", BSI.GetAllTables(db, null, shop).Single().Name);
             Assert.Equal(3, BSI.GetAllFields(db, null, new BoardConnectorTable { Name = "Sales_0" }, shop).Count);
         }

@@ -34,7 +34,6 @@ namespace BoardServerInterface.Tests
             var folderProfiles = new GenericSerializableHashtableFast<string, FolderProfile> { { "Reports", new FolderProfile() } };
             BSI.SaveSecurity(Users("zoe", "ann"), new GenericSerializableHashtable<string, BoardSecurityProfile> { { "Admin", new BoardSecurityProfile() } },
                 dbProfiles, folderProfiles);
-            BSI.FolderProfileStatusSave(true);
 
             Assert.Equal(new[] { "ann", "zoe" }, BSI.GetPlainUsersList());
             Assert.Equal("ann-hash", BSI.GetUsers()["ann"].PasswordHash);
