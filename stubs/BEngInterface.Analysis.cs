@@ -52,13 +52,21 @@ namespace BoardCommunicationLayer
 
         /// <summary>
         /// Writes the changed cells, or with avoidSaving holds them for the screen's control until a
-        /// commit (NET_DataEntryCommitChanges, NXL_NexelWriteInplace) or NET_ScreenClosed.
+        /// commit (NET_DataEntryCommitChanges, NXL_NexelWriteInplace) or NET_ScreenClosed. A cell on
+        /// an unknown cube, or without one coordinate per entity of its cube, refuses them all with
+        /// an error code.
         /// </summary>
         public LayoutResponse NET_DataEntry(ClientRequestWithFilters request, CoreLayout coreLayout, Guid controlID, SpreadCellChangedClass[] cells, bool autoAlignCubeVersions, bool arg6, bool avoidSaving)
         {
             lock (SyncRoot)
             {
                 EngineDatabase db = Database(request);
+                SpreadCellChangedClass unfit = cells.FirstOrDefault(c => db.FindCube(c.CubeName) == null || db.FindCube(c.CubeName).EntityIdxs.Count != c.Coordinates.Count);
+                if (unfit != null)
+                {
+                    return new LayoutResponse { ClientFilters = request.ClientFilters ?? new ClientFilters(), ServerFilters = new ServerFilters(),
+                        ErrorCode = db.FindCube(unfit.CubeName) == null ? ErrorCode.UnknownCube : ErrorCode.WrongCoordinates };
+                }
                 if (avoidSaving)
                 {
                     HeldCells(db, request.ScreenID, controlID).AddRange(Cloner.Clone(cells));

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using System.Security.Cryptography;
 using BoardCommunicationLayer;
 using BoardSharedStructures;
@@ -54,6 +55,27 @@ namespace BoardCommunicationLayer
                 file.Screens.TryGetValue(screenGuid, out screen);
             }
             return screen;
+        }
+
+        /// <summary>
+        /// Stores the file under the path; the capsule it holds names that path (an uploaded file
+        /// that holds no capsule keeps its bytes).
+        /// </summary>
+        private void Place(string path, CapsuleFile file)
+        {
+            try
+            {
+                BoardCapsuleManager.Capsule capsule = SerializationHelper.DeserializeCapsuleFromStream(new MemoryStream(file.Bytes));
+                if (capsule != null)
+                {
+                    capsule.Path = path;
+                    file.Bytes = capsule.SerializeToBytes();
+                }
+            }
+            catch (SerializationException)
+            {
+            }
+            CapsuleTree.Files.Add(path, file);
         }
 
         private void RefuseExisting(string path)
@@ -172,7 +194,7 @@ namespace BoardCommunicationLayer
             {
                 CapsuleFile file = CapsuleAt(sourcePath);
                 RefuseExisting(destinationPath);
-                CapsuleTree.Files.Add(destinationPath, Cloner.Clone(file));
+                Place(destinationPath, Cloner.Clone(file));
             }
         }
 
@@ -302,7 +324,7 @@ namespace BoardCommunicationLayer
                 CapsuleFile file = CapsuleAt(oldPath);
                 RefuseExisting(newPath);
                 CapsuleTree.Files.Remove(oldPath);
-                CapsuleTree.Files.Add(newPath, file);
+                Place(newPath, file);
             }
         }
 
@@ -320,7 +342,7 @@ namespace BoardCommunicationLayer
                 }
                 foreach (string path in CapsuleTree.Files.Keys.Where(f => CapsuleStore.Within(f, oldPath)).ToList())
                 {
-                    CapsuleTree.Files.Add(moved(path), CapsuleTree.Files[path]);
+                    Place(moved(path), CapsuleTree.Files[path]);
                     CapsuleTree.Files.Remove(path);
                 }
                 return Tree();

@@ -50,6 +50,14 @@ namespace BoardCommunicationLayer
             return cube;
         }
 
+        /// <summary>
+        /// The copy of each cube's cells that its variances compare with, by cube name.
+        /// </summary>
+        private static Dictionary<string, Dictionary<string, double>> Variances(EngineDatabase db)
+        {
+            return db.Store<Dictionary<string, Dictionary<string, double>>>("variances");
+        }
+
         private static EngineRelation FindRelation(EngineDatabase db, int lessEntityIdx, int moreEntityIdx)
         {
             return db.Relations.FirstOrDefault(r => r.LessEntityIdx == lessEntityIdx && r.MoreEntityIdx == moreEntityIdx);
@@ -302,7 +310,7 @@ namespace BoardCommunicationLayer
                 // The variances compare the cube's cells with the copy taken here.
                 EngineDatabase db = Database(request);
                 Cube known = KnownCube(db, cube.Name);
-                db.Store<Dictionary<string, Dictionary<string, double>>>("variances")[known.Name] = new Dictionary<string, double>(db.CellsOf(known.Name));
+                Variances(db)[known.Name] = new Dictionary<string, double>(db.CellsOf(known.Name));
                 return db.ChangedResponse();
             }
         }
@@ -317,6 +325,7 @@ namespace BoardCommunicationLayer
                 {
                     db.DD.Cubes.Remove(cube.Name);
                     db.Cells.Remove(cube.Name);
+                    Variances(db).Remove(cube.Name);
                 }
                 if (groupList != null)
                 {
@@ -349,7 +358,7 @@ namespace BoardCommunicationLayer
                 if (known != null)
                 {
                     sums.Add(1, db.CellsOf(known.Name).Values.Sum());
-                    if (db.Store<Dictionary<string, Dictionary<string, double>>>("variances").TryGetValue(known.Name, out variances))
+                    if (Variances(db).TryGetValue(known.Name, out variances))
                     {
                         sums.Add(2, variances.Values.Sum());
                     }
@@ -364,6 +373,7 @@ namespace BoardCommunicationLayer
             {
                 EngineDatabase db = Database(request);
                 db.Cells.Clear();
+                Variances(db).Clear();
                 return new ServerResponse();
             }
         }
@@ -696,7 +706,7 @@ namespace BoardCommunicationLayer
                     relation.Links.TryGetValue(element.Idx, out more);
                     pairs.Add(element, db.ElementsOf(moreEntityIdx).FirstOrDefault(e => e.Idx == more));
                 }
-                return pairs;
+                return Cloner.Clone(pairs);
             }
         }
 
@@ -895,7 +905,7 @@ namespace BoardCommunicationLayer
                 // the copy back into the cells.
                 RegisterTask(request, null, null);
                 EngineDatabase db = Database(request);
-                Dictionary<string, Dictionary<string, double>> variances = db.Store<Dictionary<string, Dictionary<string, double>>>("variances");
+                Dictionary<string, Dictionary<string, double>> variances = Variances(db);
                 Dictionary<string, double> copy;
                 if (!variances.TryGetValue(cubeName ?? string.Empty, out copy))
                 {
@@ -927,7 +937,7 @@ namespace BoardCommunicationLayer
         {
             lock (SyncRoot)
             {
-                return Database(request).ElementsOf(entityIdx).FirstOrDefault(e => e.Idx == elementIdx);
+                return Cloner.Clone(Database(request).ElementsOf(entityIdx).FirstOrDefault(e => e.Idx == elementIdx));
             }
         }
 
@@ -935,7 +945,8 @@ namespace BoardCommunicationLayer
         {
             lock (SyncRoot)
             {
-                IEnumerable<Element> elements = Database(request).ElementsOf(entityIdx);
+                // The filters keep the entity's selected elements.
+                IEnumerable<Element> elements = SelectedElements(Database(request), entityIdx, request.ClientFilters);
                 if (!string.IsNullOrEmpty(searchPattern))
                 {
                     elements = elements.Where(e => Matches(e.Code, searchOption, searchPattern, isRegex) || Matches(e.Description, searchOption, searchPattern, isRegex));
@@ -946,7 +957,7 @@ namespace BoardCommunicationLayer
                 {
                     elements = elements.Take(rowsNeeded);
                 }
-                return new ElementListServerResponse { Elements = elements.ToList(), ArrayPosition = startIndex };
+                return new ElementListServerResponse { Elements = Cloner.Clone(elements.ToList()), ArrayPosition = startIndex };
             }
         }
     }

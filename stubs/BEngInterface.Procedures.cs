@@ -1203,7 +1203,8 @@ namespace BoardCommunicationLayer
         }
 
         /// <summary>
-        /// The cube with these entities: kept as it is when it has them, otherwise (re)defined empty.
+        /// The cube with these entities: kept as it is when it has them, otherwise (re)defined empty,
+        /// with no variance copy.
         /// </summary>
         private static Cube DefineCube(EngineDatabase db, string name, List<int> entityIdxs)
         {
@@ -1212,6 +1213,7 @@ namespace BoardCommunicationLayer
             {
                 db.DD.Cubes.Remove(cube == null ? name : cube.Name);
                 db.Cells.Remove(name);
+                Variances(db).Remove(cube == null ? name : cube.Name);
                 cube = new Cube { Name = name, EntityIdxs = entityIdxs };
                 db.DD.Cubes[name] = cube;
             }

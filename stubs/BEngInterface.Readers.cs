@@ -527,7 +527,8 @@ namespace BoardCommunicationLayer
         }
 
         /// <summary>
-        /// Removes the stored protocol of the same type, index and name, of whichever kind holds it.
+        /// Removes the stored protocol of the same type, index, name and connector (a SAP protocol
+        /// is a text protocol on a Theobald connector), of whichever kind holds it.
         /// </summary>
         public bool RED_RemoveProtocol(ClientRequest request, DataReadProtocol protocol)
         {
@@ -537,7 +538,8 @@ namespace BoardCommunicationLayer
                 {
                     Dictionary<int, DataReadProtocol> protocols = Protocols(Database(request), kind);
                     DataReadProtocol stored;
-                    if (protocols.TryGetValue(protocol.Idx, out stored) && stored.GetType() == protocol.GetType() && stored.Name == protocol.Name)
+                    if (protocols.TryGetValue(protocol.Idx, out stored) && stored.GetType() == protocol.GetType() && stored.Name == protocol.Name
+                        && (stored as AsciiDataReadProtocol)?.TheobaldConnector == (protocol as AsciiDataReadProtocol)?.TheobaldConnector)
                     {
                         return protocols.Remove(protocol.Idx);
                     }

@@ -112,8 +112,9 @@ namespace BoardCommunicationLayer
 
         /// <summary>
         /// Computes a layout: one row per selected element of its row entity, one value per block,
-        /// each the sum of that block's cube cells for the element. A block on an unknown cube, or a
-        /// cube not dimensioned by the row entity, answers an error code and no rows.
+        /// each the sum of that block's cube cells for the element that the selections of the cube's
+        /// other entities keep. A block on an unknown cube, or a cube not dimensioned by the row
+        /// entity, answers an error code and no rows.
         /// </summary>
         internal static LayoutResponse Layout(EngineDatabase db, CoreLayout layout, ClientFilters filters)
         {
@@ -130,7 +131,7 @@ namespace BoardCommunicationLayer
                 foreach (Cube cube in cubes)
                 {
                     int position = cube.EntityIdxs.IndexOf(layout.RowEntityIdx);
-                    row.Values.Add(db.CellsOf(cube.Name).Where(c => EngineDatabase.Coordinates(c.Key)[position] == element.Idx).Sum(c => c.Value));
+                    row.Values.Add(CellsKept(db, cube, cube.EntityIdxs.Select(e => KeptIdxs(db, e, filters)).ToList()).Where(c => c.Key[position] == element.Idx).Sum(c => c.Value));
                 }
                 response.Rows.Add(row);
             }

@@ -611,7 +611,8 @@ namespace BoardSharedStructures
     public enum ErrorCode
     {
         None,
-        UnknownCube
+        UnknownCube,
+        WrongCoordinates
     }
 
     public enum ScreenType

@@ -34,13 +34,13 @@ namespace Procedures
     {
         public string Description { get; set; }
         public string DefaultDatabase { get; set; }
-        public AdvancedObservableDataModel AdvancedObservableDataModel { get; set; }
+        public AdvancedObservableDataModel AdvancedObservableDataModel { get; set; } = new AdvancedObservableDataModel();
     }
 
     [Serializable]
     public class AdvancedObservableDataModel
     {
-        public List<ProcedureActionRow> ObservableDataModel { get; set; }
+        public List<ProcedureActionRow> ObservableDataModel { get; set; } = new List<ProcedureActionRow>();
     }
 
     [Serializable]

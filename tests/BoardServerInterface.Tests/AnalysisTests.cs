@@ -127,6 +127,10 @@ namespace BoardServerInterface.Tests
             Assert.Equal(new[] { 3.0, 4.0 }, Values(BSI.ExecuteLayoutToPivotTable(layout, db, filters, null, "s", "c", Guid.Empty)));
             Assert.Equal(new[] { 3.0, 4.0 }, Values(BSI.FlowExecuteLayoutToPivotTable(layout, db, filters, null, "p", "u", Guid.Empty)));
             Assert.Equal(new[] { 3.0, 4.0, 0.0 }, Values(new BoardServerService().ExecuteLayout(layout, null, "c", Guid.Empty, "s")));
+            // The selections of the cube's other entities narrow each row's value.
+            CoreLayout byProduct = TestDatabase.Layout(db);
+            byProduct.RowEntityIdx = Product;
+            Assert.Equal(new[] { 0.0, 4.0 }, Values(BSI.ExecuteLayoutToSpread(byProduct, Guid.NewGuid(), db, Selected(db, Customer, 2), null, "s", "c", Guid.Empty)));
 
             Guid a = Guid.NewGuid(), b = Guid.NewGuid();
             var several = new GenericSerializableHashtable<Guid, ExecuteLayoutArgument>
@@ -180,6 +184,15 @@ namespace BoardServerInterface.Tests
             var axis = new GenericSerializableHashtable<int, int> { { Customer, 2 }, { Product, 1 } };
             Assert.True(BSI.InsertRows(db, null, "s", "c", axis, new GenericSerializableHashtable<string, object> { { "Sales", 5 } }, false));
             Assert.Equal(9.0, BSI.ExcelCellUserDefinedFunction(db, "Sales", null, new[] { "C2" }, null, null, "s", "c").Value);
+
+            // A cell on an unknown cube, or with other than one coordinate per entity, is refused and not stored.
+            var unknown = new List<SpreadCellChangedClass> { new SpreadCellChangedClass { CubeName = "Costs", Coordinates = { 1, 1 }, NewValue = 1 } };
+            Assert.Equal(ErrorCode.UnknownCube, BSI.UpdateCells(control, unknown, layout, null, null, "s", "c", false, false, screen).ErrorCode);
+            c3p1[0].Coordinates.Add(1);
+            Assert.Equal(ErrorCode.WrongCoordinates, BSI.UpdateCells(control, c3p1, layout, null, null, "s", "c", false, false, screen).ErrorCode);
+            CoreLayout byProduct = TestDatabase.Layout(db);
+            byProduct.RowEntityIdx = Product;
+            Assert.Equal(new[] { 14.0, 6.0 }, Values(BSI.ExecuteLayoutToSpread(byProduct, Guid.NewGuid(), db, null, null, "s", "c", Guid.Empty)));
         }
 
         [Fact]

@@ -59,6 +59,7 @@ namespace BoardServerInterface.Tests
             BSI.SaveCapsuleTileProperties("/J28/Sales", new CapsuleTileProperties { Title = "Sales 2024" });
             BSI.RenameCapsule("/J28/Sales", "/J28/Plan/Sales");
             Assert.Equal("Sales 2024", BSI.GetCapsuleTileProperties("/J28/Plan/Sales").Title);
+            Assert.Equal("/J28/Plan/Sales", BSI.GetCapsule("/J28/Plan/Sales").Path);
 
             Assert.Equal(1, BSI.LockCapsule("/J28/Plan/Sales"));
             Assert.Equal(2, BSI.LockCapsule("/J28/Plan/Sales"));
@@ -87,6 +88,7 @@ namespace BoardServerInterface.Tests
 
             j28 = BSI.RenameDirectory("/J28/Plan", "/J28/Budget").Directories.Single(d => d.Name == "J28");
             Assert.Equal(new[] { "/J28/Budget/Sales" }, j28.Directories.Single(d => d.Name == "Budget").Capsules);
+            Assert.Equal("/J28/Budget/Sales", BSI.GetCapsule("/J28/Budget/Sales").Path);
             j28 = BSI.DeleteCapsule("/J28/Budget/Sales").Directories.Single(d => d.Name == "J28");
             Assert.Equal(new[] { "Empty" }, j28.Directories.Select(d => d.Name));
             Assert.DoesNotContain(BSI.DeleteDirectory("/J28").Directories, d => d.Name == "J28");
@@ -170,6 +172,8 @@ namespace BoardServerInterface.Tests
                 {
                     BSI.UploadCapsuleFile(file, "/Guards/File", false);
                     BSI.CopyCapsuleFile("/Guards/File", "/Guards/Copy");
+                    BSI.CopyCapsuleFile("/Guards/Capsule", "/Guards/CapsuleCopy");
+                    Assert.Equal("/Guards/CapsuleCopy", BSI.GetCapsule("/Guards/CapsuleCopy").Path);
                     string downloaded = local + ".copy";
                     BSI.DownloadCapsuleFile("/Guards/Copy", downloaded);
                     Assert.Equal("capsule file", File.ReadAllText(downloaded));

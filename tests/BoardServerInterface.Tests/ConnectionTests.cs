@@ -259,6 +259,9 @@ namespace BoardServerInterface.Tests
             new XmlSerializer(typeof(Procedure)).Serialize(xml, new Procedure { DefaultDatabase = "Other", AdvancedObservableDataModel = new AdvancedObservableDataModel { ObservableDataModel = rows } });
             BSI.SaveDatabaseProcedure(db, "Monthly", xml.ToString());
             BSI.SaveDatabaseProcedure(db, "Broken", "not a procedure");
+            xml = new StringWriter();
+            new XmlSerializer(typeof(Procedure)).Serialize(xml, new Procedure { DefaultDatabase = "Other" });
+            BSI.SaveDatabaseProcedure(db, "Empty", xml.ToString());
             HostDescription host = RemoteHost();
             var client = new AngryBoardServerService();
             using (Serve(host))
@@ -268,6 +271,7 @@ namespace BoardServerInterface.Tests
                 Procedure loaded = client.LoadDatabaseProcedure(db, "Monthly");
                 Assert.Equal(db, loaded.DefaultDatabase);
                 Assert.All(loaded.AdvancedObservableDataModel.ObservableDataModel.SelectMany(r => r.ObservableCollection), a => Assert.Equal(db, a.DatabaseName));
+                Assert.Equal(db, client.LoadDatabaseProcedure(db, "Empty").DefaultDatabase);
                 Assert.Null(client.LoadDatabaseProcedure(db, "Broken"));
                 Assert.Null(client.LoadDatabaseProcedure(db, "Missing"));
             }

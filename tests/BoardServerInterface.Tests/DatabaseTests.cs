@@ -108,6 +108,14 @@ namespace BoardServerInterface.Tests
             Assert.Equal(new[] { "P2" }, Codes(BSI.RetrieveElements(db, new RetrieveElementsParams(Product, null, 0, 0, "p2", SearchOption.Exact))));
             Assert.Equal("P2", Service.GetElementByIdx(db, Product, 2).Code);
             Assert.Null(Service.GetElementByIdx(db, Product, 9));
+
+            // The filters keep the selected elements; what comes back is a copy of the engine's.
+            ElementsResponse selected = BSI.RetrieveElements(db, new RetrieveElementsParams(Customer, AnalysisTests.Selected(db, Customer, 1, 3), 0, 0));
+            Assert.Equal(new[] { "C1", "C3" }, Codes(selected));
+            selected.Elements[0].Description = "changed";
+            Service.GetElementByIdx(db, Customer, 1).Description = "changed";
+            Assert.Equal("C1 description", Service.GetElementByIdx(db, Customer, 1).Description);
+            Assert.Equal("C1 description", BSI.RetrieveElements(db, new RetrieveElementsParams(Customer, null, 0, 1)).Elements[0].Description);
         }
 
         [Fact]
@@ -168,8 +176,17 @@ namespace BoardServerInterface.Tests
             Assert.Equal(new[] { "Sales 6 Loaded", "SalesByCustomer 3 Loaded" },
                 BSI.CubeSizesAndPeriodsRequest(db).OrderBy(s => s.Key).Select(s => s.Value.First.CubeName + " " + s.Value.First.Cells + " " + s.Value.Second));
             Assert.Equal(new[] { "Sales" }, BSI.CubeDelete(db, "SalesByCustomer", null).DD.Cubes.Keys);
+
+            // A deleted cube, and one defined again, has no variance copy left.
+            BSI.CubeDelete(db, "Sales", null);
+            Assert.Equal("VariationsReset on CubesDb: cube Sales has no variances", Service.ClearVariance(db, "Sales", VarianceModeEnum.Rollback).Message);
+            Service.CubeDefine(db, new Cube { Name = "Sales", EntityIdxs = { Customer, Product } }, CubeVersionsCreationMode.DoNotAlignToTimeRange, null, false, false);
+            BSI.UpdateCells(Guid.Empty, new List<SpreadCellChangedClass> { cell }, Layout(db), new ClientFilters(), null, null, null, false, false, Guid.Empty);
+            Assert.Equal("1:10", Sums(BSI.DBManagement_CubeVerify(db, sales)));
+            Service.CubeDefineVariances(db, sales);
             BSI.CubesClearAllAction(db, PageSize.None);
             Assert.Equal(CubesLoadedPeriodsType.None, BSI.CubeSizesAndPeriodsRequest(db)[0].Second);
+            Assert.Equal("1:0", Sums(BSI.DBManagement_CubeVerify(db, sales)));
             Assert.Null(BSI.CubeSizesAndPeriodsRequest(null));
         }
 
@@ -190,7 +207,8 @@ namespace BoardServerInterface.Tests
             BSI.MigrateCubes(db, true);
             Assert.Contains("Migrate Sales: 2 cells kept, 2 dropped: 1|1=1; 1|2=2", BSI.GetLog(db, false)["Database"]);
 
-            // A redefinition with other entities starts empty.
+            // A redefinition with other entities starts empty, without its variance copy.
+            Service.CubeDefineVariances(db, new Cube { Name = "Sales" });
             Service.CubeDefine(db, new Cube { Name = "Sales", EntityIdxs = { Product } }, CubeVersionsCreationMode.AlignToTimeRange, null, false, false);
             Assert.Equal("1:0", Sums(BSI.DBManagement_CubeVerify(db, new Cube { Name = "Sales" })));
 
@@ -218,7 +236,10 @@ namespace BoardServerInterface.Tests
             Assert.Throws<BoardClientException>(() => BSI.RelationDefine(db, Customer, new List<int> { 9 }));
 
             Assert.Equal(new[] { 0, 1, 1, 2 }, BSI.RelationElementsGetIdx(db, Customer, 3));
-            Assert.Equal(new[] { "C2 R1" }, BSI.RelationElementsGetAll(db, Customer, 3, 1, 1, false).Select(p => p.Key.Code + " " + p.Value.Code));
+            var pairs = BSI.RelationElementsGetAll(db, Customer, 3, 1, 1, false);
+            Assert.Equal(new[] { "C2 R1" }, pairs.Select(p => p.Key.Code + " " + p.Value.Code));
+            pairs.Keys.Single().Code = "changed";
+            Assert.Equal("C2", BSI.RelationElementsGetAll(db, Customer, 3, 1, 1, false).Keys.Single().Code);
 
             Assert.Equal(new[] { "1>3", "3>4" }, BSI.RelationsScanBottomUp(db).Select(p => p.First + ">" + p.Second));
             Assert.Equal(new[] { "3>4", "1>3" }, BSI.RelationsScanTopDown(db).Select(p => p.First + ">" + p.Second));

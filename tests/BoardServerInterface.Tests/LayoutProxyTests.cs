@@ -193,7 +193,7 @@ namespace BoardServerInterface.Tests
             BoardLayoutDirectProxyResult result = proxy.DirectlyExecuteLayouts(layouts, AnalysisTests.Selected(db, TestDatabase.Customer, 2), null, "s", "c", Guid.Empty);
 
             Assert.Equal(new[] { 4.0 }, AnalysisTests.Values(result.layoutResponses[first.ID]));
-            Assert.Equal(new[] { 1.0, 6.0 }, AnalysisTests.Values(result.layoutResponses[second.ID]));
+            Assert.Equal(new[] { 0.0, 4.0 }, AnalysisTests.Values(result.layoutResponses[second.ID]));
             Assert.Equal(new[] { 2 }, AnalysisTests.Idxs(result.clientFilters.Selections[db].Items, TestDatabase.Customer));
         }
     }

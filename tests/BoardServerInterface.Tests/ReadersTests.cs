@@ -74,6 +74,12 @@ namespace BoardServerInterface.Tests
 
             Assert.True(BSI.DataReader_RemoveProtocol(db, new AsciiDataReadProtocol { Idx = 2, Name = "txt" }));
             Assert.Single(BSI.DataReader_GetProtocols(db, false).Protocols["Ascii"]);
+
+            // A SAP protocol and an ASCII one of the same index and name are removed each on its own.
+            Assert.Equal(1, BSI.DataReader_SetTextProtocol(db, new AsciiDataReadProtocol { Idx = 1, Name = "sap" }, null));
+            Assert.True(BSI.DataReader_RemoveProtocol(db, new AsciiDataReadProtocol { Idx = 1, Name = "sap", TheobaldConnector = true }));
+            Assert.Null(BSI.DataReader_GetSAPProtocol(db, 1));
+            Assert.Equal("sap", BSI.DataReader_GetAsciiProtocol(db, 1).Name);
         }
 
         [Fact]
