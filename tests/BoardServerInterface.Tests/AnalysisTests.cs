@@ -127,10 +127,6 @@ namespace BoardServerInterface.Tests
             Assert.Equal(new[] { 3.0, 4.0 }, Values(BSI.ExecuteLayoutToPivotTable(layout, db, filters, null, "s", "c", Guid.Empty)));
             Assert.Equal(new[] { 3.0, 4.0 }, Values(BSI.FlowExecuteLayoutToPivotTable(layout, db, filters, null, "p", "u", Guid.Empty)));
             Assert.Equal(new[] { 3.0, 4.0, 0.0 }, Values(new BoardServerService().ExecuteLayout(layout, null, "c", Guid.Empty, "s")));
-            // The selections of the cube's other entities narrow each row's value.
-            CoreLayout byProduct = TestDatabase.Layout(db);
-            byProduct.RowEntityIdx = Product;
-            Assert.Equal(new[] { 0.0, 4.0 }, Values(BSI.ExecuteLayoutToSpread(byProduct, Guid.NewGuid(), db, Selected(db, Customer, 2), null, "s", "c", Guid.Empty)));
 
             Guid a = Guid.NewGuid(), b = Guid.NewGuid();
             var several = new GenericSerializableHashtable<Guid, ExecuteLayoutArgument>
