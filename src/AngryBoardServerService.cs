@@ -35,6 +35,8 @@ namespace BoardServerInterface
 
         private TypedPair<HostDescription, ChannelFactory<IBoardService>> _connection;
 
+        private IBoardService _channel;
+
         private readonly Dictionary<string, DataDictionary> _dds = new Dictionary<string, DataDictionary>();
 
         private readonly Dictionary<string, DbSecuritySettings> _dbSecuritySettings = new Dictionary<string, DbSecuritySettings>();
@@ -57,9 +59,9 @@ namespace BoardServerInterface
         }
 
         /// <summary>
-        /// Returns a new channel from the cached factory, rebuilding the factory first when the
-        /// selected host has changed. Throws when no host is set, so every server call requires a
-        /// prior Connect.
+        /// Returns the channel of the cached factory, rebuilding the factory first when the
+        /// selected host has changed, and the channel when it is new or faulted. Throws when no
+        /// host is set, so every server call requires a prior Connect.
         /// </summary>
         private IBoardService GetConnection()
         {
@@ -75,14 +77,22 @@ namespace BoardServerInterface
                 if (_connection == null)
                 {
                     _connection = InitConnection(_host);
+                    _channel = null;
                 }
                 else if (_connection.First != _host)
                 {
                     _connection.Second.Close();
                     _connection = InitConnection(_host);
+                    _channel = null;
                 }
 
-                return _connection.Second.CreateChannel();
+                // One channel serves every call until it faults; closing the factory closes it.
+                if (_channel == null || ((ICommunicationObject)_channel).State == CommunicationState.Faulted)
+                {
+                    _channel = _connection.Second.CreateChannel();
+                }
+
+                return _channel;
             }
         }
 
@@ -195,7 +205,8 @@ namespace BoardServerInterface
 
         /// <summary>
         /// Clears the cookie before anything else, so the disconnect request itself is sent without
-        /// it. Caches are cleared even when no host was set, and the method always returns true.
+        /// it. Caches are cleared even when no host was set or the server cannot end the session,
+        /// and the method always returns true.
         /// </summary>
         public bool Disconnect()
         {
@@ -205,8 +216,20 @@ namespace BoardServerInterface
                 var conn = GetConnection();
                 var clientRequest = CreateClientRequest(string.Empty);
 
-                conn.NET_Disconnect(clientRequest.SerializeToBytes());
-                _connection.Second.Close();
+                try
+                {
+                    conn.NET_Disconnect(clientRequest.SerializeToBytes());
+                    _connection.Second.Close();
+                }
+                catch (CommunicationException)
+                {
+                    // The server cannot be reached or refuses: the session ends here all the same.
+                    _connection.Second.Abort();
+                }
+                catch (TimeoutException)
+                {
+                    _connection.Second.Abort();
+                }
                 _connection = null;
                 _host = null;
             }

@@ -22,13 +22,11 @@ namespace BoardCommunicationLayer
 
         /// <summary>
         /// Hosts a service of the contract where GetWcfChannelFactory looks for it: the tests and the
-        /// example serve the stand-in services this way. A client may leave its channels open (each
-        /// holds a session and, under Mono, a call), hence the high throttles.
+        /// example serve the stand-in services this way.
         /// </summary>
         public static ServiceHost Open(TChannel service, HostDescription host)
         {
             ServiceHost serviceHost = new ServiceHost(service);
-            serviceHost.Description.Behaviors.Add(new ServiceThrottlingBehavior { MaxConcurrentSessions = 1000, MaxConcurrentCalls = 1000 });
             serviceHost.AddServiceEndpoint(typeof(TChannel), Binding(300), Address(host));
             serviceHost.Open();
             return serviceHost;

@@ -5,6 +5,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.ServiceModel;
 using System.Xml.Serialization;
@@ -166,6 +167,8 @@ namespace BoardServerInterface.Tests
                 var cells = new List<SpreadCellChangedClass> { new SpreadCellChangedClass { CubeName = "Sales", Coordinates = { 1, 1 }, NewValue = 10 } };
                 client.UpdateCells(cells, Layout(db), new ClientFilters());
                 Assert.Equal(new[] { 12.0, 7, 11 }, client.ExecuteLayout(db, Layout(db), new ClientFilters()).Rows.Select(r => r.Values[0]));
+                // Every call went over the client's one channel.
+                Assert.Single(IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections(), c => c.RemoteEndPoint.Port == host.BasePort && c.State == TcpState.Established);
 
                 // From here on the calls reach the Security and Procedures families.
                 var users = new GenericSerializableHashtable<string, BoardAuthenticationObject> { { "ann", new BoardAuthenticationObject() } };
@@ -201,6 +204,13 @@ namespace BoardServerInterface.Tests
                 ConnectResponse again = client.Connect(host);
                 Assert.Equal("#336699", again.CorporateColors);
                 Assert.Equal("compact", again.ToolboxCustomization);
+            }
+
+            // That server is gone: a connect to another host still ends the old session.
+            HostDescription other = RemoteHost();
+            using (Serve(other))
+            {
+                Assert.Contains(db, client.Connect(other).AvailableDatabases);
                 Assert.True(client.Disconnect());
                 Assert.False(client.IsConnected);
             }
