@@ -54,6 +54,18 @@ namespace BoardServerInterface
                 if (ownerScreenId == Guid.Empty)
                 {
                     m_ExpectedLayoutRequests--;
+                    // When it was the last one expected, the layouts already stored run now.
+                    if (m_Layouts.Count > 1 && m_ExpectedLayoutRequests == m_Layouts.Count)
+                    {
+                        ExecuteMultipleLayouts(dbName, filters);
+                    }
+                    else if (m_Layouts.Count == 1 && m_ExpectedLayoutRequests == 1)
+                    {
+                        Guid id = m_Layouts.Keys.First();
+                        ExecuteSingleLayout(id, m_Layouts[id].OwnerScreen, m_Layouts[id].DBName, m_Layouts[id].Layout, filters, m_Layouts[id].MasterSelection, dontApplyScreenFilters);
+                        m_Layouts = new GenericSerializableHashtable<Guid, ExecuteLayoutArgument>();
+                        m_ExpectedLayoutRequests = 0;
+                    }
                     return;
                 }
 
@@ -92,6 +104,11 @@ namespace BoardServerInterface
                     else
                     {
                         ExecuteSingleLayout(control.ID, ownerScreenId, dbName, modifiedCoreLayout, filters, masterSelection, dontApplyScreenFilters);
+                        // The batch is cleared right after the worker starts, so the next AddLayout
+                        // call begins a new batch; the worker only uses values captured by the
+                        // lambdas, not m_Layouts.
+                        m_Layouts = new GenericSerializableHashtable<Guid, ExecuteLayoutArgument>();
+                        m_ExpectedLayoutRequests = 0;
                     }
                 }
             }
@@ -196,11 +213,6 @@ namespace BoardServerInterface
                     }
                 };
             bw.RunWorkerAsync(ownerScreenId);
-            // The batch is cleared right after the worker starts, so the next AddLayout call
-            // begins a new batch; the worker only uses values captured by the lambdas, not
-            // m_Layouts.
-            m_Layouts = new GenericSerializableHashtable<Guid, ExecuteLayoutArgument>();
-            m_ExpectedLayoutRequests = 0;
         }
 
         private static void ExecuteMultipleLayouts(string dbName, ClientFilters filters)
@@ -210,7 +222,7 @@ namespace BoardServerInterface
             foreach (Guid key in m_Layouts.Keys)
             {
                 screenId = m_Layouts[key].OwnerScreen;
-                if (BoardContext.Current.DoesTheScreenExist(screenId))
+                if (BoardContext.Current.DoesTheScreenExist(screenId) && BoardContext.Current.GetScreen(screenId).PageDesigner != null)
                 {
                     BoardContext.Current.GetScreen(screenId).PageDesigner.AllChildren.ForEach(x =>
                         {
@@ -244,9 +256,8 @@ namespace BoardServerInterface
                             // The owner screen used for the server call is the one from the last
                             // layout enumerated.
                             ownerScreenID = e.Argument[key].OwnerScreen;
-                            // masterGuid starts as Guid.Empty, so this test checks for a layout
-                            // keyed by Guid.Empty, not for the master's own ID.
-                            if (e.Argument[key].MasterSelection != null && e.Argument.ContainsKey(masterGuid))
+                            // The master's ID is sent when the master's own layout is in the batch.
+                            if (e.Argument[key].MasterSelection != null && e.Argument.ContainsKey(e.Argument[key].MasterSelection.MasterGuid))
                             {
                                 masterGuid = e.Argument[key].MasterSelection.MasterGuid;
                             }
@@ -268,7 +279,7 @@ namespace BoardServerInterface
                             var layout = e.Argument[key];
                             ownerScreenID = layout.OwnerScreen;
                             layout.Layout = CoreLayout.ModifyLayoutForMasterSelection(key, layout.MasterSelection, layout.Layout, layout.DBName, layout.Filters, true);
-                            if (layout.MasterSelection != null && e.Argument.ContainsKey(masterGuid))
+                            if (layout.MasterSelection != null && e.Argument.ContainsKey(layout.MasterSelection.MasterGuid))
                             {
                                 masterGuid = layout.MasterSelection.MasterGuid;
                             }
@@ -293,7 +304,7 @@ namespace BoardServerInterface
                     foreach (var res in e.Result.Results.Values)
                     {
                         ownerScreenId = e.Result.Layouts[e.Result.Results.GetKey(res)].OwnerScreen;
-                        if (BoardContext.Current.DoesTheScreenExist(ownerScreenId))
+                        if (BoardContext.Current.DoesTheScreenExist(ownerScreenId) && BoardContext.Current.GetScreen(ownerScreenId).PageDesigner != null)
                         {
                                 BoardContext.Current.GetScreen(ownerScreenId).PageDesigner.AllChildren.ForEach(x =>
                                                                              {
@@ -371,7 +382,7 @@ namespace BoardServerInterface
                     foreach (var id in originalLayouts.Keys)
                     {
                         ownerScreenId = originalLayouts[id].OwnerScreen;
-                        if (BoardContext.Current.DoesTheScreenExist(ownerScreenId))
+                        if (BoardContext.Current.DoesTheScreenExist(ownerScreenId) && BoardContext.Current.GetScreen(ownerScreenId).PageDesigner != null)
                         {
                             BoardContext.Current.GetScreen(ownerScreenId).PageDesigner.AllChildren.ForEach(x =>
                                                    {

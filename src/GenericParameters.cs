@@ -164,10 +164,9 @@ namespace BoardServerInterface
         {
             get
             {
-                // A null array is never returned. A one-element array holding default(T) is
-                // returned in its place, so callers see length 1, not 0.
+                // A null array is never returned. An empty array is returned in its place.
                 if (this.m_List == null)
-                    return (new T[1]);
+                    return (new T[0]);
                 return (this.m_List);
             }
 

@@ -56,6 +56,7 @@ namespace BoardServerInterface
 			}
             if ( response == null )
             {
+                BoardDiagnostic.TraceExit( );
                 return (null) ;
             }
 

@@ -129,18 +129,58 @@ namespace BoardServerInterface.Tests
                     CoreLayout unknown = TestDatabase.Layout(db);
                     unknown.Blocks[0].CubeName = "Costs";
                     ClientFilters filters = AnalysisTests.Selected(db, TestDatabase.Customer, 1);
+                    // The failing layout's screen has no page designer.
+                    Guid bare = Guid.NewGuid();
+                    BoardContext.Current.Screens.Add(bare, new Screen { ScreenName = "Bare" });
 
+                    // The last request expected has no owner screen: the stored layouts run then.
                     BoardLayoutProxy.AddRequest();
                     BoardLayoutProxy.AddRequest();
-                    BoardLayoutProxy.AddLayout(failing, id, db, unknown, filters, false, false);
+                    BoardLayoutProxy.AddRequest();
+                    BoardLayoutProxy.AddLayout(failing, bare, db, unknown, filters, false, false);
                     BoardLayoutProxy.AddLayout(working, id, db, TestDatabase.Layout(db), filters, false, false);
+                    BoardLayoutProxy.AddLayout(new Control(), Guid.Empty, db, TestDatabase.Layout(db), filters, false, false);
                     events.WaitFor(2);
+                    BoardContext.Current.Screens.Remove(bare);
 
                     Assert.Equal(failing.ID, events.Failed.Single().ControlId);
                     Assert.False(string.IsNullOrEmpty(events.Failed[0].ErrorMessage));
                     Assert.Equal(working.ID, events.Received.Single().ControlId);
                     Assert.Equal(new[] { 3.0 }, AnalysisTests.Values(events.Received[0].Response));
                     Assert.True(designerControl.IsEnabled);
+                }
+            });
+        }
+
+        [Fact]
+        public void FailedBatchRerunsEachLayoutAndKeepsTheNextBatch()
+        {
+            const string db = "ProxyRerunDb";
+            TestDatabase.Create(db, 1, 2, 0, 4);
+            WithScreen((id, screen, designerControl) =>
+            {
+                using (var events = new Events())
+                {
+                    Control first = new Control(), second = new Control(), third = new Control(), fourth = new Control();
+                    ClientFilters filters = AnalysisTests.Selected(db, TestDatabase.Customer, 2);
+
+                    // The screen of the first batch is closed, so the batch call fails and each of
+                    // its layouts runs again on its own while the next batch is gathered.
+                    Guid closed = Guid.NewGuid();
+                    BoardLayoutProxy.AddRequest();
+                    BoardLayoutProxy.AddRequest();
+                    BoardLayoutProxy.AddLayout(first, closed, db, TestDatabase.Layout(db), null, false, true);
+                    BoardLayoutProxy.AddLayout(second, closed, db, TestDatabase.Layout(db), null, false, true);
+                    BoardLayoutProxy.AddRequest();
+                    BoardLayoutProxy.AddRequest();
+                    BoardLayoutProxy.AddLayout(third, id, db, TestDatabase.Layout(db), filters, false, false);
+                    events.WaitFor(2);
+                    BoardLayoutProxy.AddLayout(fourth, id, db, TestDatabase.Layout(db), filters, false, false);
+                    events.WaitFor(4);
+
+                    Assert.Equal(new[] { first, second, third, fourth }.Select(c => c.ID).OrderBy(g => g), events.Received.Select(e => e.ControlId).OrderBy(g => g));
+                    Assert.Equal(new[] { 3.0, 4.0, 0.0 }, AnalysisTests.Values(events.Received.Single(e => e.ControlId == first.ID).Response));
+                    Assert.Equal(new[] { 4.0 }, AnalysisTests.Values(events.Received.Single(e => e.ControlId == fourth.ID).Response));
                 }
             });
         }
