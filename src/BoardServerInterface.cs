@@ -106,7 +106,7 @@ namespace BoardServerInterface
 
         public static bool SaveToolboxCustomization(string toolbox)
         {
-            SaveTooboxCustomizationAction action = new SaveTooboxCustomizationAction
+            SaveToolboxCustomizationAction action = new SaveToolboxCustomizationAction
             {
                 InputParams = new ToolboxCustomizationParams { Toolbox = toolbox },
             };

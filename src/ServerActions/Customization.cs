@@ -8,7 +8,7 @@ namespace BoardServerInterface.ServerActions
 	/// Server action that saves the toolbox customization of one database; its input is a
 	/// ToolboxCustomizationParams.
 	/// </summary>
-	class SaveTooboxCustomizationAction : IServerAction
+	class SaveToolboxCustomizationAction : IServerAction
 	{
 		#region IServerAction Membri di
 

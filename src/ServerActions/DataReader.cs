@@ -151,9 +151,6 @@ namespace BoardServerInterface.ServerActions
         public List<BoardSharedStructures.DBManagement.DB_Group> ODBCGroups { get; set; }
     }
 
-    /// <summary>
-    /// ProtocolIdx and Filters are not read by any action shown here.
-    /// </summary>
     class DrillThroughParams : IInputParameters
     {
         public Int32 ProtocolIdx  { get; set; }

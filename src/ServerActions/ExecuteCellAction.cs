@@ -38,13 +38,13 @@ namespace BoardServerInterface.ServerActions
         /// </summary>
         public IServerActionResponse ServerFunctionCall(string DbName)
         {
-            var localPinp = (ExecuteCellActionParams)this.InputParams;
+            var cellParams = (ExecuteCellActionParams)this.InputParams;
 
-            var reqWithFilters = ClientRequestWithFilters.CreateRequest(DbName, localPinp.Filters, localPinp.ScreenName,localPinp.CapsulePath);
+            var reqWithFilters = ClientRequestWithFilters.CreateRequest(DbName, cellParams.Filters, cellParams.ScreenName,cellParams.CapsulePath);
 
             // Coordinates, function text and the new value are passed to the engine as given,
             // without checks here.
-            return BEngInterface.Current.XLS_BCube(reqWithFilters, localPinp.CubeName, localPinp.Coordinates, localPinp.Functions, localPinp.NewValue);
+            return BEngInterface.Current.XLS_BCube(reqWithFilters, cellParams.CubeName, cellParams.Coordinates, cellParams.Functions, cellParams.NewValue);
 
         }
 

@@ -50,18 +50,18 @@ namespace BoardServerInterface.ServerActions
 		/// </summary>
 		public override IServerActionResponse ServerFunctionCall( string DbName )
 		{
-			ClientRequestWithFilters rowArg = ClientRequestWithFilters.CreateRequest( DbName,
-                                                                                      ( ( ExecuteLayoutParams )InputParams ).Filters,
-                                                                                      ( ( ExecuteLayoutParams )InputParams ).ScreenName,
-                                                                                      ( ( ExecuteLayoutParams )InputParams ).CapsulePath,
-                                                                                      ( ( ExecuteLayoutParams )InputParams ).ScreenID );
+			ClientRequestWithFilters request = ClientRequestWithFilters.CreateRequest( DbName,
+                                                                                       ( ( ExecuteLayoutParams )InputParams ).Filters,
+                                                                                       ( ( ExecuteLayoutParams )InputParams ).ScreenName,
+                                                                                       ( ( ExecuteLayoutParams )InputParams ).CapsulePath,
+                                                                                       ( ( ExecuteLayoutParams )InputParams ).ScreenID );
             // This label travels with the request as its task description.
-            rowArg.TaskDescription = "Layout";
-            Guid ControlId = ( ( ExecuteLayoutParams )InputParams ).ControlID;
+            request.TaskDescription = "Layout";
+            Guid controlId = ( ( ExecuteLayoutParams )InputParams ).ControlID;
             // The designer flag is set only when a layout is open in the designer and it is this
             // same control. With no designer layout, the flag is false.
-            rowArg.IsNexelDesigner = ( ( BoardContext.Current.CurrentLayoutOnNexelDesigner.HasValue ) && ( BoardContext.Current.CurrentLayoutOnNexelDesigner.Value == ControlId ) );
-            return BEngInterface.Current.NET_LayoutToSpread( rowArg,
+            request.IsNexelDesigner = ( ( BoardContext.Current.CurrentLayoutOnNexelDesigner.HasValue ) && ( BoardContext.Current.CurrentLayoutOnNexelDesigner.Value == controlId ) );
+            return BEngInterface.Current.NET_LayoutToSpread( request,
                                                              ( ( ExecuteLayoutParams )InputParams ).CoreLayout,
                                                              ( ( ExecuteLayoutParams )InputParams ).ControlID );
 		}
@@ -107,14 +107,14 @@ namespace BoardServerInterface.ServerActions
 
         public override IServerActionResponse ServerFunctionCall( string DbName )
         {
-            ClientRequestWithFilters ReqWithFilter = ClientRequestWithFilters.CreateRequest( DbName,
-                                                                                             ( ( ExecuteLayoutParams )InputParams ).Filters,
-                                                                                             ( ( ExecuteLayoutParams )InputParams ).ScreenName,
-                                                                                             ( ( ExecuteLayoutParams )InputParams ).CapsulePath,
-                                                                                             ( ( ExecuteLayoutParams )InputParams ).ScreenID );
+            ClientRequestWithFilters request = ClientRequestWithFilters.CreateRequest( DbName,
+                                                                                       ( ( ExecuteLayoutParams )InputParams ).Filters,
+                                                                                       ( ( ExecuteLayoutParams )InputParams ).ScreenName,
+                                                                                       ( ( ExecuteLayoutParams )InputParams ).CapsulePath,
+                                                                                       ( ( ExecuteLayoutParams )InputParams ).ScreenID );
             // No control id is sent (Guid.Empty), and neither a task description nor the designer
             // flag is set for pivot output.
-            return BEngInterface.Current.NET_LayoutToPivotTable( ReqWithFilter,
+            return BEngInterface.Current.NET_LayoutToPivotTable( request,
                                                                  ( ( ExecuteLayoutParams )InputParams ).CoreLayout,
                                                                  System.Guid.Empty );
         }

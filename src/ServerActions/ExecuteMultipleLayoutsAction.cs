@@ -53,16 +53,16 @@ namespace BoardServerInterface.ServerActions
 
         public IServerActionResponse ServerFunctionCall( string DbName )
 		{
-            var filters = ClientRequestWithFilters.CreateRequest(DbName, 
+            var request = ClientRequestWithFilters.CreateRequest(DbName, 
                                                                  ((ExecuteMultipleLayoutParams)InputParams).Filters, 
                                                                  ((ExecuteMultipleLayoutParams)InputParams).ScreenName, 
                                                                  ((ExecuteMultipleLayoutParams)InputParams).CapsulePath,
                                                                  ((ExecuteMultipleLayoutParams)InputParams).ScreenID);
 
-            filters.TaskDescription = "Multiple Layouts";
+            request.TaskDescription = "Multiple Layouts";
 
             // The layout table and master guid are forwarded in a single request.
-            return BEngInterface.Current.NET_LayoutToScreen( filters,
+            return BEngInterface.Current.NET_LayoutToScreen( request,
                                                              ((ExecuteMultipleLayoutParams)InputParams).Layouts,
                                                              ((ExecuteMultipleLayoutParams)InputParams).CliLayMasterGuid);
 		}

@@ -41,7 +41,7 @@ namespace BoardServerInterface.ServerActions
 
         public override IServerActionResponse ServerFunctionCall(string DbName)
 		{
-            var filters = ClientRequestWithFilters.CreateRequest(DbName, 
+            var request = ClientRequestWithFilters.CreateRequest(DbName, 
                                                                  ((ExecuteMultipleSyncLayoutParams)InputParams).Filters, 
                                                                  ((ExecuteMultipleSyncLayoutParams)InputParams).ScreenName, 
                                                                  ((ExecuteMultipleSyncLayoutParams)InputParams).CapsulePath,
@@ -49,10 +49,10 @@ namespace BoardServerInterface.ServerActions
 
             // Shares its task description with ExecuteMultipleLayoutsAction, so the two calls
             // carry the same label.
-            filters.TaskDescription = "Multiple Layouts";
+            request.TaskDescription = "Multiple Layouts";
 
 			// The whole layout table goes in one request together with the master guid.
-			return BEngInterface.Current.NET_LayoutToScreenSync( filters,
+			return BEngInterface.Current.NET_LayoutToScreenSync( request,
                                                                  ((ExecuteMultipleSyncLayoutParams)InputParams).Layouts,
                                                                  ((ExecuteMultipleSyncLayoutParams)InputParams).CliLayMasterGuid);
 

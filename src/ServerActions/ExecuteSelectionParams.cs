@@ -62,13 +62,12 @@ namespace BoardServerInterface.ServerActions
 
             // EntityIdx, CubeName, Word, Distance and KeepMode are forwarded unchanged. KeepMode
             // chooses the engine's keep behaviour for the matches.
-            var lRes = BEngInterface.Current.NET_GetElementsCutIronOnCube(ClientRequestWithFilters.CreateRequest(DbName, filtersToSend),
-                                                                          ((ExecuteCutIronSelectionParams)InputParams).EntityIdx,
-                                                                          ((ExecuteCutIronSelectionParams)InputParams).CubeName,
-                                                                          ((ExecuteCutIronSelectionParams)InputParams).Word,
-                                                                          ((ExecuteCutIronSelectionParams)InputParams).Distance,
-                                                                          ((ExecuteCutIronSelectionParams)InputParams).KeepMode);
-            return lRes;
+            return BEngInterface.Current.NET_GetElementsCutIronOnCube(ClientRequestWithFilters.CreateRequest(DbName, filtersToSend),
+                                                                      ((ExecuteCutIronSelectionParams)InputParams).EntityIdx,
+                                                                      ((ExecuteCutIronSelectionParams)InputParams).CubeName,
+                                                                      ((ExecuteCutIronSelectionParams)InputParams).Word,
+                                                                      ((ExecuteCutIronSelectionParams)InputParams).Distance,
+                                                                      ((ExecuteCutIronSelectionParams)InputParams).KeepMode);
         }
 
         #endregion

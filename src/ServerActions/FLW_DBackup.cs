@@ -20,8 +20,8 @@ namespace BoardServerInterface.ServerActions
 
         public IServerActionResponse ServerFunctionCall(string DbName)
         {
-            var BackupDatabaseParams = (BackupDatabaseParams)InputParams;
-            return BEngInterface.Current.FLW_DbBackup(BackupDatabaseParams.ClientRequest, BackupDatabaseParams.ProcedureDescription, BackupDatabaseParams.UserName, BackupDatabaseParams.FolderName, BackupDatabaseParams.BackupExpirationDays);
+            var backupDatabaseParams = (BackupDatabaseParams)InputParams;
+            return BEngInterface.Current.FLW_DbBackup(backupDatabaseParams.ClientRequest, backupDatabaseParams.ProcedureDescription, backupDatabaseParams.UserName, backupDatabaseParams.FolderName, backupDatabaseParams.BackupExpirationDays);
         }
     }
 

@@ -69,8 +69,7 @@ namespace BoardServerInterface.ServerActions.Workspace
         /// </summary>
         public IServerActionResponse ServerFunctionCall(string DbName)
         {
-            var cr = ClientRequest.CreateRequest(DbName);
-            return BEngInterface.Current.DTB_ExpressionSave(cr, ((SaveExpressionParams)InputParams).CoreLayout, ((SaveExpressionParams)InputParams).BlockID);
+            return BEngInterface.Current.DTB_ExpressionSave(ClientRequest.CreateRequest(DbName), ((SaveExpressionParams)InputParams).CoreLayout, ((SaveExpressionParams)InputParams).BlockID);
         }
     }
     internal class SaveExpressionParams : IInputParameters
