@@ -54,8 +54,8 @@ namespace BoardServerInterface
         private static TypedPair<HostDescription, ChannelFactory<IBoardService>> InitConnection(HostDescription selectedHost)
         {
             // The value 300 is passed through unchanged to the channel factory helper.
-            var wcfChannel = RemoteChannelUtils<IBoardService>.GetWcfChannelFactory(selectedHost, 300);
-            return new TypedPair<HostDescription, ChannelFactory<IBoardService>>(selectedHost, wcfChannel);
+            var channelFactory = RemoteChannelUtils<IBoardService>.GetWcfChannelFactory(selectedHost, 300);
+            return new TypedPair<HostDescription, ChannelFactory<IBoardService>>(selectedHost, channelFactory);
         }
 
         /// <summary>
@@ -294,10 +294,9 @@ namespace BoardServerInterface
             {
                 var conn = GetConnection();
                 var clientRequest = CreateClientRequest(dbName);
-                var response = (Dictionary<CrawlerSourceEnum, List<TypedPair<Guid, CrawlerResult>>>)conn.CRW_Find(
+                return (Dictionary<CrawlerSourceEnum, List<TypedPair<Guid, CrawlerResult>>>)conn.CRW_Find(
                     clientRequest.SerializeToBytes(), text.SerializeToBytes()).
                     DeserializeFromBytes();
-                return response;
             }
             catch (Exception exception)
             {
@@ -372,10 +371,8 @@ namespace BoardServerInterface
             {
                 var conn = GetConnection();
                 var clientRequest = CreateClientRequest(string.Empty);
-                var response =
-                    (GenericSerializableHashtable<string, BoardSecurityProfile>)
-                        conn.SEC_ProfilesLoad(clientRequest.SerializeToBytes()).DeserializeFromBytes();
-                return response;
+                return (GenericSerializableHashtable<string, BoardSecurityProfile>)
+                    conn.SEC_ProfilesLoad(clientRequest.SerializeToBytes()).DeserializeFromBytes();
             }
             catch (Exception exception)
             {
@@ -389,10 +386,8 @@ namespace BoardServerInterface
             {
                 var conn = GetConnection();
                 var clientRequest = CreateClientRequest(string.Empty);
-                var response =
-                    (GenericSerializableHashtable<string, BoardAuthenticationObject>)
-                        conn.SEC_AuthenticationObjectsLoad(clientRequest.SerializeToBytes()).DeserializeFromBytes();
-                return response;
+                return (GenericSerializableHashtable<string, BoardAuthenticationObject>)
+                    conn.SEC_AuthenticationObjectsLoad(clientRequest.SerializeToBytes()).DeserializeFromBytes();
             }
             catch (Exception exception)
             {
@@ -422,10 +417,8 @@ namespace BoardServerInterface
             {
                 var conn = GetConnection();
                 var clientRequest = CreateClientRequest(dbName);
-                var response =
-                    (GenericSerializableHashtable<string, BoardDbProfile>)
-                        conn.DTB_SecurityLoad(clientRequest.SerializeToBytes()).DeserializeFromBytes();
-                return response;
+                return (GenericSerializableHashtable<string, BoardDbProfile>)
+                    conn.DTB_SecurityLoad(clientRequest.SerializeToBytes()).DeserializeFromBytes();
             }
             catch (Exception exception)
             {
@@ -526,9 +519,9 @@ namespace BoardServerInterface
                 var conn = GetConnection();
                 var clientRequest = CreateClientRequest(dbname);
 
-                var str = (string)conn.PRO_LoadDatabaseProcedure(clientRequest.SerializeToBytes(), procedurePath.SerializeToBytes(), dbname.SerializeToBytes()).DeserializeFromBytes();
+                var serializedProcedure = (string)conn.PRO_LoadDatabaseProcedure(clientRequest.SerializeToBytes(), procedurePath.SerializeToBytes(), dbname.SerializeToBytes()).DeserializeFromBytes();
 
-                var proc = SerializationHelper.DeserializeProcedureFromString(str);
+                var proc = SerializationHelper.DeserializeProcedureFromString(serializedProcedure);
 
                 //Load Default Database with the database where the procedure is located.
                 //Because default procedures recorded in the Database do not have a Default Database.
@@ -537,7 +530,7 @@ namespace BoardServerInterface
                     proc.DefaultDatabase = dbname;
                     // Every action in every row is pointed at the same database, so the procedure
                     // and its actions stay consistent.
-                    foreach (var act in proc.AdvancedObservableDataModel.ObservableDataModel.SelectMany(rownames => rownames.ObservableCollection))
+                    foreach (var act in proc.AdvancedObservableDataModel.ObservableDataModel.SelectMany(row => row.ObservableCollection))
                     {
                         act.DatabaseName = dbname;
                     }
@@ -602,7 +595,7 @@ namespace BoardServerInterface
 
                 // The request is built from the layout's own database name, not from a separate
                 // argument.
-                conn.NET_DataEntry(Stb(clientRequest), cLayout.SerializeToBytes(), Guid.Empty, cells.ToArray().SerializeToBytes(), cLayout.AutoAlignCubeVersions, false, false);
+                conn.NET_DataEntry(ToBytes(clientRequest), cLayout.SerializeToBytes(), Guid.Empty, cells.ToArray().SerializeToBytes(), cLayout.AutoAlignCubeVersions, false, false);
             }
             catch (Exception exception)
             {
@@ -610,7 +603,7 @@ namespace BoardServerInterface
             }
         }
 
-        private static byte[] Stb(object obj)
+        private static byte[] ToBytes(object obj)
         {
             return obj.SerializeToBytes();
         }
@@ -621,7 +614,7 @@ namespace BoardServerInterface
             {
                 var conn = GetConnection();
                 var clientRequest = CreateClientRequest(string.Empty);
-                conn.PRO_RunFrozenProcedure(Stb(clientRequest), Stb(serializeProcedureContextToString));
+                conn.PRO_RunFrozenProcedure(ToBytes(clientRequest), ToBytes(serializeProcedureContextToString));
             }
             catch (Exception exception)
             {
@@ -635,7 +628,7 @@ namespace BoardServerInterface
             {
                 var conn = GetConnection();
                 var clientRequest = CreateClientRequest(string.Empty);
-                conn.PRO_ReportFailedProcedure(Stb(clientRequest), Stb(name), Stb(lastedit), Stb(lastaction), Stb(comment), contextID);
+                conn.PRO_ReportFailedProcedure(ToBytes(clientRequest), ToBytes(name), ToBytes(lastedit), ToBytes(lastaction), ToBytes(comment), contextID);
             }
             catch (Exception exception)
             {
@@ -650,7 +643,7 @@ namespace BoardServerInterface
         {
             var conn = GetConnection();
             var clientRequest = CreateClientRequest(string.Empty);
-            conn.PRO_UpdateCheckPoint(Stb(clientRequest), Stb(p));
+            conn.PRO_UpdateCheckPoint(ToBytes(clientRequest), ToBytes(p));
         }
 
         /// <summary>
@@ -660,7 +653,7 @@ namespace BoardServerInterface
         {
             var conn = GetConnection();
             var clientRequest = CreateClientRequest(string.Empty);
-            conn.PRO_DeleteCheckPoint(Stb(clientRequest), Stb(guid.ToString()));
+            conn.PRO_DeleteCheckPoint(ToBytes(clientRequest), ToBytes(guid.ToString()));
         }
     }
 }

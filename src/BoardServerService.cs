@@ -84,8 +84,8 @@ namespace BoardServerInterface {
                 ClientRequestWithFilters request = ClientRequestWithFilters.CreateRequest(dbName, filters);
                 // The same engine call as GetElementsBasedOn, but the raw selection is wrapped as
                 // a SelectResponse for that entity, not resolved into full Element objects.
-                UserSelection us = BEngInterface.Current.NET_GetElementsBasedOn(request, entityIdx, cubeName, keepMode);
-                return SelectResponse.Create(us, dbName, entityIdx);
+                UserSelection userSelection = BEngInterface.Current.NET_GetElementsBasedOn(request, entityIdx, cubeName, keepMode);
+                return SelectResponse.Create(userSelection, dbName, entityIdx);
             }
             catch (Exception ex)
             {
@@ -106,12 +106,12 @@ namespace BoardServerInterface {
             try
             {
                 ClientRequestWithFilters request = ClientRequestWithFilters.CreateRequest(dbName, filters);
-                UserSelection us = BEngInterface.Current.NET_GetElementsBasedOn(request, entityIdx, cubeName, keepMode);
-                if (us != null)
+                UserSelection userSelection = BEngInterface.Current.NET_GetElementsBasedOn(request, entityIdx, cubeName, keepMode);
+                if (userSelection != null)
                 {
                     // Only element indexes are kept from the selection, so the lookup below costs
                     // one hash probe per retrieved element.
-                    HashSet<Int32> idxToKeep = new HashSet<int>(us.ElementsList.Select(x => x.ElementIdx));
+                    HashSet<Int32> idxToKeep = new HashSet<int>(userSelection.ElementsList.Select(x => x.ElementIdx));
                     DataDictionary dataDictionary = BoardContext.Current.GetDataDictionary(dbName);
                     if (dataDictionary != null && dataDictionary.Entities.ContainsKey(entityIdx))
                     {
@@ -339,13 +339,13 @@ namespace BoardServerInterface {
             Capsule cap = BoardServerInterface.GetCapsule(capsule);
             // GetKey looks the screen up by name. A missing name yields Guid.Empty, which is
             // turned into an exception just below.
-            Guid scr = cap.ScreenList.GetKey(screen);
+            Guid screenId = cap.ScreenList.GetKey(screen);
 
-            if (scr == Guid.Empty)
+            if (screenId == Guid.Empty)
                 throw new Exception("Screen '" + screen + "' not found in capsule " + capsule);
 
             DateTime lastupd;
-            using (Stream stream = BoardServerInterface.GetScreen(capsule, scr, out lastupd))
+            using (Stream stream = BoardServerInterface.GetScreen(capsule, screenId, out lastupd))
             {
                 byte[] buff = new byte[1024];
                 while (stream.Read(buff, 0, buff.Length) > 0) ;
@@ -429,8 +429,8 @@ namespace BoardServerInterface {
         [LogMethod()]
         public String GetBeamXls(string dbName, string scenarioName)
         {
-            var appDataPath = Path.GetTempPath();
-            string basePath = Path.GetFullPath(appDataPath);
+            var tempPath = Path.GetTempPath();
+            string basePath = Path.GetFullPath(tempPath);
             // The trailing separator makes the prefix test below match whole directory names only.
             // For example, a temp folder "C:\Temp\" would not match "C:\TempX\a.xls".
             if (!basePath.EndsWith(Path.DirectorySeparatorChar.ToString(), StringComparison.Ordinal))
@@ -448,10 +448,10 @@ namespace BoardServerInterface {
         [LogMethod()]
         public String GetPaCExcel(string dbName)
         {
-            var appDataPath = Path.GetTempPath();
+            var tempPath = Path.GetTempPath();
             // The file name is fixed, so each call overwrites the previous pac.xls in the temp
             // folder.
-            string path = Path.Combine(appDataPath, "pac.xls");
+            string path = Path.Combine(tempPath, "pac.xls");
             return SaveBlobToDisk(path, () => BEngStreamInterface.Current.NXL_GetExcelCheckFile(new ExcelFileRequest(ClientRequest.CreateRequest(dbName))));
         }
 
@@ -584,13 +584,13 @@ namespace BoardServerInterface {
             try
             {
                 ServerActions.ClearCubesAction action = new ServerActions.ClearCubesAction();
-                ServerActions.ClearCubesParams inputParms = (ServerActions.ClearCubesParams)action.InputParams;
-                inputParms.ClientRequestWithFilters = ClientRequestWithFilters.CreateRequest(dbName, filters == null ? new ClientFilters() : filters);
+                ServerActions.ClearCubesParams inputParams = (ServerActions.ClearCubesParams)action.InputParams;
+                inputParams.ClientRequestWithFilters = ClientRequestWithFilters.CreateRequest(dbName, filters == null ? new ClientFilters() : filters);
                 // The task description is set after the request is built, so it overrides whatever
                 // the request was created with.
-                inputParms.ClientRequestWithFilters.TaskDescription = "Clear cubes";
-                inputParms.Cubes = cubes;
-                inputParms.UseFilters = useFilters;
+                inputParams.ClientRequestWithFilters.TaskDescription = "Clear cubes";
+                inputParams.Cubes = cubes;
+                inputParams.UseFilters = useFilters;
 
                 return (ActionResponse)ServerActionEngine.Execute(action, dbName);
             }

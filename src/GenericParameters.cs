@@ -155,24 +155,24 @@ namespace BoardServerInterface
     /// </summary>
     public class GenericArrayWrapper<T> : IServerActionResponse
     {
-        private T[] m_List = null;
+        private T[] m_Array = null;
 
         /// <summary>
-        /// Gets or sets List
+        /// Gets or sets Array
         /// </summary>
         public T[] Array
         {
             get
             {
                 // A null array is never returned. An empty array is returned in its place.
-                if (this.m_List == null)
+                if (this.m_Array == null)
                     return (new T[0]);
-                return (this.m_List);
+                return (this.m_Array);
             }
 
             set
             {
-                this.m_List = value;
+                this.m_Array = value;
             }
         }
 
@@ -182,7 +182,7 @@ namespace BoardServerInterface
         /// <param name="list"></param>
         public GenericArrayWrapper(T[] list)
         {
-            this.m_List = list;
+            this.m_Array = list;
         }
     }
 
@@ -238,13 +238,13 @@ namespace BoardServerInterface
 
                     for (var c = 0; c < data.Rows.Count; c++)
                     {
-                        var itemArray = data.Rows[c];
-                        var rowArray = dataTable.NewRow();
-                        for (var i = 0; i < itemArray.ItemArray.Length; ++i)
-                            rowArray[i] = data.Rows[c][i] is System.DateTime
+                        var sourceRow = data.Rows[c];
+                        var newRow = dataTable.NewRow();
+                        for (var i = 0; i < sourceRow.ItemArray.Length; ++i)
+                            newRow[i] = data.Rows[c][i] is System.DateTime
                                 ? ((System.DateTime)data.Rows[c][i]).ToShortDateString()
                                 : data.Rows[c][i].ToString();
-                        dataTable.Rows.Add(rowArray);
+                        dataTable.Rows.Add(newRow);
                     }
 
                     this.DataTable = dataTable;

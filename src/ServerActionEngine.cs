@@ -20,7 +20,7 @@ namespace BoardServerInterface
         /// <summary>
         /// Serialises filter updates on screens and procedure runners across threads.
         /// </summary>
-        private static readonly object lock2 = new object();
+        private static readonly object filtersLock = new object();
 
         #region Internal Interface( BoardServerInterface.cs only )
 
@@ -147,7 +147,7 @@ namespace BoardServerInterface
             if ( ( source.ContextType == ContextType.SCREEN ) &&
                 ( BoardContext.Current.DoesTheScreenExist( source.ID ) ) )
             {
-                lock ( lock2 )
+                lock ( filtersLock )
                 {
                     BoardContext.Current.GetScreen( source.ID ).UpdateFilters( filters, serverFilters );
                 }
@@ -155,7 +155,7 @@ namespace BoardServerInterface
                 return;
             }
 
-            lock ( lock2 )
+            lock ( filtersLock )
             {
                 // Client runners are checked first. An id found in both collections updates only
                 // the client runner.
