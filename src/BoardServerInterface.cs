@@ -147,8 +147,7 @@ namespace BoardServerInterface
                 // base port 9700 gives cluster port 9705.
                 RemoteClusterService svc = new RemoteClusterService(host.Host, host.BasePort + 5);
                 string username = BoardContext.Current.GetCurrentUsername(host);
-                GetServerAddressResponse redirection = svc.GetServerAddress(new GetServerAddressRequest { UserName = username });
-                return redirection;
+                return svc.GetServerAddress(new GetServerAddressRequest { UserName = username });
             }
             catch
             {
@@ -364,9 +363,9 @@ namespace BoardServerInterface
             }
             // All configured hosts are marked disconnected, not just the selected one. A
             // redirected clone is not in this list, and its flag is left as it was.
-            foreach (HostDescription id in ClientSettings.Default.Hosts)
+            foreach (HostDescription host in ClientSettings.Default.Hosts)
             {
-                id.IsConnected = false;
+                host.IsConnected = false;
             }
         }
 
@@ -386,9 +385,7 @@ namespace BoardServerInterface
             ((ExecuteLayoutParams)action.InputParams).Filters = filters;
             ((ExecuteLayoutParams)action.InputParams).ScreenID = ScreenID;
 
-            LayoutResponse response = (LayoutResponse)ServerActionEngine.Execute(action, dbName);
-
-            return response;
+            return (LayoutResponse)ServerActionEngine.Execute(action, dbName);
         }
 
         /// <summary>
@@ -404,9 +401,7 @@ namespace BoardServerInterface
             ((ExecuteFlowLayoutParams)action.InputParams).CoreLayout = coreLayout;
             ((ExecuteFlowLayoutParams)action.InputParams).Filters = filters;
 
-            LayoutResponse response = (LayoutResponse)ServerActionEngine.Execute(action, dbName);
-
-            return response;
+            return (LayoutResponse)ServerActionEngine.Execute(action, dbName);
 
         }
 
@@ -453,8 +448,7 @@ namespace BoardServerInterface
             ((ExecuteMultipleLayoutParams)action.InputParams).CliLayMasterGuid = masterId;
             ((ExecuteMultipleLayoutParams)action.InputParams).ScreenID = ScreenID;
 
-            GenericSerializableHashtable<Guid, LayoutResponse> response = (GenericSerializableHashtable<Guid, LayoutResponse>)ServerActionEngine.Execute(action, dbName);
-            return response;
+            return (GenericSerializableHashtable<Guid, LayoutResponse>)ServerActionEngine.Execute(action, dbName);
         }
 
         public static GenericSerializableHashtable<Guid, LayoutResponse> ExecuteMultipleSyncLayoutToSpread(string dbName,
@@ -1122,8 +1116,7 @@ namespace BoardServerInterface
             };
             ((ExecuteSelectionParams)action.InputParams).Filters = filters;
             ((ExecuteSelectionParams)action.InputParams).CrossSparsityEntityIdx = crossSparsityEntityIdx;
-            SelectResponse response = (SelectResponse)ServerActionEngine.Execute(action, dbName);
-            return response;
+            return (SelectResponse)ServerActionEngine.Execute(action, dbName);
         }
 
         public static UserSelectionList ExecuteCutIronSelection(ClientFilters filters, string dbName, int EntityIdx, string CubeName, string Word, int Distance, bool KeepMode, global::BoardServerInterface.ServerActions.ActionSource source)
@@ -1140,8 +1133,7 @@ namespace BoardServerInterface
             ((ExecuteCutIronSelectionParams)action.InputParams).KeepMode = KeepMode;
             ((ExecuteCutIronSelectionParams)action.InputParams).Word = Word;
 
-            UserSelectionList response = (UserSelectionList)ServerActionEngine.Execute(action, dbName);
-            return response;
+            return (UserSelectionList)ServerActionEngine.Execute(action, dbName);
         }
 
         public static SelectResponse ResetAllSelection(string dbName, global::BoardServerInterface.ServerActions.ActionSource source)
@@ -1150,8 +1142,7 @@ namespace BoardServerInterface
             {
                 Source = source,
             };
-            SelectResponse response = (SelectResponse)ServerActionEngine.Execute(action, dbName);
-            return response;
+            return (SelectResponse)ServerActionEngine.Execute(action, dbName);
         }
 
         /// <exception cref="BoardSharedStructures.BoardServerException"></exception>
@@ -1166,8 +1157,7 @@ namespace BoardServerInterface
             ((ExecuteSelectionToParams)action.InputParams).Filters = filters;
             ((ExecuteSelectionToParams)action.InputParams).EntityIdx = entityIdx;
             ((ExecuteSelectionToParams)action.InputParams).CrossSparsitySelect = crossSparsitySelect;
-            SelectResponse response = (SelectResponse)ServerActionEngine.Execute(action, dbName);
-            return response;
+            return (SelectResponse)ServerActionEngine.Execute(action, dbName);
         }
 
         /// <exception cref="BoardSharedStructures.BoardServerException"></exception>
@@ -1180,8 +1170,7 @@ namespace BoardServerInterface
             };
             ((RetrieveElementsParams)action.InputParams).Filters = filters;
             ((RetrieveElementsParams)action.InputParams).EntityIdx = entityIdx;
-            ElementsResponse response = (ElementsResponse)ServerActionEngine.Execute(action, dbName);
-            return response;
+            return (ElementsResponse)ServerActionEngine.Execute(action, dbName);
         }
         
         /// <summary>
@@ -1288,8 +1277,7 @@ namespace BoardServerInterface
             ((UpdateCellsParams)action.InputParams).AvoidSaving = avoidSaving;
             ((UpdateCellsParams)action.InputParams).ScreenID = screenID;
             // The target database comes from the layout, not from a separate argument.
-            LayoutResponse response = (LayoutResponse)ServerActionEngine.Execute(action, coreLayout.DatabaseName);
-            return response;
+            return (LayoutResponse)ServerActionEngine.Execute(action, coreLayout.DatabaseName);
         }
 
         /// <exception cref="BoardSharedStructures.BoardServerException"></exception>
@@ -1307,8 +1295,7 @@ namespace BoardServerInterface
             ((ExecuteCellActionParams)action.InputParams).Coordinates = coordinates;
             ((ExecuteCellActionParams)action.InputParams).Functions = functions;
             ((ExecuteCellActionParams)action.InputParams).NewValue = newValue;
-            CellResponse response = (CellResponse)ServerActionEngine.Execute(action, dbName);
-            return response;
+            return (CellResponse)ServerActionEngine.Execute(action, dbName);
         }
 
         public static void CreateNewTimeRange(DBManager_TimeProperties properties, string dbName)
@@ -1528,8 +1515,7 @@ namespace BoardServerInterface
                 };
                 ((AsciiDataReaderParams)action.InputParams).Protocol = p;
                 ((AsciiDataReaderParams)action.InputParams).AsciiGroups = group;
-                IntWrapper re = (IntWrapper)ServerActionEngine.Execute(action, dbName);
-                return re.Value;
+                return ((IntWrapper)ServerActionEngine.Execute(action, dbName)).Value;
             }
             else
             {
@@ -1538,8 +1524,7 @@ namespace BoardServerInterface
                 };
                 ((AsciiDataReaderParams)action.InputParams).Protocol = p;
                 ((AsciiDataReaderParams)action.InputParams).AsciiGroups = group;
-                IntWrapper re = (IntWrapper)ServerActionEngine.Execute(action, dbName);
-                return re.Value;
+                return ((IntWrapper)ServerActionEngine.Execute(action, dbName)).Value;
             }
         }
 
@@ -1557,8 +1542,7 @@ namespace BoardServerInterface
             };
             ((BoardConnectorDataReaderParams)action.InputParams).Protocol = p;
             ((BoardConnectorDataReaderParams)action.InputParams).AsciiGroups = group;
-            IntWrapper re = (IntWrapper)ServerActionEngine.Execute(action, dbName);
-            return re.Value;
+            return ((IntWrapper)ServerActionEngine.Execute(action, dbName)).Value;
         }
 
         public static ODBCDataReadProtocol DataReader_GetODBCProtocol(string dbName, int Idx)
@@ -1605,8 +1589,7 @@ namespace BoardServerInterface
             };
             ((ODBCDataReaderParams)action.InputParams).Protocol = p;
             ((ODBCDataReaderParams)action.InputParams).ODBCGroups = group;
-            IntWrapper re = (IntWrapper)ServerActionEngine.Execute(action, dbName);
-            return re.Value;
+            return ((IntWrapper)ServerActionEngine.Execute(action, dbName)).Value;
         }
 
         public static int DataReader_SetDTProtocol(string dbName, DrillThroughDataReadProtocol p, List<DB_Group> group)
@@ -1623,8 +1606,7 @@ namespace BoardServerInterface
             };
             ((DTDataReaderParams)action.InputParams).Protocol = p;
             ((DTDataReaderParams)action.InputParams).Groups = group;
-            IntWrapper re = (IntWrapper)ServerActionEngine.Execute(action, dbName);
-            return re.Value;
+            return ((IntWrapper)ServerActionEngine.Execute(action, dbName)).Value;
         }
 
         public static int DataReader_SetROLAPProtocol(string dbName, ROLAPDataReadProtocol p)
@@ -1639,8 +1621,7 @@ namespace BoardServerInterface
             {
             };
             ((ROLAPDataReaderParams)action.InputParams).Protocol = p;
-            IntWrapper re = (IntWrapper)ServerActionEngine.Execute(action, dbName);
-            return re.Value;
+            return ((IntWrapper)ServerActionEngine.Execute(action, dbName)).Value;
         }
 
         public static bool DataReader_RemoveProtocol(string dbName, DataReadProtocol p)
@@ -1922,8 +1903,7 @@ namespace BoardServerInterface
             {
             };
             ((GroupsParams)action.InputParams).Groups = group;
-            BoolWrapper re = (BoolWrapper)ServerActionEngine.Execute(action, dbName);
-            return re.Value;
+            return ((BoolWrapper)ServerActionEngine.Execute(action, dbName)).Value;
         }
 
         public static bool DataReader_SetASCIIGroups(string dbName, List<DB_Group> group)
@@ -1938,8 +1918,7 @@ namespace BoardServerInterface
             {
             };
             ((GroupsParams)action.InputParams).Groups = group;
-            BoolWrapper re = (BoolWrapper)ServerActionEngine.Execute(action, dbName);
-            return re.Value;
+            return ((BoolWrapper)ServerActionEngine.Execute(action, dbName)).Value;
         }
 
         public static bool DataReader_SetDTGroups(string dbName, List<DB_Group> group)
@@ -1954,8 +1933,7 @@ namespace BoardServerInterface
             {
             };
             ((GroupsParams)action.InputParams).Groups = group;
-            BoolWrapper re = (BoolWrapper)ServerActionEngine.Execute(action, dbName);
-            return re.Value;
+            return ((BoolWrapper)ServerActionEngine.Execute(action, dbName)).Value;
         }
 
         public static bool DataReader_SetSAPGroups(string dbName, List<DB_Group> group)
@@ -1968,8 +1946,7 @@ namespace BoardServerInterface
 
             SetSAPGroupsAction action = new SetSAPGroupsAction { };
             ((GroupsParams)action.InputParams).Groups = group;
-            BoolWrapper re = (BoolWrapper)ServerActionEngine.Execute(action, dbName);
-            return re.Value;
+            return ((BoolWrapper)ServerActionEngine.Execute(action, dbName)).Value;
         }
 
         public static bool DataReader_SetBoardConnectorGroups(string dbName, List<DB_Group> group)
@@ -1982,8 +1959,7 @@ namespace BoardServerInterface
 
             SetBoardConnectorGroupsAction action = new SetBoardConnectorGroupsAction { };
             ((GroupsParams)action.InputParams).Groups = group;
-            BoolWrapper re = (BoolWrapper)ServerActionEngine.Execute(action, dbName);
-            return re.Value;
+            return ((BoolWrapper)ServerActionEngine.Execute(action, dbName)).Value;
         }
 
         public static ServerResponse CommitEntitiesChanges(string dbName, EntitiesManagementParams parameters)
@@ -2680,8 +2656,7 @@ namespace BoardServerInterface
                     // client clock.
                     System.DateTime start = System.DateTime.Now;
                     BEngStreamInterface.Current.CPS_NetworkBenchmark(dummy);
-                    System.TimeSpan bench = System.DateTime.Now.Subtract(start);
-                    return bench;
+                    return System.DateTime.Now.Subtract(start);
                 }
             }
             catch (Exception ex)
@@ -2702,19 +2677,19 @@ namespace BoardServerInterface
             try
             {
                 Capsule res = null;
-                CapsuleFileInfo cifile = BEngStreamInterface.Current.CPS_GetCapsule(new CapsuleFileRequest(capsulePath));
+                CapsuleFileInfo capsuleFile = BEngStreamInterface.Current.CPS_GetCapsule(new CapsuleFileRequest(capsulePath));
                 // Disposing the server stream after reading releases the transfer channel.
-                using (Stream stream = cifile.Stream)
+                using (Stream stream = capsuleFile.Stream)
                 {
                     using (MemoryStream memoryStream = new MemoryStream())
                     {
                         byte[] buffer = new byte[1024];
-                        int passing = 0;
+                        int bytesRead = 0;
                         // Copying in 1024-byte chunks continues until Read returns 0, which marks
                         // the end of the stream.
-                        while ((passing = stream.Read(buffer, 0, buffer.Length)) > 0)
+                        while ((bytesRead = stream.Read(buffer, 0, buffer.Length)) > 0)
                         {
-                            memoryStream.Write(buffer, 0, passing);
+                            memoryStream.Write(buffer, 0, bytesRead);
                         }
                         res = SerializationHelper.DeserializeCapsuleFromStream(memoryStream);
                     }
@@ -2767,11 +2742,11 @@ namespace BoardServerInterface
             try
             {
                 // InstanceUniqueID tells the server which client instance opened the screen.
-                ScreenFileInfo scriFile = BEngStreamInterface.Current.CPS_GetScreen(new ScreenFileRequest(capsulePath, screenGuid, BoardContext.Current.InstanceUniqueID));
+                ScreenFileInfo screenFile = BEngStreamInterface.Current.CPS_GetScreen(new ScreenFileRequest(capsulePath, screenGuid, BoardContext.Current.InstanceUniqueID));
                 // The returned time should be kept and passed later to LockScreen and
                 // CheckScreenHasNewVersion.
-                deserializedDateTime = scriFile.DeserializeDateTime;
-                return scriFile.Stream.ToMemoryStream();
+                deserializedDateTime = screenFile.DeserializeDateTime;
+                return screenFile.Stream.ToMemoryStream();
             }
             catch (Exception ex)
             {
@@ -2986,11 +2961,11 @@ namespace BoardServerInterface
                         {
                             downloadingStreamInfo.Stream.Position = 0;
                         }
-                        int totPassed = 0;
+                        int bytesRead = 0;
                         byte[] buffer = new byte[1024];
-                        while ((totPassed = downloadingStreamInfo.Stream.Read(buffer, 0, buffer.Length)) > 0)
+                        while ((bytesRead = downloadingStreamInfo.Stream.Read(buffer, 0, buffer.Length)) > 0)
                         {
-                            stream.Write(buffer, 0, totPassed);
+                            stream.Write(buffer, 0, bytesRead);
                         }
                         stream.Flush();
                     }
@@ -3051,9 +3026,8 @@ namespace BoardServerInterface
 
             try
             {
-                CapsuleTreeRenderingInfo enc = BEngInterface.Current.CPS_DeleteCapsule(ClientRequest.EmptyRequest, path);
                 // Every tree call returns the server's tree converted through DeleteBoardCapsules.
-                return enc.DeleteBoardCapsules();
+                return BEngInterface.Current.CPS_DeleteCapsule(ClientRequest.EmptyRequest, path).DeleteBoardCapsules();
             }
             catch (Exception ex)
             {
@@ -3065,8 +3039,7 @@ namespace BoardServerInterface
         {
             try
             {
-                CapsuleTreeRenderingInfo enc = BEngInterface.Current.CPS_GetCapsulesTree(ClientRequest.EmptyRequest, false);
-                return enc.DeleteBoardCapsules();
+                return BEngInterface.Current.CPS_GetCapsulesTree(ClientRequest.EmptyRequest, false).DeleteBoardCapsules();
             }
             catch (Exception ex)
             {
@@ -3078,8 +3051,7 @@ namespace BoardServerInterface
         {
             try
             {
-                CapsuleTreeRenderingInfo enc = BEngInterface.Current.CPS_GetFullCapsulesTree(ClientRequest.EmptyRequest, false);
-                return enc.DeleteBoardCapsules();
+                return BEngInterface.Current.CPS_GetFullCapsulesTree(ClientRequest.EmptyRequest, false).DeleteBoardCapsules();
             }
             catch (Exception ex)
             {
@@ -3099,8 +3071,7 @@ namespace BoardServerInterface
                 }
                 else
                 {
-                    CapsuleTreeRenderingInfo enc = BEngInterface.Current.CPS_GetCapsulesTree(ClientRequest.EmptyRequest, true);
-                    return enc.DeleteBoardCapsules();
+                    return BEngInterface.Current.CPS_GetCapsulesTree(ClientRequest.EmptyRequest, true).DeleteBoardCapsules();
                 }
             }
             catch (Exception ex)
@@ -3119,8 +3090,7 @@ namespace BoardServerInterface
 
             try
             {
-                CapsuleTreeRenderingInfo res = BEngInterface.Current.CPS_MakeDirectory(ClientRequest.EmptyRequest, path);
-                return res.DeleteBoardCapsules();
+                return BEngInterface.Current.CPS_MakeDirectory(ClientRequest.EmptyRequest, path).DeleteBoardCapsules();
             }
             catch (Exception ex)
             {
@@ -3138,8 +3108,7 @@ namespace BoardServerInterface
 
             try
             {
-                CapsuleTreeRenderingInfo res = BEngInterface.Current.CPS_DeleteDirectory(ClientRequest.EmptyRequest, path);
-                return res.DeleteBoardCapsules();
+                return BEngInterface.Current.CPS_DeleteDirectory(ClientRequest.EmptyRequest, path).DeleteBoardCapsules();
             }
             catch (Exception ex)
             {
@@ -3157,8 +3126,7 @@ namespace BoardServerInterface
 
             try
             {
-                CapsuleTreeRenderingInfo res = BEngInterface.Current.CPS_RenameDirectory(ClientRequest.EmptyRequest, oldPath, newPath);
-                return res.DeleteBoardCapsules();
+                return BEngInterface.Current.CPS_RenameDirectory(ClientRequest.EmptyRequest, oldPath, newPath).DeleteBoardCapsules();
             }
             catch (Exception ex)
             {
@@ -3208,11 +3176,11 @@ namespace BoardServerInterface
                     {
                         downloadingStreamInfo.Stream.Position = 0;
                     }
-                    int totPassed = 0;
+                    int bytesRead = 0;
                     byte[] buffer = new byte[1024];
-                    while ((totPassed = downloadingStreamInfo.Stream.Read(buffer, 0, buffer.Length)) > 0)
+                    while ((bytesRead = downloadingStreamInfo.Stream.Read(buffer, 0, buffer.Length)) > 0)
                     {
-                        fs.Write(buffer, 0, totPassed);
+                        fs.Write(buffer, 0, bytesRead);
                     }
                     fs.Flush();
                 }
@@ -3510,8 +3478,8 @@ namespace BoardServerInterface
                 ClientRequest request = ClientRequest.CreateRequest(dbname);
                 request.WatchProgress = false;
                 // The database is opened on the server before the Valet calls that depend on it.
-                DB_Name dbname1 = BEngInterface.Current.DTB_OpenByName(request);
-                List<string> remote_files = BEngInterface.Current.VLT_GetValetFilesAtConnect(request);
+                BEngInterface.Current.DTB_OpenByName(request);
+                BEngInterface.Current.VLT_GetValetFilesAtConnect(request);
                 // flatMode and its negation are passed as a pair, so exactly one of the two flags
                 // is true.
                 return BEngInterface.Current.VLT_ManageSharedFile(request, filename, showall, flatMode, !flatMode, true, Encoding);
@@ -3528,7 +3496,7 @@ namespace BoardServerInterface
             {
                 ClientRequest request = ClientRequest.CreateRequest(dbname);
                 request.WatchProgress = false;
-                DB_Name dbname1 = BEngInterface.Current.DTB_OpenByName(request);
+                BEngInterface.Current.DTB_OpenByName(request);
 
 
                 return BEngInterface.Current.VLT_DetectRenew(request, valetParams);
@@ -3545,7 +3513,7 @@ namespace BoardServerInterface
             {
                 ClientRequest request = ClientRequest.CreateRequest(dbname);
                 request.WatchProgress = false;
-                DB_Name dbnm = BEngInterface.Current.DTB_OpenByName(request);
+                BEngInterface.Current.DTB_OpenByName(request);
                 return BEngInterface.Current.VLT_DtbBlend(request, valetParams, replace);
             }
             catch (Exception ex)
@@ -3575,7 +3543,7 @@ namespace BoardServerInterface
             {
                 ClientRequest request = ClientRequest.CreateRequest(dbname);
                 request.WatchProgress = false;
-                DB_Name dbnm = BEngInterface.Current.DTB_OpenByName(request);
+                BEngInterface.Current.DTB_OpenByName(request);
 
                 return BEngInterface.Current.VLT_UploadAndDetect(request, valetclass);
             }
@@ -3591,7 +3559,7 @@ namespace BoardServerInterface
             {
                 ClientRequest request = ClientRequest.CreateRequest(dbname);
                 request.WatchProgress = false;
-                DB_Name dbnm = BEngInterface.Current.DTB_OpenByName(request);
+                BEngInterface.Current.DTB_OpenByName(request);
 
                 return BEngInterface.Current.VLT_SQLtoCSV(request, protocol, tablename, flatMode, !flatMode);
             }
