@@ -56,7 +56,7 @@ namespace BoardCommunicationLayer
         /// an unknown cube, or without one coordinate per entity of its cube, refuses them all with
         /// an error code.
         /// </summary>
-        public LayoutResponse NET_DataEntry(ClientRequestWithFilters request, CoreLayout coreLayout, Guid controlID, SpreadCellChangedClass[] cells, bool autoAlignCubeVersions, bool arg6, bool avoidSaving)
+        public LayoutResponse NET_DataEntry(ClientRequestWithFilters request, CoreLayout coreLayout, Guid controlID, SpreadCellChangedClass[] cells, bool autoAlignCubeVersions, bool flag, bool avoidSaving)
         {
             lock (SyncRoot)
             {
@@ -214,7 +214,7 @@ namespace BoardCommunicationLayer
             }
         }
 
-        public LayoutResponse NET_LayoutToPivotTable(ClientRequestWithFilters request, CoreLayout coreLayout, Guid arg3)
+        public LayoutResponse NET_LayoutToPivotTable(ClientRequestWithFilters request, CoreLayout coreLayout, Guid controlID)
         {
             lock (SyncRoot)
             {

@@ -17,7 +17,7 @@ namespace BoardCommunicationLayer
         /// Opens a session under the request's machine cookie, or a new one, and answers what the
         /// engine holds. No licence is granted: License stays at its default.
         /// </summary>
-        public ConnectResponse NET_Connect(ClientRequest request, bool isOffice, bool arg3, LicenseEnum license, bool mdbEnabled, bool rdbEnabled, bool msOfficeForAll, bool mobileForAll, string entityGlobalizationLanguage, float arg10, CultureInfo culture)
+        public ConnectResponse NET_Connect(ClientRequest request, bool isOffice, bool flag, LicenseEnum license, bool mdbEnabled, bool rdbEnabled, bool msOfficeForAll, bool mobileForAll, string entityGlobalizationLanguage, float version, CultureInfo culture)
         {
             lock (SyncRoot)
             {

@@ -879,20 +879,20 @@ namespace BoardCommunicationLayer
             }
         }
 
-        public ActionResponse FLW_RelationsBottomUpAdjust(ClientRequest request, bool implicitRelsRequired, string procedureName, string serverSideProcedureName, int entityIdx)
+        public ActionResponse FLW_RelationsBottomUpAdjust(ClientRequest request, bool implicitRelsRequired, string procedureName, string userName, int entityIdx)
         {
             lock (SyncRoot)
             {
-                RegisterTask(request, procedureName, serverSideProcedureName);
+                RegisterTask(request, procedureName, userName);
                 return AdjustRelations(request, "RelationsBottomUpAdjust", implicitRelsRequired, entityIdx, true);
             }
         }
 
-        public ActionResponse FLW_RelationsTopDownAdjust(ClientRequest request, bool implicitRelsRequired, string procedureName, string serverSideProcedureName, int entityIdx)
+        public ActionResponse FLW_RelationsTopDownAdjust(ClientRequest request, bool implicitRelsRequired, string procedureName, string userName, int entityIdx)
         {
             lock (SyncRoot)
             {
-                RegisterTask(request, procedureName, serverSideProcedureName);
+                RegisterTask(request, procedureName, userName);
                 return AdjustRelations(request, "RelationsTopDownAdjust", implicitRelsRequired, entityIdx, false);
             }
         }

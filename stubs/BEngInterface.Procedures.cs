@@ -28,9 +28,9 @@ namespace BoardCommunicationLayer
             BeamRename<BeamClusteringModel>(request, "beamClusterings", oldName, newName, (m, n) => m.Name = n);
         }
 
-        public void BEAM_ClusteringSave(ClientRequest request, BeamClusteringModel beamScenario, string scenarioName)
+        public void BEAM_ClusteringSave(ClientRequest request, BeamClusteringModel beamClustering, string clusteringName)
         {
-            BeamSave(request, "beamClusterings", beamScenario, scenarioName, (m, n) => m.Name = n);
+            BeamSave(request, "beamClusterings", beamClustering, clusteringName, (m, n) => m.Name = n);
         }
 
         public List<BeamClusteringModel> BEAM_ClusteringsLoad(ClientRequest request)
@@ -622,8 +622,8 @@ namespace BoardCommunicationLayer
                 if (db.Store<Dictionary<string, NexelConfiguration>>("nexel").TryGetValue(configurationName, out configuration))
                 {
                     ClientFilters own = configuration.Filters ?? new ClientFilters();
-                    ClientFilters request = clientRequestWithFilters.ClientFilters ?? new ClientFilters();
-                    ClientFilters filters = new ClientFilters(useConfigurationSelections ? own.Selections : request.Selections, useConfigurationPages ? own.Pages : request.Pages);
+                    ClientFilters requested = clientRequestWithFilters.ClientFilters ?? new ClientFilters();
+                    ClientFilters filters = new ClientFilters(useConfigurationSelections ? own.Selections : requested.Selections, useConfigurationPages ? own.Pages : requested.Pages);
                     written = Flow(db, configuration.Layout, filters);
                 }
                 return Step(clientRequestWithFilters, procedureDescription, userName,

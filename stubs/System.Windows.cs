@@ -1,4 +1,4 @@
-// Stand-in for the System.Windows namespace of the product's other assemblies, which are not here.
+// Stand-in for WPF's System.Windows types (PresentationFramework), which do not run under Mono.
 using System;
 using System.Windows;
 

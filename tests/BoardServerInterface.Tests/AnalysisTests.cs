@@ -13,7 +13,7 @@ using BSI = BoardServerInterface.BoardServerInterface;
 namespace BoardServerInterface.Tests
 {
     /// <summary>
-    /// Selections, layouts, data entry, screen closing and customization (J09, J10, J12-J14), on
+    /// Selections, layouts, data entry, screen closing and customization, on
     /// Sales(Customer, Product) with C1P1 = 1, C1P2 = 2, C2P1 = 0, C2P2 = 4, C3 empty.
     /// </summary>
     public class AnalysisTests

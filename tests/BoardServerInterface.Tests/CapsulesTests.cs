@@ -14,8 +14,8 @@ using BSI = BoardServerInterface.BoardServerInterface;
 namespace BoardServerInterface.Tests
 {
     /// <summary>
-    /// Capsules, screens, media, database images, globalization dictionaries and server checks
-    /// (J28-J30, J33, J34), each path under its own directory.
+    /// Capsules, screens, media, database images, globalization dictionaries and server checks,
+    /// each path under its own directory.
     /// </summary>
     public class CapsulesTests
     {
@@ -49,73 +49,73 @@ namespace BoardServerInterface.Tests
         [Fact]
         public void CapsulesAreStoredRenamedLockedAndShownAsATree()
         {
-            BSI.MakeDirectory("/J28/Empty");
-            BSI.SaveCapsule(new Capsule { Path = "/J28/Sales", Databases = { "Old", "Other" } });
-            Assert.Throws<BoardClientException>(() => BSI.SaveCapsule(new Capsule { Path = "/J28/Sales" }));
-            BSI.RenameCapsuleDatabases("/J28/Sales", new List<RenameDatabaseName> { new RenameDatabaseName { OldName = "Old", NewName = "New" } });
-            Assert.Equal(new[] { "New", "Other" }, BSI.GetCapsule("/J28/Sales").Databases);
-            Assert.Null(BSI.GetCapsule("/J28/Missing"));
+            BSI.MakeDirectory("/Tree/Empty");
+            BSI.SaveCapsule(new Capsule { Path = "/Tree/Sales", Databases = { "Old", "Other" } });
+            Assert.Throws<BoardClientException>(() => BSI.SaveCapsule(new Capsule { Path = "/Tree/Sales" }));
+            BSI.RenameCapsuleDatabases("/Tree/Sales", new List<RenameDatabaseName> { new RenameDatabaseName { OldName = "Old", NewName = "New" } });
+            Assert.Equal(new[] { "New", "Other" }, BSI.GetCapsule("/Tree/Sales").Databases);
+            Assert.Null(BSI.GetCapsule("/Tree/Missing"));
 
-            BSI.SaveCapsuleTileProperties("/J28/Sales", new CapsuleTileProperties { Title = "Sales 2024" });
-            BSI.RenameCapsule("/J28/Sales", "/J28/Plan/Sales");
-            Assert.Equal("Sales 2024", BSI.GetCapsuleTileProperties("/J28/Plan/Sales").Title);
-            Assert.Equal("/J28/Plan/Sales", BSI.GetCapsule("/J28/Plan/Sales").Path);
+            BSI.SaveCapsuleTileProperties("/Tree/Sales", new CapsuleTileProperties { Title = "Sales 2024" });
+            BSI.RenameCapsule("/Tree/Sales", "/Tree/Plan/Sales");
+            Assert.Equal("Sales 2024", BSI.GetCapsuleTileProperties("/Tree/Plan/Sales").Title);
+            Assert.Equal("/Tree/Plan/Sales", BSI.GetCapsule("/Tree/Plan/Sales").Path);
 
-            Assert.Equal(1, BSI.LockCapsule("/J28/Plan/Sales"));
-            Assert.Equal(2, BSI.LockCapsule("/J28/Plan/Sales"));
-            AsAnotherClient(() => Assert.Throws<BoardClientException>(() => BSI.LockCapsule("/J28/Plan/Sales")));
-            BSI.UnlockCapsule("/J28/Plan/Sales");
-            BSI.UnlockCapsule("/J28/Plan/Sales");
-            AsAnotherClient(() => Assert.Equal(1, BSI.LockCapsule("/J28/Plan/Sales")));
-            BSI.LockCapsuleProcedure("/J28/Plan/Sales", "Load", "Loads", DateTime.Now);
-            AsAnotherClient(() => Assert.Throws<BoardClientException>(() => BSI.LockCapsuleProcedure("/J28/Plan/Sales", "Load", "Loads", DateTime.Now)));
-            BSI.UnlockCapsuleProcedure("/J28/Plan/Sales", "Load", "Loads");
+            Assert.Equal(1, BSI.LockCapsule("/Tree/Plan/Sales"));
+            Assert.Equal(2, BSI.LockCapsule("/Tree/Plan/Sales"));
+            AsAnotherClient(() => Assert.Throws<BoardClientException>(() => BSI.LockCapsule("/Tree/Plan/Sales")));
+            BSI.UnlockCapsule("/Tree/Plan/Sales");
+            BSI.UnlockCapsule("/Tree/Plan/Sales");
+            AsAnotherClient(() => Assert.Equal(1, BSI.LockCapsule("/Tree/Plan/Sales")));
+            BSI.LockCapsuleProcedure("/Tree/Plan/Sales", "Load", "Loads", DateTime.Now);
+            AsAnotherClient(() => Assert.Throws<BoardClientException>(() => BSI.LockCapsuleProcedure("/Tree/Plan/Sales", "Load", "Loads", DateTime.Now)));
+            BSI.UnlockCapsuleProcedure("/Tree/Plan/Sales", "Load", "Loads");
 
-            FullSelectableDirectory j28 = BSI.GetCapsulesTree().Directories.Single(d => d.Name == "J28");
-            Assert.Equal(new[] { "Empty", "Plan" }, j28.Directories.Select(d => d.Name));
-            Assert.Equal(new[] { "/J28/Plan/Sales" }, j28.Directories[1].Capsules);
-            Assert.Equal("/J28/Plan", BSI.GetFullCapsulesTree().Directories.Single(d => d.Name == "J28").Directories[1].Path);
-            Assert.Contains(BSI.GetCapsulesTreeIgnorePreferences().Directories, d => d.Name == "J28");
+            FullSelectableDirectory tree = BSI.GetCapsulesTree().Directories.Single(d => d.Name == "Tree");
+            Assert.Equal(new[] { "Empty", "Plan" }, tree.Directories.Select(d => d.Name));
+            Assert.Equal(new[] { "/Tree/Plan/Sales" }, tree.Directories[1].Capsules);
+            Assert.Equal("/Tree/Plan", BSI.GetFullCapsulesTree().Directories.Single(d => d.Name == "Tree").Directories[1].Path);
+            Assert.Contains(BSI.GetCapsulesTreeIgnorePreferences().Directories, d => d.Name == "Tree");
             BoardContext.Current.AssignedLicenseType = Security.LicenseType.BEngOnly;
             try
             {
-                Assert.Contains(BSI.GetCapsulesTreeIgnorePreferences().Directories, d => d.Name == "J28");
+                Assert.Contains(BSI.GetCapsulesTreeIgnorePreferences().Directories, d => d.Name == "Tree");
             }
             finally
             {
                 BoardContext.Current.AssignedLicenseType = Security.LicenseType.None;
             }
 
-            j28 = BSI.RenameDirectory("/J28/Plan", "/J28/Budget").Directories.Single(d => d.Name == "J28");
-            Assert.Equal(new[] { "/J28/Budget/Sales" }, j28.Directories.Single(d => d.Name == "Budget").Capsules);
-            Assert.Equal("/J28/Budget/Sales", BSI.GetCapsule("/J28/Budget/Sales").Path);
-            j28 = BSI.DeleteCapsule("/J28/Budget/Sales").Directories.Single(d => d.Name == "J28");
-            Assert.Equal(new[] { "Empty" }, j28.Directories.Select(d => d.Name));
-            Assert.DoesNotContain(BSI.DeleteDirectory("/J28").Directories, d => d.Name == "J28");
+            tree = BSI.RenameDirectory("/Tree/Plan", "/Tree/Budget").Directories.Single(d => d.Name == "Tree");
+            Assert.Equal(new[] { "/Tree/Budget/Sales" }, tree.Directories.Single(d => d.Name == "Budget").Capsules);
+            Assert.Equal("/Tree/Budget/Sales", BSI.GetCapsule("/Tree/Budget/Sales").Path);
+            tree = BSI.DeleteCapsule("/Tree/Budget/Sales").Directories.Single(d => d.Name == "Tree");
+            Assert.Equal(new[] { "Empty" }, tree.Directories.Select(d => d.Name));
+            Assert.DoesNotContain(BSI.DeleteDirectory("/Tree").Directories, d => d.Name == "Tree");
         }
 
         [Fact]
         public void ScreensAreStoredWithTheirTimeAndLockedAgainstOlderCopies()
         {
             Guid screen = Guid.NewGuid();
-            BSI.SaveCapsule(new Capsule { Path = "/J29/Screens", ScreenList = new GenericSerializableHashtable<Guid, string> { { screen, "Main" } } });
-            InDesignMode(() => BSI.SaveScreen(screen, new MemoryStream(Encoding.UTF8.GetBytes("first")), "/J29/Screens"));
+            BSI.SaveCapsule(new Capsule { Path = "/Screens/Capsule", ScreenList = new GenericSerializableHashtable<Guid, string> { { screen, "Main" } } });
+            InDesignMode(() => BSI.SaveScreen(screen, new MemoryStream(Encoding.UTF8.GetBytes("first")), "/Screens/Capsule"));
             DateTime opened;
-            Assert.Equal("first", Encoding.UTF8.GetString(((MemoryStream)BSI.GetScreen("/J29/Screens", screen, out opened)).ToArray()));
-            Assert.Equal(opened, DateTime.Parse(BSI.GetScreenModifiedDate("/J29/Screens", screen), null, System.Globalization.DateTimeStyles.RoundtripKind));
-            Assert.Equal(5, new BoardServerService().GetScreenSize("/J29/Screens", "Main"));
+            Assert.Equal("first", Encoding.UTF8.GetString(((MemoryStream)BSI.GetScreen("/Screens/Capsule", screen, out opened)).ToArray()));
+            Assert.Equal(opened, DateTime.Parse(BSI.GetScreenModifiedDate("/Screens/Capsule", screen), null, System.Globalization.DateTimeStyles.RoundtripKind));
+            Assert.Equal(5, new BoardServerService().GetScreenSize("/Screens/Capsule", "Main"));
 
-            BSI.LockScreen("/J29/Screens", screen, opened);
-            AsAnotherClient(() => Assert.Throws<BoardClientException>(() => BSI.LockScreen("/J29/Screens", screen, opened)));
-            BSI.UnlockScreen("/J29/Screens", screen);
-            BSI.CheckScreenHasNewVersion("/J29/Screens", screen, opened);
-            InDesignMode(() => BSI.SaveScreen(screen, new MemoryStream(Encoding.UTF8.GetBytes("second")), "/J29/Screens"));
-            Assert.Throws<BoardClientException>(() => BSI.CheckScreenHasNewVersion("/J29/Screens", screen, opened));
-            Assert.Throws<BoardClientException>(() => BSI.LockScreen("/J29/Screens", screen, opened));
+            BSI.LockScreen("/Screens/Capsule", screen, opened);
+            AsAnotherClient(() => Assert.Throws<BoardClientException>(() => BSI.LockScreen("/Screens/Capsule", screen, opened)));
+            BSI.UnlockScreen("/Screens/Capsule", screen);
+            BSI.CheckScreenHasNewVersion("/Screens/Capsule", screen, opened);
+            InDesignMode(() => BSI.SaveScreen(screen, new MemoryStream(Encoding.UTF8.GetBytes("second")), "/Screens/Capsule"));
+            Assert.Throws<BoardClientException>(() => BSI.CheckScreenHasNewVersion("/Screens/Capsule", screen, opened));
+            Assert.Throws<BoardClientException>(() => BSI.LockScreen("/Screens/Capsule", screen, opened));
 
-            InDesignMode(() => BSI.DeleteScreen("/J29/Screens", screen, ScreenType.Standard));
-            Assert.Equal(0, BSI.GetScreen("/J29/Screens", screen, out opened).Length);
-            Assert.Equal(string.Empty, BSI.GetScreenModifiedDate("/J29/Screens", screen));
+            InDesignMode(() => BSI.DeleteScreen("/Screens/Capsule", screen, ScreenType.Standard));
+            Assert.Equal(0, BSI.GetScreen("/Screens/Capsule", screen, out opened).Length);
+            Assert.Equal(string.Empty, BSI.GetScreenModifiedDate("/Screens/Capsule", screen));
         }
 
         [Fact]
@@ -127,14 +127,14 @@ namespace BoardServerInterface.Tests
             File.WriteAllBytes(file, new byte[] { 1, 2, 3 });
             try
             {
-                BSI.SaveCapsule(new Capsule { Path = "/J29/Media" });
-                InDesignMode(() => BSI.AddMedia("/J29/Media", file, media));
-                BSI.GetMedia("/J29/Media", media);
+                BSI.SaveCapsule(new Capsule { Path = "/Media/Capsule" });
+                InDesignMode(() => BSI.AddMedia("/Media/Capsule", file, media));
+                BSI.GetMedia("/Media/Capsule", media);
                 Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(cached));
 
                 File.Delete(cached);
-                BSI.DeleteMedia("/J29/Media", media);
-                BSI.GetMedia("/J29/Media", media);
+                BSI.DeleteMedia("/Media/Capsule", media);
+                BSI.GetMedia("/Media/Capsule", media);
                 Assert.False(File.Exists(cached));
             }
             finally

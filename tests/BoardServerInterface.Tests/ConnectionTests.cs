@@ -26,8 +26,8 @@ using BSI = BoardServerInterface.BoardServerInterface;
 namespace BoardServerInterface.Tests
 {
     /// <summary>
-    /// Connecting the context (J35) and the remote client over WCF against the IBoardService
-    /// stand-in hosted on 127.0.0.1 (J36).
+    /// Connecting the context and the remote client over WCF against the IBoardService
+    /// stand-in hosted on 127.0.0.1.
     /// </summary>
     public class ConnectionTests
     {

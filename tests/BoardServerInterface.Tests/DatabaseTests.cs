@@ -14,7 +14,7 @@ using static BoardServerInterface.Tests.TestDatabase;
 namespace BoardServerInterface.Tests
 {
     /// <summary>
-    /// The Database jobs (J01-J08): structure, dictionary, elements, cubes, relations, settings
+    /// The database calls: structure, dictionary, elements, cubes, relations, settings
     /// and administration, each through its public call.
     /// </summary>
     public class DatabaseTests

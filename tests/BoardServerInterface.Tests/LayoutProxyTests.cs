@@ -10,7 +10,7 @@ using Xunit;
 namespace BoardServerInterface.Tests
 {
     /// <summary>
-    /// The layout batching for screens (J11): BoardLayoutProxy runs its batches on a background
+    /// The layout batching for screens: BoardLayoutProxy runs its batches on a background
     /// worker and reports through its events; BoardLayoutDirectProxy runs them at once.
     /// </summary>
     public class LayoutProxyTests

@@ -14,7 +14,7 @@ using BSPI = BoardServerInterface.BoardServerProcedureInterface;
 namespace BoardServerInterface.Tests
 {
     /// <summary>
-    /// The Procedures jobs (J21-J27): procedure storage and runtime, the procedure steps, the SQL
+    /// Procedures: procedure storage and runtime, the procedure steps, the SQL
     /// federator, Beam, Nexel configurations and the crawler. Sales cells of TestDatabase.Create(db,
     /// 1, 2, 3, 4, 5, 6) total 3, 7 and 11 for C1, C2 and C3.
     /// </summary>
@@ -232,7 +232,7 @@ namespace BoardServerInterface.Tests
         [Fact]
         public void ResetToAllClearsSelectionsByAdministratorAndScope()
         {
-            Func<ProcedureContext> two = () =>
+            Func<ProcedureContext> contextWithTwoDatabases = () =>
             {
                 ProcedureContext c = Context();
                 c.Filters.Selections["R1"] = new UserSelectionList();
@@ -241,24 +241,24 @@ namespace BoardServerInterface.Tests
                 return c;
             };
             // Not administrator: the keys stay, their values become null (all, or this database's).
-            ProcedureContext context = two();
+            ProcedureContext context = contextWithTwoDatabases();
             BSPI.ResetToAll(context, "R1", "P", "u", true, false);
             Assert.Equal(new[] { "R1", "R2" }, context.Filters.Selections.Keys.OrderBy(k => k));
             Assert.All(context.Filters.Selections.Values.Concat(context.Filters.Pages.Values), v => Assert.Null(v));
-            context = two();
+            context = contextWithTwoDatabases();
             BSPI.ResetToAll(context, "R1", "P", "u", false, false);
             Assert.Null(context.Filters.Selections["R1"]);
             Assert.NotNull(context.Filters.Selections["R2"]);
             Assert.Null(context.Filters.Pages["R1"]);
 
             // Administrator, partial: this database's keys are removed.
-            context = two();
+            context = contextWithTwoDatabases();
             BSPI.ResetToAll(context, "R1", "P", "u", false, true);
             Assert.Equal(new[] { "R2" }, context.Filters.Selections.Keys);
             Assert.Empty(context.Filters.Pages);
 
             // Administrator, full: both tables are dropped.
-            context = two();
+            context = contextWithTwoDatabases();
             BSPI.ResetToAll(context, "R1", "P", "u", true, true);
             Assert.Null(context.Filters.Selections);
             Assert.Null(context.Filters.Pages);

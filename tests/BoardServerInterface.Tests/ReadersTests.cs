@@ -15,7 +15,7 @@ using BSI = BoardServerInterface.BoardServerInterface;
 namespace BoardServerInterface.Tests
 {
     /// <summary>
-    /// Data readers and connectors (J15-J20): protocols, files, SQL tables, connector queries, Valet.
+    /// Data readers and connectors: protocols, files, SQL tables, connector queries, Valet.
     /// </summary>
     public class ReadersTests : IDisposable
     {

@@ -10,7 +10,7 @@ using BSI = BoardServerInterface.BoardServerInterface;
 namespace BoardServerInterface.Tests
 {
     /// <summary>
-    /// Users, profiles, passwords and licences (J31), and the refused sign-in (J32).
+    /// Users, profiles, passwords and licences, and the refused sign-in.
     /// </summary>
     public class SecurityTests
     {

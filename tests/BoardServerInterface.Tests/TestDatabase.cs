@@ -8,7 +8,7 @@ using BSI = BoardServerInterface.BoardServerInterface;
 namespace BoardServerInterface.Tests
 {
     /// <summary>
-    /// Builds a small database through src/'s own Database jobs: entities Customer (1: C1, C2, C3)
+    /// Builds a small database through src/'s own database calls: entities Customer (1: C1, C2, C3)
     /// and Product (2: P1, P2), cube Sales(Customer, Product) with the cells given.
     /// </summary>
     internal static class TestDatabase
